@@ -1,0 +1,1531 @@
+using System;
+using System.Collections.Generic;
+using StationsMILEVIA.Frames;
+using EvsaTix.Station;
+using LannoTia.Modules.SearchMILEVIA;
+using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
+using EvsaTix.Units;
+using DataMILEVIA;
+using EvsaTix.General;
+using EvsaTix.Station.CStationTools;
+using StationsMILEVIA.Files;
+using Newtonsoft.Json.Linq;
+using System.Text;
+
+namespace StationsMILEVIA
+{
+    internal class CStation_HA : Station
+    {
+        //Atributos
+        private SendFrame02_HA _sendFrame;
+        private bool m_syncFilesLocked = false;
+        private FilesManager m_filesManager;
+        private int _updateProgressLatValue;
+
+        public CStation_HA(CConnectionData connectionData, Station_Com station_Com, bool initializeAssistant) : base(connectionData, station_Com)
+        {
+            this.StationType = eStationType.HA;
+            InitializeCom(initializeAssistant);
+        }
+
+        //Destuctor
+        public override void Dispose()
+        {
+            _updateData?.Dispose();
+            _sendFrame.Dispose();
+            _station_Com.Dispose();
+            m_filesManager?.Dispose();
+            m_filesManager = null;
+        }
+
+        //Inicializar
+        private void InitializeCom(bool initializeAssistant)
+        {
+            // The receive frame is created first because the update data, the files manager and
+            // the firmware updater all subscribe to its events or take it as an argument.
+            _receiveFrame = new ReceiveFrame02_HA(_stationData, _portData, _continuousModeQueueList, _station_Com, _stationNumDevice);
+            _receiveFrame.EndedTransaction += this.AddEndedTransaction;
+            _sendFrame = new SendFrame02_HA(_stationData, _portData, _station_Com, _stationNumDevice);
+            _station_Com.ConnectionError += ConnectionError;
+            // The UID is requested before TrySetUUID. The files manager and the update data are
+            // only built when a UUID is obtained; otherwise they stay null and the members that
+            // use them must not be called.
+            _sendFrame.ReadDeviceUID();
+            if (TrySetUUID())
+            {
+                m_filesManager = new FilesManager(_receiveFrame, _sendFrame);
+                _updateData = new UpdateData_HA(_station_Com, _sendFrame, _stationData, _portData);
+                _updateData.InitiallyDataEnqueued += CheckDataInitialized;
+                // Parameter, tool, selected-temperature and counter changes reported by the
+                // station are routed to the update data, which refreshes the cache.
+                _receiveFrame.Changed_StationParameters += _updateData.UpdateStationParam;
+                _receiveFrame.Changed_ToolParam += _updateData.UpdateToolParam;
+                _receiveFrame.Changed_SelectedTemperature += _updateData.UpdateAllSelectedTemperature;
+                _receiveFrame.Changed_Counters += _updateData.UpdateCounters;
+            }
+        }
+        public override void EndBootloader()
+        {
+            _sendFrame.EndBootloader();
+        }
+
+        //Funciones de acceso a información
+
+        //Port
+        public override EvsaTix.General.OnOff GetEnabledPort(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.EnabledPort;
+        }
+        public override void SetEnabledPort(EvsaTix.Station.Port port, EvsaTix.General.OnOff enabled)
+        {
+            CheckPortRange(port, NumPorts);
+            _portData[(int)port].ToolStatus.EnabledPort = enabled;
+        }
+        public override GenericStationTools GetPortToolID(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.ConnectedTool;
+        }
+
+        public override EvsaTix.Units.CTemperature GetPortToolSelectedTemp(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.SelectedTemp.UTI);
+        }
+        public override void SetPortToolSelectedTemp(EvsaTix.Station.Port port, EvsaTix.Units.CTemperature temperature)
+        {
+            CheckPortRange(port, NumPorts);
+            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxTemp();
+            EvsaTix.Units.CTemperature minTemp = this.GetStationMinTemp();
+            // 65535 is let through past the min/max check. Every temperature setter here treats it
+            // as a valid value to send.
+            if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
+                temperature.UTI != 65535)
+            {
+                ThrowExceptionTemperatureRange();
+            }
+            else
+            {
+                // Setters skip the round trip when the cached value already matches. After a write
+                // they queue a read-back and block until the acknowledgement, so the cache holds
+                // what the station actually stored.
+                if (_portData[(int)port].ToolStatus.SelectedTemp.UTI != temperature.UTI)
+                {
+                    _sendFrame.WriteSelectTemp(port, temperature);
+                    _sendFrame.ReadSelectTemp(port);
+                    WaitQueryTransaction(SetTransaction());
+                }
+            }
+        }
+        public override int GetPortToolSelectedFlow(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.SelectedFlow_x_Mil;
+        }
+        public override void SetPortToolSelectedFlow(EvsaTix.Station.Port port, int flow)
+        {
+            CheckPortRange(port, NumPorts);
+
+            // The flow value is sent without a range check here.
+            if (_portData[(int)port].ToolStatus.SelectedFlow_x_Mil != flow)
+            {
+                _sendFrame.WriteSelectFlow(port, flow);
+                _sendFrame.ReadSelectFlow(port);
+                WaitQueryTransaction(SetTransaction());
+            }
+        }
+        public override EvsaTix.Units.CTemperature GetPortToolSelectedExternalTemp(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.SelectedExtTemp.UTI);
+        }
+        public override void SetPortToolSelectedExternalTemp(EvsaTix.Station.Port port, EvsaTix.Units.CTemperature temperature)
+        {
+            CheckPortRange(port, NumPorts);
+            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxExtTemp();
+            EvsaTix.Units.CTemperature minTemp = this.GetStationMinExtTemp();
+            if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
+                temperature.UTI != 65535)
+            {
+                ThrowExceptionTemperatureRange();
+            }
+            else
+            {
+                if (_portData[(int)port].ToolStatus.SelectedExtTemp.UTI != temperature.UTI)
+                {
+                    _sendFrame.WriteSelectExternalTemp(port, temperature);
+                    _sendFrame.ReadSelectExternalTemp(port);
+                    WaitQueryTransaction(SetTransaction());
+                }
+            }
+        }
+        public override EvsaTix.Units.CTemperature GetPortToolActualTemp(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts); 
+            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.ActualTemp.UTI);
+        }
+        public override int GetPortActualPower(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.Power_x_Mil;
+        }
+        public override int GetPortActualFlow(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.Flow_x_Mil;
+        }
+        public override EvsaTix.Units.CTemperature GetPortToolProtectionTC_Temp(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.ProtectionTC_Temp.UTI);
+        }
+        public override EvsaTix.Units.CTemperature GetPortActualExternalTemp(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.ActualExtTemp.UTI);
+        }
+        public override EvsaTix.Station.CToolError.ToolError GetPortError(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.ToolError;
+        }
+        public override EvsaTix.General.OnOff GetPortStandStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.Stand_OnOff;
+        }
+        public override EvsaTix.General.OnOff GetPortPedalStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.PedalStatus_OnOff;
+        }
+        public override EvsaTix.General.OnOff GetPortPedalConnectedStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.PedalConnected_OnOff;
+        }
+        public override EvsaTix.General.OnOff GetPortSuctionRequestedStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.SuctionRequestedStatus_OnOff;
+        }
+        public override EvsaTix.General.OnOff GetPortSuctionStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.SuctionStatus_OnOff;
+        }
+        public override void SetPortSuctionStatus(EvsaTix.Station.Port port, EvsaTix.General.OnOff onoff)
+        {
+            CheckPortRange(port, NumPorts);
+            if (_portData[(int)port].ToolStatus.SuctionStatus_OnOff != onoff)
+            {
+                _sendFrame.WriteSuctionStatus(port, onoff);
+                _sendFrame.ReadSuctionStatus(port);
+                WaitQueryTransaction(SetTransaction());
+            }
+        }
+        public override EvsaTix.General.OnOff GetPortHeaterRequestedStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.HeaterRequestedStatus_OnOff;
+        }
+        public override EvsaTix.General.OnOff GetPortHeaterStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.HeaterStatus_OnOff;
+        }
+        public override void SetPortHeaterStatus(EvsaTix.Station.Port port, EvsaTix.General.OnOff onoff)
+        {
+            CheckPortRange(port, NumPorts);
+
+            if (_portData[(int)port].ToolStatus.HeaterStatus_OnOff != onoff)
+            {
+                _sendFrame.WriteHeaterStatus(port, onoff);
+                _sendFrame.ReadHeaterStatus(port);
+                WaitQueryTransaction(SetTransaction());
+            }
+        }
+        public override EvsaTix.General.OnOff GetPortCoolingStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.CoolingStatus_OnOff;
+        }
+        public override int GetPortTimeToStopStatus(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].ToolStatus.TimeToStop;
+        }
+        public override void ResetPortToolSettings(EvsaTix.Station.Port port, EvsaTix.Station.CStationTools.GenericStationTools tool)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            this._sendFrame.ResetPortTool(port, tool);
+        }
+        public override ToolTemperatureLevels GetPortToolSelectedTempLevel(EvsaTix.Station.Port port, EvsaTix.Station.CStationTools.GenericStationTools tool)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return (ToolTemperatureLevels)this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsTempSelect;
+
+        }
+        public override OnOff GetPortToolSelectedTempLevelsEnabled(EvsaTix.Station.Port port, EvsaTix.Station.CStationTools.GenericStationTools tool)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsOnOff;
+
+        }
+        public override void SetPortToolSelectedTempLevels(EvsaTix.Station.Port port,
+                                                           EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                           EvsaTix.Station.ToolTemperatureLevels level)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // This setter needs the TempLevelsWithStatus feature; the other level setters do not
+            // check it.
+            CheckFeature(_stationData.Info.Features.TempLevelsWithStatus);
+            int toolIndex = getToolIndex(tool);
+                // WriteLevelsTemps always takes the whole three-level block. Every single-field
+                // setter below resends the cached values for everything it does not change, so the
+                // cache must be current before these calls.
+                this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
+                                                 level, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
+                 this._sendFrame.ReadLevelsTemps(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+
+        }
+        public override void SetPortToolSelectedTempLevelsEnabled(EvsaTix.Station.Port port,
+                                                           EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                           EvsaTix.General.OnOff _onoff)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            int toolIndex = getToolIndex(tool);
+            // Changes only the master levels switch; the selected level and all three level blocks
+            // come from the cache.
+            this._sendFrame.WriteLevelsTemps(port, tool, _onoff,
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
+                                                this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
+             this._sendFrame.ReadLevelsTemps(port, tool);
+            this.WaitQueryTransaction(this.SetTransaction());
+
+        }
+        public override EvsaTix.Units.CTemperature GetPortToolTempLevel(EvsaTix.Station.Port port,
+                                                                                EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                                                EvsaTix.Station.ToolTemperatureLevels level)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // The level enum is cast through byte to index the three-entry arrays, so
+            // TempLevel1..3 map to 0..2.
+            return new EvsaTix.Units.CTemperature(this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsTemp[(int)(byte)level].UTI);
+
+        }
+        public override EvsaTix.General.OnOff GetPortToolTempLevelEnabled(EvsaTix.Station.Port port,
+                                                                                EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                                                EvsaTix.Station.ToolTemperatureLevels level)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsTempOnOff[(int)(byte)level];
+
+        }
+
+        public override void SetPortToolTempLevel(EvsaTix.Station.Port port,
+                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                  EvsaTix.Station.ToolTemperatureLevels level,
+                                                  EvsaTix.Units.CTemperature temperature)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+
+            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxTemp();
+            EvsaTix.Units.CTemperature minTemp = this.GetStationMinTemp();
+            if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
+                temperature.UTI != 65535)
+            {
+                ThrowExceptionTemperatureRange();
+            }
+            else
+            {
+                int toolIndex = getToolIndex(tool);
+                // Only the slot matching the chosen level takes the new temperature; the other two
+                // keep their cached values.
+                this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
+                                                 (level == ToolTemperatureLevels.TempLevel1 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0]),
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
+                                                 (level == ToolTemperatureLevels.TempLevel2 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1]),
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
+                                                 (level == ToolTemperatureLevels.TempLevel3 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2]),
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
+                 this._sendFrame.ReadLevelsTemps(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override void SetPortToolTempLevelEnabled(EvsaTix.Station.Port port,
+                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                  EvsaTix.Station.ToolTemperatureLevels level,
+                                                  EvsaTix.General.OnOff onoff)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            int toolIndex = getToolIndex(tool);
+            // Only the chosen level's enabled flag changes; temperatures, flows and external
+            // temperatures are resent from the cache.
+            this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
+                                             (level == ToolTemperatureLevels.TempLevel1 ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0]),
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
+                                             (level == ToolTemperatureLevels.TempLevel2 ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1]),
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
+                                             (level == ToolTemperatureLevels.TempLevel3 ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2]),
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
+            this._sendFrame.ReadLevelsTemps(port, tool);
+            this.WaitQueryTransaction(this.SetTransaction());
+
+        }
+        public override void SetPortToolLevels(EvsaTix.Station.Port port,
+                                               EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                               EvsaTix.General.OnOff LevelsOnOff,
+                                               EvsaTix.Station.ToolTemperatureLevels LevelSelected,
+                                               EvsaTix.General.OnOff Level1OnOff,
+                                               EvsaTix.Units.CTemperature Level1Temp,
+                                               int flowLevel1,
+                                               EvsaTix.Units.CTemperature tempExternalLevel1,
+                                               EvsaTix.General.OnOff Level2OnOff,
+                                               EvsaTix.Units.CTemperature Level2Temp,
+                                               int flowLevel2,
+                                               EvsaTix.Units.CTemperature tempExternalLevel2,
+                                               EvsaTix.General.OnOff Level3OnOff,
+                                               EvsaTix.Units.CTemperature Level3Temp,
+                                               int flowLevel3,
+                                               EvsaTix.Units.CTemperature tempExternalLevel3)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // Each of the three level temperatures must lie within the station min/max, except
+            // that 65535 is allowed below the minimum. Flow and external temperatures are passed
+            // on without checks here.
+            if (((Level1Temp.UTI > this.GetStationMaxTemp().UTI ||
+                 (Level1Temp.UTI < this.GetStationMinTemp().UTI && Level1Temp.UTI != 65535)) ||
+                 ((Level2Temp.UTI > this.GetStationMaxTemp().UTI ||
+                 (Level2Temp.UTI < this.GetStationMinTemp().UTI && Level2Temp.UTI != 65535)) ||
+                 (Level3Temp.UTI > this.GetStationMaxTemp().UTI ||
+                 Level3Temp.UTI < this.GetStationMinTemp().UTI && Level3Temp.UTI != 65535))))
+            {
+                this.ThrowExceptionTemperatureRange();
+            }
+            else
+            {
+                // The temperatures are copied into new CTemperature instances from their UTI
+                // values before sending.
+                this._sendFrame.WriteLevelsTemps(port, tool, LevelsOnOff, LevelSelected,
+                                        Level1OnOff, new EvsaTix.Units.CTemperature(Level1Temp.UTI),
+                                        flowLevel1, new EvsaTix.Units.CTemperature(tempExternalLevel1.UTI),
+                                        Level2OnOff, new EvsaTix.Units.CTemperature(Level2Temp.UTI), flowLevel2,
+                                        new EvsaTix.Units.CTemperature(tempExternalLevel2.UTI),
+                                        Level3OnOff, new EvsaTix.Units.CTemperature(Level3Temp.UTI), flowLevel3,
+                                        new EvsaTix.Units.CTemperature(tempExternalLevel3.UTI));
+                this._sendFrame.ReadLevelsTemps(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override int GetPortToolFlowLevel(EvsaTix.Station.Port port,
+                                                   EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                   EvsaTix.Station.ToolTemperatureLevels level)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return System.Convert.ToInt32(this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsFlow[(int)(byte)level]);
+
+        }
+        public override void SetPortToolFlowLevel(EvsaTix.Station.Port port,
+                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                  EvsaTix.Station.ToolTemperatureLevels level,
+                                                  int flow)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // Flow is checked against 0..1000 before the block is built.
+            if (flow > 1000 || flow < 0)
+            {
+                this.ThrowExceptionFlowRange();
+            }
+            int toolIndex = getToolIndex(tool);
+            // Only the chosen level's flow is replaced.
+            this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
+                                             (level == ToolTemperatureLevels.TempLevel1 ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0]),
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
+                                             (level == ToolTemperatureLevels.TempLevel2 ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1]),
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
+                                             (level == ToolTemperatureLevels.TempLevel3 ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2]),
+                                             this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
+            this._sendFrame.ReadLevelsTemps(port, tool);
+            this.WaitQueryTransaction(this.SetTransaction());
+        }
+        public override EvsaTix.Units.CTemperature GetPortToolExternalTempLevel(EvsaTix.Station.Port port,
+                                           EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                           EvsaTix.Station.ToolTemperatureLevels level)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return new EvsaTix.Units.CTemperature(this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsExtTemp[(int)(byte)level].UTI);
+
+        }
+        public override void SetPortToolExternalTempLevel(EvsaTix.Station.Port port,
+                                                       EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                       EvsaTix.Station.ToolTemperatureLevels level,
+                                                       EvsaTix.Units.CTemperature temperature)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+
+            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxTemp();
+            EvsaTix.Units.CTemperature minTemp = this.GetStationMinTemp();
+            if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
+                temperature.UTI != 65535)
+            {
+                ThrowExceptionTemperatureRange();
+            }
+            else
+            {
+                int toolIndex = getToolIndex(tool);
+                // Only the chosen level's external temperature is replaced.
+                this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
+                                                 (level == ToolTemperatureLevels.TempLevel1 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0]),
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
+                                                 (level == ToolTemperatureLevels.TempLevel2 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1]),
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
+                                                 this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
+                                                 (level == ToolTemperatureLevels.TempLevel3 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]));
+                this._sendFrame.ReadLevelsTemps(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override ToolExternalTCMode GetPortToolExternalTCMode(EvsaTix.Station.Port port,
+                                                                GenericStationTools tool)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].ExternalTCMode;
+        }
+
+        public override void SetPortToolExternalTCMode(EvsaTix.Station.Port port,
+                                               EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                               ToolExternalTCMode mode)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].ExternalTCMode != mode)
+            {
+                this._sendFrame.WriteExternalTCMode(port, tool, mode);
+                this._sendFrame.ReadExternalTCMode(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override int GetPortToolTimeToStop(EvsaTix.Station.Port port,
+                                        EvsaTix.Station.CStationTools.GenericStationTools tool)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].TimeToStop;
+        }
+
+        public override void SetPortToolTimeToStop(EvsaTix.Station.Port port,
+                                          EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                          int value)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // 0..864000 is the accepted range; it is checked before the cache comparison.
+            if (value < 0 | value > 864000)
+            {
+                this.ThrowExceptionTimeRange();
+            }
+            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].TimeToStop != value)
+            {
+                this._sendFrame.WriteTimeToStop(port, tool, value);
+                this._sendFrame.ReadTimeToStop(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override CTemperature GetPortToolAdjustTemp(EvsaTix.Station.Port port, GenericStationTools tool)
+        {
+            CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return new CTemperature(_portData[(int)port].ToolSettings[getToolIndex(tool)].AdjustTemp.UTI);
+        }
+
+        public override void SetPortToolAdjustTemp(EvsaTix.Station.Port port,
+                                                   EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                   EvsaTix.Units.CTemperature temperature)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // The adjust offset must lie within -450..450 UTI. It is compared against raw UTI
+            // values, so unit conversion does not apply here.
+            if (temperature.UTI > 450 | temperature.UTI < -450)
+            {
+                this.ThrowExceptionTemperatureRange();
+            }
+            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].AdjustTemp.UTI != temperature.UTI)
+            {
+                this._sendFrame.WriteAjustTemp(port, tool, temperature);
+                this._sendFrame.ReadAjustTemp(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+
+        public override EvsaTix.Station.CToolStartMode GetPortToolStartMode(EvsaTix.Station.Port port,
+                                                                      EvsaTix.Station.CStationTools.GenericStationTools tool)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].StartMode;
+        }
+        public override void SetPortToolStartMode(EvsaTix.Station.Port port,
+                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                  EvsaTix.Station.CToolStartMode value)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // The comparison is by reference, so a new CToolStartMode instance always causes a
+            // write.
+            if (!object.ReferenceEquals(this._portData[(int)port].ToolSettings[getToolIndex(tool)].StartMode, value))
+            {
+                this._sendFrame.WriteStartMode(port, tool, value);
+                this._sendFrame.ReadStartMode(port, tool);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override OnOff GetPortToolProfileMode(EvsaTix.Station.Port port,
+                                            EvsaTix.Station.CStationTools.GenericStationTools tool)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].ProfileMode;
+        }
+
+        /// <summary>
+        /// Unlike the per-tool variant, this always sends the frame, even if nothing changed.
+        /// </summary>
+        public override void SetPortProfileMode(EvsaTix.Station.Port port, EvsaTix.General.OnOff onoff)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            this._sendFrame.WriteProfileMode(port, onoff);
+            this._sendFrame.ReadProfileMode(port);
+            this.WaitQueryTransaction(this.SetTransaction());
+
+        }
+
+        public override void SetPortToolProfileMode(EvsaTix.Station.Port port,
+                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
+                                                  EvsaTix.General.OnOff onoff)
+        {
+            this.CheckPortRange(port, this.NumPorts);
+            CheckToolSupported(tool);
+            // The tool is only used for the cache comparison; the frame itself is per port.
+            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].ProfileMode != onoff)
+            {
+                this._sendFrame.WriteProfileMode(port, onoff);
+                this._sendFrame.ReadProfileMode(port);
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+
+        }
+        public override EvsaTix.Station.ControlModeConnection GetControlMode()
+        {
+            return this._stationData.Status.ControlMode;
+        }
+        /// <summary>
+        /// An empty string is passed with the mode.
+        /// </summary>
+        public override void SetControlMode(EvsaTix.Station.ControlModeConnection mode)
+        {
+            if (this._stationData.Status.ControlMode != mode)
+            {
+                this._sendFrame.WriteConnectStatus(mode,"");
+                this._sendFrame.ReadConnectStatus();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+
+        public override OnOff GetRemoteMode()
+        {
+            return this._stationData.Status.RemoteMode;
+        }
+        public override void SetRemoteMode(EvsaTix.General.OnOff _OnOff)
+        {
+            if (this._stationData.Status.RemoteMode != _OnOff)
+            {
+                this._sendFrame.WriteRemoteMode(_OnOff);
+                this._sendFrame.ReadRemoteMode();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        /// <summary>
+        /// Registers a new reader queue and returns its ID. The station is switched to fast
+        /// streaming on every port only when it is not already streaming, so several readers share
+        /// one stream.
+        /// </summary>
+        public override uint StartContinuousMode(EvsaTix.Station.CContinuousModeStatus continuousModeStatus)
+        {
+            uint queueID;
+            queueID = _continuousModeQueueList.NewQueue(continuousModeStatus,
+                                                        new DataMILEVIA.ContinuousModeQueue_HA());
+            if (this._stationData.Status.ContinuousModeStatus.speed == CContinuousModeStatus.SpeedContinuousMode.none)
+            {
+                CContinuousModeStatus contStatus = new CContinuousModeStatus();
+                // The port mask covers every port the station reports. For example, with two ports
+                // both bits are set.
+                contStatus.SetPortsFromCount(_portData.Length);
+                this._sendFrame.WriteContiMode(contStatus.GetByteFromPorts(), 
+                                              CContinuousModeStatus.SpeedContinuousMode.fast);
+                this._sendFrame.ReadContiMode();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+            return queueID;
+        }
+
+        public override void StopContinuousMode(uint queueID)
+        {
+            CheckContinuousModeQueue(queueID);
+            _continuousModeQueueList.DeleteQueue(queueID);
+            // Streaming is switched off only when the last queue is removed. Other readers keep
+            // receiving data until then.
+            if (_continuousModeQueueList.QueueCount() == 0)
+            {
+                CContinuousModeStatus contStatus = new CContinuousModeStatus();
+                contStatus.SetPortsFromCount(_portData.Length);
+                this._sendFrame.WriteContiMode(contStatus.GetByteFromPorts(),
+                                                  CContinuousModeStatus.SpeedContinuousMode.none);
+                this._sendFrame.ReadContiMode();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override CContinuousModeStatus GetContinuousMode()
+        {
+            return _stationData.Status.ContinuousModeStatus;
+        }
+        public override int GetContinuousModeDataCount(uint queueID)
+        {
+            CheckContinuousModeQueue(queueID);
+            return _continuousModeQueueList.DataCount(queueID);
+        }
+        public override ContinuousModeData GetContinuousModeNextData(uint queueID)
+        {
+            CheckContinuousModeQueue(queueID);
+            return _continuousModeQueueList.GetData(queueID);
+        }
+        /// <summary>
+        /// Requests the parameter reset, then refreshes the cached station parameters before
+        /// waiting for the acknowledgement.
+        /// </summary>
+        public override void SetDefaultStationParams()
+        {
+            _sendFrame.ReadResetParam();
+            this._updateData.UpdateStationParam();
+            this.WaitQueryTransaction(this.SetTransaction());
+        }
+        public override string GetStationProtocol()
+        {
+            return _stationData.Info.Protocol;
+        }
+
+        public override string GetStationModel()
+        {
+            return _stationData.Info.Model;
+        }
+
+        public override string GetStationModelType()
+        {
+            return _stationData.Info.ModelType;
+        }
+
+        public override int GetStationModelVersion()
+        {
+            return _stationData.Info.ModelVersion;
+        }
+
+        public override string GetStationHWversion()
+        {
+            return _stationData.Info.Version_Hardware;
+        }
+
+        public override string GetStationSWversion()
+        {
+            return _stationData.Info.Version_Software;
+        }
+        public override StationError GetStationError()
+        {
+            return _stationData.Status.ErrorStation;
+        }
+        public override GenericStationTools[] GetStationTools()
+        {
+            // Builds the tool list from port 0's settings, leaving out slots whose tool value is
+            // 0.
+            GenericStationTools[] _genericStationTools = null;
+            _genericStationTools = new GenericStationTools[_portData[0].ToolSettings.Length];
+            for (int i = 0; i <= _portData[0].ToolSettings.Length - 1; i++)
+            {
+                if ((byte)_portData[0].ToolSettings[i].Tool != 0)
+                {
+                    _genericStationTools[i] = _portData[0].ToolSettings[i].Tool;
+                }
+                else
+                {
+                    Array.Resize(ref _genericStationTools, _genericStationTools.Length - 1);
+                }
+            }
+            return _genericStationTools;
+        }
+        public override int NumPorts
+        {
+            get { return _portData.Length; }
+        }
+
+        public override string GetStationName()
+        {
+            return _stationData.Settings.Name;
+        }
+
+        public override void SetStationName(string stationName)
+        {
+            // Name rules are checked before comparing with the cache.
+            CheckStationName(stationName);
+            if (this._stationData.Settings.Name != stationName)
+            {
+                this._sendFrame.WriteDeviceName(stationName);
+                this._sendFrame.ReadDeviceName();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+
+        public override string UUID
+        {
+            get { return _stationData.Info.UUID; }
+        }
+
+        /// <summary>
+        /// Generates new GUIDs, writes them and reads the UID back so UUID reflects the new value.
+        /// </summary>
+        public override void SetNewStationUUID()
+        {
+            ClsStationUID _stationUID = new ClsStationUID();
+            _stationUID.NewGUIDS();
+            this._sendFrame.WriteDeviceUID(_stationUID.StationData);
+            this._sendFrame.ReadDeviceUID();
+            this.WaitQueryTransaction(this.SetTransaction());
+        }
+
+        public override string GetStationPIN()
+        {
+            return _stationData.Settings.PIN;
+        }
+
+        /// <summary>
+        /// The new PIN is sent only if it has exactly four characters and differs from the cache.
+        /// Any other length is ignored without error.
+        /// </summary>
+        public override void SetStationPIN(string newPIN)
+        {
+            if (newPIN.Length == 4 && this._stationData.Settings.PIN != newPIN)
+            {
+                this._sendFrame.WriteDevicePIN(newPIN);
+                this._sendFrame.ReadDevicePIN();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override OnOff GetStationPINEnabled()
+        {
+            return _stationData.Settings.PINEnabled;
+        }
+        public override void SetStationPINEnabled(OnOff onoff)
+        {
+            if (this._stationData.Settings.PINEnabled != onoff)
+            {
+                this._sendFrame.WritePINEnabled(onoff);
+                this._sendFrame.ReadPINEnabled();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override EvsaTix.Units.CTemperature GetStationMaxTemp()
+        {
+            return new EvsaTix.Units.CTemperature(_stationData.Settings.MaxTemp.UTI);
+        }
+
+        public override void SetStationMaxTemp(EvsaTix.Units.CTemperature temperature)
+        {
+            EvsaTix.Units.CTemperature maxTemp = this.Features_MaxTemp();
+            EvsaTix.Units.CTemperature minTemp = this.Features_MinTemp();
+            // Station limits are checked against the feature limits, not against the current
+            // station limits.
+            if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
+                temperature.UTI != 65535)
+            {
+                this.ThrowExceptionTemperatureRange();
+            }
+            else
+            { 
+                // Max and min go out in one frame, so the unchanged bound is taken from the cache.
+                if (this._stationData.Settings.MaxTemp.UTI != temperature.UTI)
+                {
+                    this._sendFrame.WriteMaxMinTemp(temperature, this.GetStationMinTemp());
+                    this._sendFrame.ReadMaxMinTemp();
+                    this.WaitQueryTransaction(this.SetTransaction());
+                }
+            }
+        }
+        public override EvsaTix.Units.CTemperature GetStationMinTemp()
+        {
+            return new EvsaTix.Units.CTemperature(_stationData.Settings.MinTemp.UTI);
+        }
+
+        public override void SetStationMinTemp(EvsaTix.Units.CTemperature temperature)
+        {
+            EvsaTix.Units.CTemperature maxTemp = this.Features_MaxTemp();
+            EvsaTix.Units.CTemperature minTemp = this.Features_MinTemp();
+            if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
+                temperature.UTI != 65535)
+            {
+                this.ThrowExceptionTemperatureRange();
+            }
+            else
+            { 
+                if (this._stationData.Settings.MinTemp.UTI != temperature.UTI)
+                {
+                    this._sendFrame.WriteMaxMinTemp(this.GetStationMaxTemp(), temperature);
+                    this._sendFrame.ReadMaxMinTemp();
+                    this.WaitQueryTransaction(this.SetTransaction());
+                }
+            }
+        }
+        public override int GetStationMaxFlow()
+        {
+            return _stationData.Settings.MaxFlow;
+        }
+
+        public override void SetStationMaxFlow(int flow)
+        {
+            // Accepted flow is 0..1000; the other bound is sent from the cache.
+            if (flow > 1000 || flow < 0)
+            {
+                this.ThrowExceptionFlowRange();
+            }
+            if (this._stationData.Settings.MaxFlow != flow)
+            {
+                this._sendFrame.WriteMaxMinFlow(flow, this.GetStationMinFlow());
+                this._sendFrame.ReadMaxMinFlow();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override int GetStationMinFlow()
+        {
+            return _stationData.Settings.MinFlow;
+        }
+
+        public override void SetStationMinFlow(int flow)
+        {
+            if (flow > 1000 || flow < 0)
+            {
+                this.ThrowExceptionFlowRange();
+            }
+            if (this._stationData.Settings.MinFlow != flow)
+            {
+                this._sendFrame.WriteMaxMinFlow(this.GetStationMaxFlow(), flow);
+                this._sendFrame.ReadMaxMinFlow();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override void SetStationMaxMinFlow(int flowMax, int flowMin)
+        {
+            // Both bounds must be within 0..1000. The write happens if either bound differs from
+            // the cache.
+            if (flowMax > 1000 || flowMax < 0 || flowMin > 1000 || flowMin < 0)
+            {
+                this.ThrowExceptionFlowRange();
+            }
+            if (this._stationData.Settings.MaxFlow != flowMax || this._stationData.Settings.MinFlow != flowMin)
+            {
+                this._sendFrame.WriteMaxMinFlow(flowMax, flowMin);
+                this._sendFrame.ReadMaxMinFlow();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+
+        //*****************************************
+        //External Temperatures
+        public override EvsaTix.Units.CTemperature GetStationMaxExtTemp()
+        {
+            return new EvsaTix.Units.CTemperature(_stationData.Settings.MaxExtTemp.UTI);
+        }
+        public override void SetStationMaxExtTemp(EvsaTix.Units.CTemperature temperature)
+        {
+            EvsaTix.Units.CTemperature maxTemp = _stationData.Info.Features.ExtTCMaxTemp;
+            EvsaTix.Units.CTemperature minTemp = _stationData.Info.Features.ExtTCMinTemp;
+            // External limits are checked against the ExtTC feature range, and 65535 is not
+            // exempted here.
+            if (temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI)
+            {
+                this.ThrowExceptionTemperatureRange();
+            }
+            else
+            {
+                if (this._stationData.Settings.MaxExtTemp.UTI != temperature.UTI)
+                {
+                    this._sendFrame.WriteMaxMinExternalTemp(temperature, this.GetStationMinExtTemp());
+                    this._sendFrame.ReadMaxMinExternalTemp();
+                    this.WaitQueryTransaction(this.SetTransaction());
+                }
+            }
+        }
+
+        public override EvsaTix.Units.CTemperature GetStationMinExtTemp()
+        {
+            return new EvsaTix.Units.CTemperature(_stationData.Settings.MinExtTemp.UTI);
+        }
+
+        public override void SetStationMinExtTemp(EvsaTix.Units.CTemperature temperature)
+        {
+            EvsaTix.Units.CTemperature maxTemp = _stationData.Info.Features.ExtTCMaxTemp;
+            EvsaTix.Units.CTemperature minTemp = _stationData.Info.Features.ExtTCMinTemp;
+            if (temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI)
+            {
+                this.ThrowExceptionTemperatureRange();
+            }
+            else
+            {
+                if (this._stationData.Settings.MinExtTemp.UTI != temperature.UTI)
+                {
+                    this._sendFrame.WriteMaxMinExternalTemp(this.GetStationMaxExtTemp(), temperature);
+                    this._sendFrame.ReadMaxMinExternalTemp();
+                    this.WaitQueryTransaction(this.SetTransaction());
+                }
+            }
+        }
+        //*****************************************
+        public override EvsaTix.Units.CTemperature.TemperatureUnit GetStationTempUnits()
+        {
+            return _stationData.Settings.Unit;
+        }
+
+        public override void SetStationTempUnits(EvsaTix.Units.CTemperature.TemperatureUnit units)
+        {
+
+            if (this._stationData.Settings.Unit != units)
+            {
+                this._sendFrame.WriteTempUnit(units);
+                this._sendFrame.ReadTempUnit();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override OnOff GetStationBeep()
+        {
+            return _stationData.Settings.Beep;
+        }
+
+        public override void SetStationBeep(EvsaTix.General.OnOff beep)
+        {
+            if (this._stationData.Settings.Beep != beep)
+            {
+                this._sendFrame.WriteBeep(beep);
+                this._sendFrame.ReadBeep();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+        }
+        public override int GetPortToolPluggedMinutes(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].Counters.ContPlugMinutes;
+        }
+        public override int GetPortToolWorkMinutes(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].Counters.ContWorkMinutes;
+        }
+        public override int GetPortToolIdleMinutes(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].Counters.ContIdleMinutes;
+        }
+        public override int GetPortToolWorkCycles(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].Counters.ContWorkCycles;
+        }
+        public override int GetPortToolSuctionCycles(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].Counters.ContSuctionCycles;
+        }
+        /// <summary>
+        /// Writes zero to the four global counters of every port and waits once per port. newMinuts
+        /// is all zeros, so its size only bounds the ports reached.
+        /// </summary>
+        internal override void ResetPortToolMinutesGlobalPorts()
+        {
+            int[] newMinuts = new int[4];
+            for (int i = 0; i <= NumPorts - 1; i++)
+            {
+                _sendFrame.WriteWorkTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
+                _sendFrame.WritePlugTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
+                _sendFrame.WriteWorkCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
+                _sendFrame.WriteSuctionCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
+                _sendFrame.ReadPlugTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
+                _sendFrame.ReadWorkTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
+                _sendFrame.ReadWorkCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
+                _sendFrame.ReadSuctionCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
+                WaitQueryTransaction(SetTransaction());
+            }
+        }
+        public override int GetPortToolPluggedMinutesPartial(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].PartialCounters.ContPlugMinutes;
+        }
+        public override int GetPortToolWorkMinutesPartial(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].PartialCounters.ContWorkMinutes;
+        }
+        public override int GetPortToolIdleMinutesPartial(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].PartialCounters.ContIdleMinutes;
+        }
+        public override int GetPortToolWorkCyclesPartial(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].PartialCounters.ContWorkCycles;
+        }
+        public override int GetPortToolSuctionCyclesPartial(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            return _portData[(int)port].PartialCounters.ContSuctionCycles;
+        }
+        /// <summary>
+        /// Zeroes the four partial counters of one port in one transaction, then reads them back.
+        /// </summary>
+        public override void ResetStationCountersPartial(EvsaTix.Station.Port port)
+        {
+            CheckPortRange(port, NumPorts);
+            // The writes are queued before the reads so the read-backs report the zeroed values.
+            _sendFrame.WriteWorkTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
+            _sendFrame.WritePlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
+            _sendFrame.WriteWorkCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
+            _sendFrame.WriteSuctionCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
+            _sendFrame.ReadPlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
+            _sendFrame.ReadWorkTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
+            _sendFrame.ReadWorkCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
+            _sendFrame.ReadSuctionCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
+            WaitQueryTransaction(SetTransaction());
+            
+        }
+     
+        internal override CRobotData GetRobotConfiguration()
+        {
+            return _stationData.Settings.Robot;
+        }
+
+        /// <summary>
+        /// Sends nothing when all seven robot fields already match the cache. The serial settings
+        /// are only written while the cached robot status is Off. When the link is On, only the
+        /// status is sent, so a caller changing settings on a running link must turn it Off first
+        /// and call again.
+        /// </summary>
+        internal override void SetRobotConfiguration(CRobotData robotData)
+        {
+            if (_stationData.Settings.Robot.Status != robotData.Status ||
+                _stationData.Settings.Robot.Protocol != robotData.Protocol ||
+                _stationData.Settings.Robot.Address != robotData.Address ||
+                _stationData.Settings.Robot.Speed != robotData.Speed ||
+                _stationData.Settings.Robot.DataBits != robotData.DataBits ||
+                _stationData.Settings.Robot.StopBits != robotData.StopBits ||
+                _stationData.Settings.Robot.Parity != robotData.Parity)
+            {
+                if(_stationData.Settings.Robot.Status == OnOff.Off)
+                {
+                    _sendFrame.WriteRobotConfiguration(robotData);
+                    _sendFrame.ReadRobotConfiguration();
+                    WaitQueryTransaction(SetTransaction());
+                }
+                // The status write always follows the configuration write. This lets a single call
+                // configure and then switch on a robot that was off.
+                _sendFrame.WriteRobotStatus(robotData.Status);
+                _sendFrame.ReadRobotStatus();
+                WaitQueryTransaction(SetTransaction());
+            }
+        }
+
+        public override OnOff GetRobotStatus()
+        {
+            return _stationData.Settings.Robot.Status;
+        }
+
+        public override List<CProfileData> GetProfileList()
+        {
+            return _stationData.Settings.Profiles;
+        }
+
+        public override string GetSelectedProfile(Port port)
+        {
+            return _portData[(int)port].ToolStatus.SelectedProfile;
+        }
+
+        /// <summary>
+        /// The port argument is not sent; the selected file is written for the station as a whole.
+        /// </summary>
+        public override void SetSelectedProfile(string fileName, Port port)
+        {
+            _sendFrame.WriteSelectedFile(fileName);
+            _sendFrame.ReadSelectedFile();
+            this.WaitQueryTransaction(this.SetTransaction());
+        }
+
+        /// <summary>
+        /// Validates name and format before taking the file lock. That way a malformed profile
+        /// throws without leaving m_syncFilesLocked set. Returns false without sending anything
+        /// while a sync or another send holds the lock.
+        /// </summary>
+        public override bool SetProfile(CProfileData profile)
+        {
+            this.CheckProfileName(profile.Name);
+            CheckProfileFormat(profile.Data);
+            if (m_syncFilesLocked)
+            {
+                return false;
+            }
+            // The flag is a plain bool with no try/finally. If SendFile or WaitQueryTransaction
+            // throws, the flag stays true, and later SetProfile and SyncProfiles calls return
+            // early until it is cleared.
+            m_syncFilesLocked = true;
+            bool done = m_filesManager.SendFile(profile.Name, profile.Data, false);
+            if (done)
+            {
+                // After a successful upload the selected file is read back, so the per-port
+                // SelectedProfile stays in step with the station.
+                _sendFrame.ReadSelectedFile();
+                WaitQueryTransaction(SetTransaction());
+            }
+            m_syncFilesLocked = false;
+            return done;
+        }
+
+        /// <summary>
+        /// Refuses to delete a profile that any port currently has selected, comparing names
+        /// case-insensitively. The delete is only queued; no transaction is waited on here.
+        /// </summary>
+        public override void DeleteProfile(string profileName)
+        {
+            for(int i = 0; i < _portData.Length; i++)
+            {
+                if(_portData[i].ToolStatus.SelectedProfile.Equals(profileName, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new Exception("Can not delete the selected profile.");
+                }
+            }
+            _sendFrame.DeleteFile(profileName);
+        }
+
+        /// <summary>
+        /// Rebuilds the cached profile list from the station's "jpf" files. Returns at once if the
+        /// file lock is held. Callers can poll SyncFinishedProfiles to know when the lock is
+        /// released.
+        /// </summary>
+        public override void SyncProfiles()
+        {
+            if (m_syncFilesLocked)
+            {
+                return;
+            }
+            m_syncFilesLocked = true;
+            try
+            {
+                List<String> fileNames = new List<string>();
+                fileNames.AddRange(m_filesManager.ReadFilesByExtension("jpf"));
+
+                // The list is cleared before the reads. If a read fails partway through, the cache
+                // holds only the profiles read so far.
+                _stationData.Settings.Profiles.Clear();
+                for (int i = 0; i < fileNames.Count; i++)
+                {
+                    CProfileData profile = new CProfileData { Name = fileNames[i] };
+                    // Files that fail to read are left out of the list rather than stopping the
+                    // sync.
+                    if (m_filesManager.ReadFile(fileNames[i], out profile.Data))
+                    {
+                        _stationData.Settings.Profiles.Add(profile);
+                    }
+                }
+                this._sendFrame.ReadSelectedFile();
+                this.WaitQueryTransaction(this.SetTransaction());
+            }
+            catch(Exception e)
+            {
+                Console.WriteLine(e.Message);
+            }
+            m_syncFilesLocked = false;
+        }
+        public override Boolean SyncFinishedProfiles()
+        {
+            return (m_syncFilesLocked == false);
+        }
+
+        public override CFeatures GetStationFeatures()
+        {
+            return _stationData.Info.Features; 
+        }
+
+        public override CTemperature Features_MaxTemp()
+        {
+            return _stationData.Info.Features.MaxTemp; 
+        }
+
+        public override CTemperature Features_MinTemp()
+        {
+            return _stationData.Info.Features.MinTemp;
+        }
+
+        public override int Features_MaxPowerLimit()
+        {
+            return _stationData.Info.Features.MaxPowerLimit;
+        }
+
+        public override bool Features_TempLevelsWithStatus()
+        {
+            return _stationData.Info.Features.TempLevelsWithStatus;
+        }
+
+        public override bool Features_FirmwareUpdate
+        {
+            get { return _stationData.Info.Features.FirmwareUpdate; }
+            set { _stationData.Info.Features.FirmwareUpdate = value; }
+        }
+
+        /// <summary>
+        /// Marks an acknowledgement point after the queued frames. The returned ID is what
+        /// WaitQueryTransaction blocks on.
+        /// </summary>
+        public override uint SetTransaction()
+        {
+            return _sendFrame.MarkACK();
+        }
+        /// <summary>
+        /// On a lost connection the files manager is disposed and set to null before listeners are
+        /// told, so profile calls after a disconnect cannot reach a dead link.
+        /// </summary>
+        private void ConnectionError()
+        {
+            if (m_filesManager != null)
+            {
+                m_filesManager.Dispose();
+                m_filesManager = null;
+            }
+            StationDisconnectedEvent?.Invoke(UUID);
+        }
+
+        /// <summary>
+        /// Throws if the station lacks FirmwareUpdate. Publishes "updateinprogress On" before
+        /// starting. The updater is created once and reused, so its event handlers are attached
+        /// only on the first update.
+        /// </summary>
+        public override void UpdateMicrosFirmware(string softwareVersion, string model, byte[] firmware)
+        {
+            CheckFeature(_stationData.Info.Features.FirmwareUpdate);
+            StationMessageMonitor.GetInstance().StationMessage
+                (string.Format("station/{0}/status/updateinprogress/{1}", UUID, OnOff.On));
+            // Resets the last reported progress so the first progress event of this update is
+            // always published.
+            _updateProgressLatValue = 0;
+            if (_updateFirmware02 == null)
+            {
+                _updateFirmware02 = new CUpdateFirmware02(UUID, (ReceiveFrame02_HA)_receiveFrame, _sendFrame);
+                _updateFirmware02.UpdateMicroFirmwareFinished += this.Event_UpdateMicroFirmwareFinished;
+                _updateFirmware02.ProgressChanged += Event_UpdateProgressChanged;
+            }
+            _updateFirmware02.UpdateMicrosFirmware(_stationNumDevice, softwareVersion, _stationData.Info.Version_Hardware,
+                                          _stationData.Info.Protocol, model, firmware);
+        }
+        /// <summary>
+        /// Listeners are told first, then "updateinprogress Off" is published for the UUID the
+        /// updater reports.
+        /// </summary>
+        private void Event_UpdateMicroFirmwareFinished(string _UUID)
+        {
+            this.UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
+            StationMessageMonitor.GetInstance().StationMessage
+                (string.Format("station/{0}/status/updateinprogress/{1}", _UUID, OnOff.Off));
+        }
+
+        /// <summary>
+        /// Progress is capped at 100 and only changes are published. For example, 40, 40, 120
+        /// publishes 40 and then 100.
+        /// </summary>
+        private void Event_UpdateProgressChanged(int progress)
+        {
+            progress = Math.Min(progress, 100);
+            if (progress != _updateProgressLatValue)
+            {
+                _updateProgressLatValue = progress;
+                StationMessageMonitor.GetInstance().
+                    StationMessage(string.Format("station/{0}/status/updateprogressvalue/{1}", UUID, progress.ToString()));
+            }
+        }
+        /// <summary>
+        /// False until an update has been started at least once.
+        /// </summary>
+        public override bool IsUpdating()
+        {
+            var res = false;
+            if (_updateFirmware02 != null)
+            {
+                res = _updateFirmware02.IsUpdating;
+            }
+            return res;
+        }
+        public override int GetUpdaterPogress()
+        {
+            int progress = 0;
+            if (_updateFirmware02 != null)
+            {
+                progress = _updateFirmware02.GetUpdaterPogress();
+            }
+
+            return progress;
+        }
+
+        /// <summary>
+        /// Tool slots are looked up on port 0 only, so every port is assumed to have the same tool
+        /// list. Returns -1 when the tool is not found.
+        /// </summary>
+        private int getToolIndex(GenericStationTools tool)
+        {
+            for (int i = 0; i < this._portData[0].ToolSettings.Length; i++)
+            {
+                if (this._portData[0].ToolSettings[i].Tool == tool)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        private bool isToolSupported(GenericStationTools tool)
+        {
+            return getToolIndex(tool) != -1;
+        }
+
+        /// <summary>
+        /// Every tool-specific accessor calls this first. That keeps the -1 from getToolIndex from
+        /// ever being used as an array index.
+        /// </summary>
+        protected void CheckToolSupported(GenericStationTools tool)
+        {
+            if (!isToolSupported(tool))
+            {
+                this.ThrowExceptionToolNotSupported();
+            }
+        }
+
+        /// <summary>
+        /// Checks that profile bytes are UTF-8 JSON with "_Type" equal to "PROFILE", a "Mode" of 0
+        /// or 1 under "_", and that every entry in "Points" has ATemp, ETemp1, ETemp2, AFlow and
+        /// Time. Any parse or cast error counts as an invalid format, so callers only ever see the
+        /// one EXCEPTION_INVALID_FORMAT message.
+        /// </summary>
+        private void CheckProfileFormat(byte[] data)
+        {
+            // USACHE LA LIBRERIA DE JSON PARA TESTEAR EL FORMATO DEL JPF.
+            Boolean res = false;
+            try
+            {
+                JObject json = JObject.Parse(Encoding.UTF8.GetString(data));
+                if((string)json["_Type"] == "PROFILE")
+                {
+                    if ((int)json["_"]["Mode"] == 0 || (int)json["_"]["Mode"] == 1)
+                    {
+                        res = true;
+                        // A missing "Points" key or a non-object entry makes the cast or the
+                        // iteration throw, and the catch turns that into res = false.
+                        foreach(JObject point in json["_"]["Points"])
+                        {
+                            if(point["ATemp"] == null ||
+                               point["ETemp1"] == null ||
+                               point["ETemp2"] == null ||
+                               point["AFlow"] == null ||
+                               point["Time"] == null)
+                            {
+                                res = false;
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            catch(Exception)
+            {
+                res = false;
+            }
+            finally
+            {
+                // The throw sits in finally so that exceptions caught above and plain check
+                // failures both end in the same exception. An empty "Points" list passes, because
+                // res is set true before the loop.
+                if(res == false)
+                {
+                    throw new Exception(EXCEPTION_INVALID_FORMAT);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,216 @@
+using LannoTia.IO.Ports;
+
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace SerialPortProviders
+{
+    public class WindowsSerialPortProvider : IPortProvider
+    {
+        public IPort[] GetPorts()
+        {
+            List<IPort> ports = new List<IPort>();
+            ports.AddRange(SerialPort.GetPortNames().Select(x =>
+            {
+                // Keeps only "COM" plus its trailing digits, so a name like "COM3xyz" becomes
+                // "COM3". Names that don't start with COM are passed through unchanged, and a bare
+                // "COM" also matches.
+                var m = Regex.Match(x, "^COM([0-9]*)");
+                x = m.Success ? m.Value : x;
+                return x;
+            }).Select(x => new UsbSerialPort
+            {
+                PortName = x
+            })
+                );
+
+            return ports.ToArray();
+        }
+    }
+
+    public class UsbSerialPort : IPort
+    {
+        public delegate void SerialDataReceivedEventHandler();
+
+        public delegate void SerialErrorReceivedEventHandler();
+
+        private SerialPort _port = new SerialPort();
+
+        public int BaudRate
+        {
+            get => _port.BaudRate;
+            set
+            {
+                _port.BaudRate = value;
+            }
+        }
+
+        public int BytesToRead => _port.BytesToRead;
+
+        public int DataBits
+        {
+            get => _port.DataBits;
+            set
+            {
+                _port.DataBits = value;
+            }
+        }
+
+        public Encoding Encoding
+        {
+            get => _port.Encoding;
+            set
+            {
+                _port.Encoding = value;
+            }
+        }
+
+        public LannoTia.IO.Ports.Handshake Handshake
+        {
+            // These enum casts copy the numeric value without checking it. The library enums must
+            // use the same numbers as System.IO.Ports, or a setting will map to the wrong mode.
+            get => (LannoTia.IO.Ports.Handshake)_port.Handshake;
+            set
+            {
+                _port.Handshake = (System.IO.Ports.Handshake)value;
+            }
+        }
+
+        public bool IsOpen => _port.IsOpen;
+
+        public LannoTia.IO.Ports.Parity Parity
+        {
+            get => (LannoTia.IO.Ports.Parity)_port.Parity;
+            set
+            {
+                _port.Parity = (System.IO.Ports.Parity)value;
+            }
+        }
+
+        public string PortName
+        {
+            get => _port.PortName;
+            set
+            {
+                _port.PortName = value;
+          }
+        }
+
+        public int ReadBufferSize
+        {
+            get => _port.ReadBufferSize;
+            set
+            {
+
+                _port.ReadBufferSize = value;
+            }
+        }
+
+        public int ReadTimeout
+        {
+            // This value is in milliseconds, and -1 means wait forever. When it expires, ReadByte
+            // and ReadChar throw TimeoutException instead of returning.
+            get => _port.ReadTimeout;
+            set
+            {
+                _port.ReadTimeout = value;
+            }
+        }
+
+        public LannoTia.IO.Ports.StopBits StopBits
+        {
+            get => (LannoTia.IO.Ports.StopBits)_port.StopBits;
+            set
+            {
+                _port.StopBits = (System.IO.Ports.StopBits)value;
+            }
+        }
+
+        public int WriteBufferSize
+        {
+            get => _port.WriteBufferSize;
+            set
+            {
+                _port.WriteBufferSize = value;
+            }
+        }
+
+        private event LannoTia.IO.Ports.SerialDataReceivedEventHandler DataReceivedEvent;
+
+        public event LannoTia.IO.Ports.SerialDataReceivedEventHandler DataReceived
+        {
+            add { DataReceivedEvent += value; }
+            remove { DataReceivedEvent -= value; }
+        }
+
+        private event SerialErrorReceivedEventHandler ErrorReceivedEvent;
+
+        public event SerialErrorReceivedEventHandler ErrorReceived
+        {
+            add { ErrorReceivedEvent += value; }
+            remove { ErrorReceivedEvent -= value; }
+        }
+
+        public void Close()
+        {
+            _port.Close();
+        }
+
+        public void DiscardInBuffer()
+        {
+            _port.DiscardInBuffer();
+        }
+
+        public void DiscardOutBuffer()
+        {
+            _port.DiscardOutBuffer();
+        }
+
+        public void Open()
+        {
+            // SerialPort raises these events on a secondary thread, so subscribers must not touch
+            // UI or unsynchronized state directly. The event arguments are dropped before
+            // forwarding.
+            _port.DataReceived += (sender, e) =>
+            {
+                DataReceivedEvent?.Invoke();
+            };
+
+            _port.ErrorReceived += (sender, e) =>
+            {
+                ErrorReceivedEvent?.Invoke();
+            };
+
+            // Line settings must be assigned before this call. PortName and ReadBufferSize cannot
+            // be changed while the port is open.
+            _port.Open();
+        }
+
+        public int ReadByte()
+        {
+            return _port.ReadByte();
+        }
+
+        /// <summary>
+        /// This decodes using Encoding, so a multi-byte character can take several bytes from the
+        /// input buffer.
+        /// </summary>
+        public int ReadChar()
+        {
+            return _port.ReadChar();
+        }
+
+        public void Write(byte[] buffer, int offset, int count)
+        {
+            _port.Write(buffer, offset, count);
+        }
+
+        public void Write(string text)
+        {
+            _port.Write(text);
+        }
+    }
+}
