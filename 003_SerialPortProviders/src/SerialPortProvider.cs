@@ -5,6 +5,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using SerialPort = System.IO.Ports.SerialPort;
 
 namespace SerialPortProviders
 {
@@ -176,7 +177,7 @@ namespace SerialPortProviders
             // forwarding.
             _port.DataReceived += (sender, e) =>
             {
-                DataReceivedEvent?.Invoke();
+                DataReceivedEvent?.Invoke(this, new LannoTia.IO.Ports.SerialDataReceivedEventArgs((LannoTia.IO.Ports.SerialData)(int)e.EventType));
             };
 
             _port.ErrorReceived += (sender, e) =>
