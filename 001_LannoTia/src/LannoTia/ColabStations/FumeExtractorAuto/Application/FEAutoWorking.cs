@@ -196,9 +196,9 @@ namespace LannoTia.ColabStations.FumeExtractorAuto.Application
             try
             {
                 var station = _stations.Get(faeUUID);
-                // An extractor in NONE mode is put into CONTROL before the intake is set. Any
+                // An extractor in MONITOR mode is put into CONTROL before the intake is set. Any
                 // other mode is left as it is.
-                if (station.GetControlMode() == DomainStation.ControlModeConnection.NONE)
+                if (station.GetControlMode() == DomainStation.ControlModeConnection.MONITOR)
                 {
                     station.SetControlMode(DomainStation.ControlModeConnection.CONTROL);
                 }

@@ -1,5 +1,4 @@
 using LannoTia.Search.Domain;
-using LannoTia.Shared.App.Logs;
 
 namespace LannoTia.Stations.Domain.Communication
 {

@@ -12,5 +12,6 @@ namespace LannoTia.Stations.Domain.Ports
         PROTECTION = 0x01,
         PROTECTION_INFORMATION = 0x02,
         INFORMATION = 0x03,
+        NO_TOOL = 0xFF,
     }
 }

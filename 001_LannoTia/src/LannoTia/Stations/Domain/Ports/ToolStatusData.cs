@@ -1,6 +1,6 @@
 using LannoTia.Stations.Domain.Assistant;
 using LannoTia.Stations.Domain.Peripherals;
-using CStationTools;
+using static LannoTia.Stations.Domain.Ports.CStationTools;
 using LannoTia.Shared.App.Domain;
 
 namespace LannoTia.Stations.Domain.Ports

@@ -7,10 +7,10 @@ namespace LannoTia.Stations.Domain.Station
     {
         #region PUBLIC_ATTRIBUTES
         /// <summary>
-        /// These defaults hold until the station is read: type NONE, ModelVersion -1, no supported
+        /// These defaults hold until the station is read: type UNKNOWN, ModelVersion -1, no supported
         /// tools and three temperature levels.
         /// </summary>
-        public eStationType StationType = eStationType.NONE;
+        public eStationType StationType = eStationType.UNKNOWN;
         public string UUID = "";
         public string Protocol = "";
         public string COM = "";

@@ -289,7 +289,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                 // Only "C" in any letter case selects CONTROL. Every other value, including an
                 // empty string after trimming, falls back to HEATING.
                 ControlModeConnection control = controlMode.ToUpper() == "C" ? 
-                                                ControlModeConnection.CONTROL : ControlModeConnection.HEATING;
+                                                ControlModeConnection.CONTROL : ControlModeConnection.MONITOR;
                 var stationEvent = new StationEvent { StationId = _stationData.Info.UUID };
                 stationEvent.Events.Add(("control_mode", control == ControlModeConnection.CONTROL));
                 SetValueFromStation.SetValueAndNotify(ref _stationData.Status.ControlMode, control, stationEvent);

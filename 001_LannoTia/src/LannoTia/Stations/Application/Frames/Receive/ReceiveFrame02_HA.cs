@@ -1333,7 +1333,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         strCont = controlMode.Trim();
                     }
 
-                    ControlModeConnection value = strCont.ToUpper() == "C" ? ControlModeConnection.CONTROL : ControlModeConnection.WRITE;
+                    ControlModeConnection value = strCont.ToUpper() == "C" ? ControlModeConnection.CONTROL : ControlModeConnection.MONITOR;
                     var stationEvent38 = new StationEvent
                     {
                         StationId = _stationData.Info.UUID,

@@ -1157,7 +1157,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
 
                 // "C" in either case selects CONTROL. Any other text, including empty, gives
                 // NORMAL.
-                ControlModeConnection _ControlMode = sRemote.ToUpper() == "C" ? ControlModeConnection.CONTROL : ControlModeConnection.NORMAL;
+                ControlModeConnection _ControlMode = sRemote.ToUpper() == "C" ? ControlModeConnection.CONTROL : ControlModeConnection.MONITOR;
                 StationEvent stationEvent = new StationEvent()
                 {
                     StationId = _stationData.Info.UUID,

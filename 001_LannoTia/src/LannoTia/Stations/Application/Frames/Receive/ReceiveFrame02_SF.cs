@@ -653,7 +653,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         convertString = strControlMode.Trim();
                     }
 
-                    ControlModeConnection controlMode = convertString.ToUpper() == "C" ? ControlModeConnection.CONTROL : ControlModeConnection.ADVANCE;
+                    ControlModeConnection controlMode = convertString.ToUpper() == "C" ? ControlModeConnection.CONTROL : ControlModeConnection.MONITOR;
 
                     StationEvent controlModeEvent = new StationEvent { StationId = _stationData.Info.UUID };
                     controlModeEvent.Events.Add(("control_mode", controlMode == ControlModeConnection.CONTROL));
