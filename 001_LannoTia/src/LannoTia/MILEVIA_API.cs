@@ -1796,14 +1796,14 @@ namespace LannoTia
         }
 
         /// <summary>
-        /// Counter reads pick the lifetime value for PERMANENT. Every other CounterTypes value
+        /// Counter reads pick the lifetime value for GLOBAL_COUNTER. Every other CounterTypes value
         /// reads the partial counter.
         /// </summary>
         public int GetPortToolPluggedMinutes(string stationUUID, Port port, CountersData.CounterTypes counterType)
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolPluggedMinutes(port);
                 return GetStation(stationUUID).GetPortToolPluggedMinutesPartial(port);
             }
@@ -1813,7 +1813,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkMinutes(port);
                 return GetStation(stationUUID).GetPortToolWorkMinutesPartial(port);
             }
@@ -1823,7 +1823,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkIntakeMinutes(port);
                 return GetStation(stationUUID).GetPortToolWorkIntakeMinutesPartial(port);
             }
@@ -1833,7 +1833,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolStandIntakeMinutes(port);
                 return GetStation(stationUUID).GetPortToolStandIntakeMinutesPartial(port);
             }
@@ -1843,7 +1843,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkPowerMinutes(port);
                 return GetStation(stationUUID).GetPortToolWorkPowerMinutesPartial(port);
             }
@@ -1853,7 +1853,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkTemperatureMinutes(port);
                 return GetStation(stationUUID).GetPortToolWorkTemperatureMinutesPartial(port);
             }
@@ -1863,7 +1863,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkProfileMinutes(port);
                 return GetStation(stationUUID).GetPortToolWorkProfileMinutesPartial(port);
             }
@@ -1873,7 +1873,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolSleepMinutes(port);
                 return GetStation(stationUUID).GetPortToolSleepMinutesPartial(port);
             }
@@ -1883,7 +1883,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolHibernationMinutes(port);
                 return GetStation(stationUUID).GetPortToolHibernationMinutesPartial(port);
             }
@@ -1893,7 +1893,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolIdleMinutes(port);
                 return GetStation(stationUUID).GetPortToolIdleMinutesPartial(port);
             }
@@ -1903,7 +1903,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolSleepCycles(port);
                 return GetStation(stationUUID).GetPortToolSleepCyclesPartial(port);
             }
@@ -1913,7 +1913,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolDesolderCycles(port);
                 return GetStation(stationUUID).GetPortToolDesolderCyclesPartial(port);
             }
@@ -1923,7 +1923,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkCycles(port);
                 return GetStation(stationUUID).GetPortToolWorkCyclesPartial(port);
             }
@@ -1933,7 +1933,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkPowerCycles(port);
                 return GetStation(stationUUID).GetPortToolWorkPowerCyclesPartial(port);
             }
@@ -1943,7 +1943,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkTemperatureCycles(port);
                 return GetStation(stationUUID).GetPortToolWorkTemperatureCyclesPartial(port);
             }
@@ -1953,7 +1953,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolWorkProfileCycles(port);
                 return GetStation(stationUUID).GetPortToolWorkProfileCyclesPartial(port);
             }
@@ -1963,7 +1963,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolSuctionCycles(port);
                 return GetStation(stationUUID).GetPortToolSuctionCyclesPartial(port);
             }
@@ -1976,7 +1976,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolTinLength(port);
                 return GetStation(stationUUID).GetPortToolTinLengthPartial(port);
             }
@@ -1986,7 +1986,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolCleaningContinuousModeMinutes(port);
                 return GetStation(stationUUID).GetPortToolCleaningContinuousModeMinutesPartial(port);
             }
@@ -1996,7 +1996,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortToolCleaningDetectionModeMinutes(port);
                 return GetStation(stationUUID).GetPortToolCleaningDetectionModeMinutesPartial(port);
             }
@@ -2006,7 +2006,7 @@ namespace LannoTia
         {
             lock (_lock)
             {
-                if (counterType == CountersData.CounterTypes.PERMANENT)
+                if (counterType == CountersData.CounterTypes.GLOBAL_COUNTER)
                     return GetStation(stationUUID).GetPortDoorOpenCycles(port);
                 return GetStation(stationUUID).GetPortDoorOpenCyclesPartial(port);
             }

@@ -1,5 +1,5 @@
 using System;
-using System.IO.Ports;
+using LannoTia.IO.Ports;
 using LannoTia.Shared.SerialPorts.Domain;
 using LannoTia.Stations.Application.Communication;
 using LannoTia.Stations.Application.Stations;

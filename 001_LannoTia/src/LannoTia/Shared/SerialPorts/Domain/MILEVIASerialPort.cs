@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Ports;
+using LannoTia.IO.Ports;
 using System.Text;
 using System.Threading.Tasks;
 

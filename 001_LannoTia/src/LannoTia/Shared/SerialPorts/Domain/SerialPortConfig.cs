@@ -1,4 +1,4 @@
-using System.IO.Ports;
+using LannoTia.IO.Ports;
 
 namespace LannoTia.Shared.SerialPorts.Domain
 {

@@ -79,18 +79,18 @@ namespace LannoTia.Stations.Application.Assistant
 
                     for (int i = 0; i < _dataCount; i++)
                     {
-                        foreach (var data_SOLD in _continuousModeQueueList.GetData(_queueID).data)
+                        foreach (ContinuousModePortData_SOLD data_SOLD in _continuousModeQueueList.GetData(_queueID).data)
                         {
                             if (data_SOLD.temperature != null)
                             {
                                 // A port number beyond the array throws, and the catch drops the
                                 // rest of this tick's batches.
-                                SolderingDetection solderingDetection = _detectSoldering[data_SOLD.port];
+                                SolderingDetection solderingDetection = _detectSoldering[(int)data_SOLD.port];
 
                                 // Comparing the status before and after Add gives the transitions;
                                 // flag1 and flag3 track soldering.
                                 bool flag1 = solderingDetection.Status == SolderingStatus.Soldering;
-                                bool flag2 = solderingDetection.Status == SolderingStatus.Standby ||
+                                bool flag2 = solderingDetection.Status == SolderingStatus.Calibrating ||
                                              solderingDetection.Status == SolderingStatus.Waiting;
 
                                 int endSoldering = solderingDetection.Add(data_SOLD.power, data_SOLD.temperature.UTI,
@@ -98,7 +98,7 @@ namespace LannoTia.Stations.Application.Assistant
                                                     data_SOLD.calibrating == Shared.App.Domain.OnOff._ON);
 
                                 bool flag3 = solderingDetection.Status == SolderingStatus.Soldering;
-                                bool flag4 = solderingDetection.Status == SolderingStatus.Standby ||
+                                bool flag4 = solderingDetection.Status == SolderingStatus.Calibrating ||
                                              solderingDetection.Status == SolderingStatus.Waiting;
 
                                 // The sample count since soldering began. At the sample that
@@ -113,7 +113,7 @@ namespace LannoTia.Stations.Application.Assistant
                                 StationEvent stationEvent = new StationEvent
                                 {
                                     StationId = _uuid,
-                                    StationPort = data_SOLD.port
+                                    StationPort = (int)data_SOLD.port
                                 };
 
                                 // Soldering just ended, so the station is asked for the result at

@@ -2,7 +2,7 @@ using System;
 using LannoTia.Shared.SerialPorts.Domain;
 using LannoTia.Shared.SerialPorts.Application;
 using System.Text;
-using System.IO.Ports;
+using LannoTia.IO.Ports;
 using MILEVIALib.Extensions;
 
 namespace LannoTia.Stations.Application.Communication

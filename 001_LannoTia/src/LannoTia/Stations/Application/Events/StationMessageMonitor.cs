@@ -1,7 +1,6 @@
 using LannoTia.Shared.App.Domain;
 using LannoTia.Shared.PubSub;
 using LannoTia.Stations.Domain.Events;
-using LannoTia.Stations.Domain.Station.Manager;
 using System;
 
 namespace LannoTia.Stations.Application.Events

@@ -1,4 +1,4 @@
-using LannoTia.Stations.Domain.Ports.CStationTools;
+using static LannoTia.Stations.Domain.Ports.CStationTools;
 using LannoTia.Stations.Domain.Station;
 using System;
 using System.Collections.Generic;

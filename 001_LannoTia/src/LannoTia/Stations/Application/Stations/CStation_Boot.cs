@@ -5,7 +5,7 @@ using LannoTia.Stations.Domain.Events;
 using LannoTia.Stations.Domain.Features;
 using LannoTia.Stations.Domain.Station;
 using LannoTia.Shared.SerialPorts.Application;
-using System.IO.Ports;
+using LannoTia.IO.Ports;
 using System.Threading;
 using System.Threading.Tasks;
 

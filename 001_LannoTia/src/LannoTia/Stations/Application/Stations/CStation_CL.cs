@@ -3,11 +3,9 @@ using static LannoTia.Modules.CommunicationMILEVIA.StationCommunication.StationC
 using LannoTia.Stations.Application.Frames.Send;
 using LannoTia.Stations.Application.Frames.Receive;
 using LannoTia.Stations.Domain.Station;
-using LannoTia.Stations.Domain.External;
 using LannoTia.Stations.Domain.Features;
 using LannoTia.Stations.Domain.Frames;
 using LannoTia.Stations.Domain.Ports;
-using LannoTia.Shared.App.Logging;
 using LannoTia.Stations.Application.Uuid;
 using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
 using LannoTia.Stations.Application.UpdateFirmware;

@@ -1,5 +1,4 @@
 using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
-using LannoTia.Modules.CommunicationMILEVIA.StationCommunication.Messages;
 using LannoTia.Search.Domain;
 using LannoTia.Shared.App.Domain;
 using LannoTia.Stations.Application.Events;
@@ -15,7 +14,8 @@ using LannoTia.Stations.Domain.Features;
 using LannoTia.Stations.Domain.Frames;
 using LannoTia.Stations.Domain.Peripherals;
 using LannoTia.Stations.Domain.Ports;
-using LannoTia.Stations.Domain.Ports.CStationTools;
+using LannoTia.Stations.Domain.Station;
+using static LannoTia.Stations.Domain.Ports.CStationTools;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;

@@ -961,7 +961,7 @@ namespace LannoTia.Stations.Application.Stations
                 // The link settings are written only while the robot link is off; when it is on,
                 // only the status below is sent, so the other fields in robotData are not applied
                 // in that pass.
-                if (_stationData.Settings.Robot.Status == OnOff.OFF)
+                if (_stationData.Settings.Robot.Status == OnOff._OFF)
                 {
                     _sendFrame.WriteRobotConfiguration(robotData);
                     _sendFrame.ReadRobotConfiguration();

@@ -9,7 +9,7 @@ using LannoTia.Stations.Application.UpdateFirmware;
 using LannoTia.Stations.Domain.Errors;
 using LannoTia.Stations.Domain.Features;
 using LannoTia.Stations.Domain.Ports;
-using LannoTia.Stations.Domain.Ports.CStationTools;
+using static LannoTia.Stations.Domain.Ports.CStationTools;
 using LannoTia.Stations.Domain.Peripherals;
 using MILEVIALib.Extensions;
 using LannoTia.Stations.Domain.Profiles;
@@ -1163,14 +1163,14 @@ namespace LannoTia.Stations.Application.Stations
         #region StationCommandsSubstation_03
         public override GenericStationTools[] GetStationTools()
         {
-            // Tools are taken from port 0 only. Each NOT_CONNECTED entry shrinks the array by one,
+            // Tools are taken from port 0 only. Each NO_TOOL entry shrinks the array by one,
             // but filled entries keep their original index. With four settings where index 1 is
-            // NOT_CONNECTED, the result has length 3 and holds index 0, a default at index 1, and
+            // NO_TOOL, the result has length 3 and holds index 0, a default at index 1, and
             // index 2; index 3 is dropped by the resize.
             GenericStationTools[] tools = new GenericStationTools[_portData[0].ToolSettings.Length];
             for (int i = 0; i <= _portData[0].ToolSettings.Length - 1; i++)
             {
-                if (_portData[0].ToolSettings[i].Tool != GenericStationTools.NOT_CONNECTED)
+                if (_portData[0].ToolSettings[i].Tool != GenericStationTools.NO_TOOL)
                     tools[i] = _portData[0].ToolSettings[i].Tool;
                 else
                     Array.Resize(ref tools, tools.Length - 1);
@@ -1697,7 +1697,7 @@ namespace LannoTia.Stations.Application.Stations
             {
                 foreach (ToolSettingsData toolSettings in _portData[(int)port].ToolSettings)
                 {
-                    if (toolSettings.Tool != GenericStationTools.NOT_CONNECTED)
+                    if (toolSettings.Tool != GenericStationTools.NO_TOOL)
                     {
                         _sendFrame_02.WriteAssistantStatus(port, toolSettings.Tool, onOff, _portData[(int)port].ToolStatus.AssistantWarningThreshold, _portData[(int)port].ToolStatus.AssistantErrorThreshold);
                         _sendFrame_02.ReadAssistantStatus(port, toolSettings.Tool);
@@ -1718,7 +1718,7 @@ namespace LannoTia.Stations.Application.Stations
             {
                 foreach (ToolSettingsData toolSettings in _portData[(int)port].ToolSettings)
                 {
-                    if (toolSettings.Tool != GenericStationTools.NOT_CONNECTED)
+                    if (toolSettings.Tool != GenericStationTools.NO_TOOL)
                     {
                         _sendFrame_02.WriteAssistantStatus(port, toolSettings.Tool, _portData[(int)port].ToolStatus.AssistantStatus, threshold, _portData[(int)port].ToolStatus.AssistantErrorThreshold);
                         _sendFrame_02.ReadAssistantStatus(port, toolSettings.Tool);
@@ -1739,7 +1739,7 @@ namespace LannoTia.Stations.Application.Stations
             {
                 foreach (ToolSettingsData toolSettings in _portData[(int)port].ToolSettings)
                 {
-                    if (toolSettings.Tool != GenericStationTools.NOT_CONNECTED)
+                    if (toolSettings.Tool != GenericStationTools.NO_TOOL)
                     {
                         _sendFrame_02.WriteAssistantStatus(port, toolSettings.Tool, _portData[(int)port].ToolStatus.AssistantStatus, _portData[(int)port].ToolStatus.AssistantWarningThreshold, threshold);
                         _sendFrame_02.ReadAssistantStatus(port, toolSettings.Tool);

@@ -2,6 +2,7 @@ using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
 using LannoTia.Search.Domain;
 using LannoTia.Stations.Application.Features;
 using LannoTia.Stations.Domain;
+using LannoTia.Stations.Domain.Station;
 
 namespace LannoTia.Stations.Application.Stations
 {
@@ -29,32 +30,32 @@ namespace LannoTia.Stations.Application.Stations
             Station station = null;
             switch (portsToolsCreator.StationType)
             {
-                case Station.eStationType.SOLD:
+                case eStationType.SOLD:
                     {
                         station = new CStation_SOLD(connectionData, stationCommunication);
                         break;
                     }
-                case Station.eStationType.HA:
+                case eStationType.HA:
                     {
                         station = new CStation_HA(connectionData, stationCommunication);
                         break;
                     }
-                case Station.eStationType.SF:
+                case eStationType.SF:
                     {
                         station = new CStation_SF(connectionData, stationCommunication);
                         break;
                     }
-                case Station.eStationType.FE:
+                case eStationType.FE:
                     {
                         station = new CStation_FE(connectionData, stationCommunication);
                         break;
                     }
-                case Station.eStationType.PH:
+                case eStationType.PH:
                     {
                         station = new CStation_PH(connectionData, stationCommunication);
                         break;
                     }
-                case Station.eStationType.CL:
+                case eStationType.CL:
                     {
                         station = new CStation_CL(connectionData, stationCommunication);
                         break;

@@ -118,7 +118,7 @@ namespace LannoTia.Stations.Application.UpdateData
         {
             foreach (var settings in _portData[i].ToolSettings)
             {
-                if (settings.Tool != ToolStation.NO_TOOL)
+                if (settings.Tool != CStationTools.GenericStationTools.NO_TOOL)
                 {
                     // Level temperatures are requested only from stations that report the
                     // TempLevels feature.

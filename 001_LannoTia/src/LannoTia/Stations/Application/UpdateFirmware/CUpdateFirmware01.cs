@@ -89,7 +89,7 @@ namespace LannoTia.Stations.Application.UpdateFirmware
             string comPort = _station_Com.COMName();
             _station_Com.Dispose();
 
-            var port = new System.IO.Ports.SerialPort() { PortName = comPort };
+            var port = new LannoTia.IO.Ports.SerialPort() { PortName = comPort };
 
             string boot = "";
             string errCode = "";

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using LannoTia.Stations.Application.Files;
 using LannoTia.Stations.Application.Frames.Receive;
 using LannoTia.Stations.Application.Frames.Send;
-using LannoTia.Stations.Domain.Frames.StationFrame;
+using static LannoTia.Stations.Domain.Frames.StationFrame;
 using LannoTia.Stations.Domain.RemoteMode;
 
 namespace LannoTia.Stations.Application.UpdateFirmware

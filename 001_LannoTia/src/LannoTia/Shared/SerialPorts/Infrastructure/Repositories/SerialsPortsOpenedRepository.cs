@@ -1,6 +1,6 @@
 using LannoTia.Shared.SerialPorts.Domain;
 using System.Collections.Generic;
-using System.IO.Ports;
+using LannoTia.IO.Ports;
 
 namespace LannoTia.Shared.SerialPorts.Infrastructure.Repositories
 {

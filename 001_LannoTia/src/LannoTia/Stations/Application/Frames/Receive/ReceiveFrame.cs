@@ -28,27 +28,27 @@ namespace LannoTia.Stations.Application.Frames.Receive
         protected ContinuousModeQueues _traceList = null;   // Traza de datos
 
         // Eventos generados
-        public delegate void ClearingFlashFinishedEventHandler(); public event ClearingFlashFinishedEventHandler ClearingFlashFinished;
-        public delegate void AddressMemoryFlashFinishedEventHandler(); public event AddressMemoryFlashFinishedEventHandler AddressMemoryFlashFinished;
-        public delegate void DataMemoryFlashFinishedEventHandler(); public event DataMemoryFlashFinishedEventHandler DataMemoryFlashFinished;
-        public delegate void EndProgFinishedEventHandler(); public event EndProgFinishedEventHandler EndProgFinished;
-        public delegate void Changed_SelectedTemperatureEventHandler(); public event Changed_SelectedTemperatureEventHandler Changed_SelectedTemperature;
-        public delegate void Changed_StationParametersEventHandler(); public event Changed_StationParametersEventHandler Changed_StationParameters;
-        public delegate void Changed_ToolParamEventHandler(int port); public event Changed_ToolParamEventHandler Changed_ToolParam;
-        public delegate void Changed_CountersEventHandler(); public event Changed_CountersEventHandler Changed_Counters;
-        public delegate void EndedTransactionEventHandler(uint transactionID); public event EndedTransactionEventHandler EndedTransaction;
-        public delegate void StartReadingFileEventHandler(bool bACK, int bytesCount); public event StartReadingFileEventHandler StartReadingFile;
-        public delegate void BlockReadingFileEventHandler(int sequence, byte[] data); public event BlockReadingFileEventHandler BlockReadingFile;
-        public delegate void EndReadingFileEventHandler(); public event EndReadingFileEventHandler EndReadingFile;
-        public delegate void StartWritingFileEventHandler(bool bOk); public event StartWritingFileEventHandler StartWritingFile;
-        public delegate void BlockWritingFileEventHandler(int sequence, bool bACK); public event BlockWritingFileEventHandler BlockWritingFile;
-        public delegate void EndWritingFileEventHandler(); public event EndWritingFileEventHandler EndWritingFile;
-        public delegate void FileCountEventHandler(int count); public event FileCountEventHandler FileCount;
-        public delegate void FileNameEventHandler(string fileName); public event FileNameEventHandler FileName;
-        public delegate void DeletedFileNameEventHandler(bool bACK); public event DeletedFileNameEventHandler DeletedFileName;
-        public delegate void RemoteModeStatusEventHandler(RemoteModeStatus status); public event RemoteModeStatusEventHandler RemoteModeStatus;
-        internal delegate void NACKTransactionEventHandler(uint transactionID); internal event NACKTransactionEventHandler NACKTransaction;
-        public delegate void HandshakeEventHandler(); public event HandshakeEventHandler Handshake;
+        public delegate void ClearingFlashFinishedEventHandler(); public event ClearingFlashFinishedEventHandler ClearingFlashFinished { add { ClearingFlashFinishedEvent += value; } remove { ClearingFlashFinishedEvent -= value; } } protected ClearingFlashFinishedEventHandler ClearingFlashFinishedEvent;
+        public delegate void AddressMemoryFlashFinishedEventHandler(); public event AddressMemoryFlashFinishedEventHandler AddressMemoryFlashFinished { add { AddressMemoryFlashFinishedEvent += value; } remove { AddressMemoryFlashFinishedEvent -= value; } } protected AddressMemoryFlashFinishedEventHandler AddressMemoryFlashFinishedEvent;
+        public delegate void DataMemoryFlashFinishedEventHandler(); public event DataMemoryFlashFinishedEventHandler DataMemoryFlashFinished { add { DataMemoryFlashFinishedEvent += value; } remove { DataMemoryFlashFinishedEvent -= value; } } protected DataMemoryFlashFinishedEventHandler DataMemoryFlashFinishedEvent;
+        public delegate void EndProgFinishedEventHandler(); public event EndProgFinishedEventHandler EndProgFinished { add { EndProgFinishedEvent += value; } remove { EndProgFinishedEvent -= value; } } protected EndProgFinishedEventHandler EndProgFinishedEvent;
+        public delegate void Changed_SelectedTemperatureEventHandler(); public event Changed_SelectedTemperatureEventHandler Changed_SelectedTemperature { add { Changed_SelectedTemperatureEvent += value; } remove { Changed_SelectedTemperatureEvent -= value; } } protected Changed_SelectedTemperatureEventHandler Changed_SelectedTemperatureEvent;
+        public delegate void Changed_StationParametersEventHandler(); public event Changed_StationParametersEventHandler Changed_StationParameters { add { Changed_StationParametersEvent += value; } remove { Changed_StationParametersEvent -= value; } } protected Changed_StationParametersEventHandler Changed_StationParametersEvent;
+        public delegate void Changed_ToolParamEventHandler(int port); public event Changed_ToolParamEventHandler Changed_ToolParam { add { Changed_ToolParamEvent += value; } remove { Changed_ToolParamEvent -= value; } } protected Changed_ToolParamEventHandler Changed_ToolParamEvent;
+        public delegate void Changed_CountersEventHandler(); public event Changed_CountersEventHandler Changed_Counters { add { Changed_CountersEvent += value; } remove { Changed_CountersEvent -= value; } } protected Changed_CountersEventHandler Changed_CountersEvent;
+        public delegate void EndedTransactionEventHandler(uint transactionID); public event EndedTransactionEventHandler EndedTransaction { add { EndedTransactionEvent += value; } remove { EndedTransactionEvent -= value; } } protected EndedTransactionEventHandler EndedTransactionEvent;
+        public delegate void StartReadingFileEventHandler(bool bACK, int bytesCount); public event StartReadingFileEventHandler StartReadingFile { add { StartReadingFileEvent += value; } remove { StartReadingFileEvent -= value; } } protected StartReadingFileEventHandler StartReadingFileEvent;
+        public delegate void BlockReadingFileEventHandler(int sequence, byte[] data); public event BlockReadingFileEventHandler BlockReadingFile { add { BlockReadingFileEvent += value; } remove { BlockReadingFileEvent -= value; } } protected BlockReadingFileEventHandler BlockReadingFileEvent;
+        public delegate void EndReadingFileEventHandler(); public event EndReadingFileEventHandler EndReadingFile { add { EndReadingFileEvent += value; } remove { EndReadingFileEvent -= value; } } protected EndReadingFileEventHandler EndReadingFileEvent;
+        public delegate void StartWritingFileEventHandler(bool bOk); public event StartWritingFileEventHandler StartWritingFile { add { StartWritingFileEvent += value; } remove { StartWritingFileEvent -= value; } } protected StartWritingFileEventHandler StartWritingFileEvent;
+        public delegate void BlockWritingFileEventHandler(int sequence, bool bACK); public event BlockWritingFileEventHandler BlockWritingFile { add { BlockWritingFileEvent += value; } remove { BlockWritingFileEvent -= value; } } protected BlockWritingFileEventHandler BlockWritingFileEvent;
+        public delegate void EndWritingFileEventHandler(); public event EndWritingFileEventHandler EndWritingFile { add { EndWritingFileEvent += value; } remove { EndWritingFileEvent -= value; } } protected EndWritingFileEventHandler EndWritingFileEvent;
+        public delegate void FileCountEventHandler(int count); public event FileCountEventHandler FileCount { add { FileCountEvent += value; } remove { FileCountEvent -= value; } } protected FileCountEventHandler FileCountEvent;
+        public delegate void FileNameEventHandler(string fileName); public event FileNameEventHandler FileName { add { FileNameEvent += value; } remove { FileNameEvent -= value; } } protected FileNameEventHandler FileNameEvent;
+        public delegate void DeletedFileNameEventHandler(bool bACK); public event DeletedFileNameEventHandler DeletedFileName { add { DeletedFileNameEvent += value; } remove { DeletedFileNameEvent -= value; } } protected DeletedFileNameEventHandler DeletedFileNameEvent;
+        public delegate void RemoteModeStatusEventHandler(RemoteModeStatus status); public event RemoteModeStatusEventHandler RemoteModeStatus { add { RemoteModeStatusEvent += value; } remove { RemoteModeStatusEvent -= value; } } protected RemoteModeStatusEventHandler RemoteModeStatusEvent;
+        internal delegate void NACKTransactionEventHandler(uint transactionID); internal event NACKTransactionEventHandler NACKTransaction { add { NACKTransactionEvent += value; } remove { NACKTransactionEvent -= value; } } protected NACKTransactionEventHandler NACKTransactionEvent;
+        public delegate void HandshakeEventHandler(); public event HandshakeEventHandler Handshake { add { HandshakeEvent += value; } remove { HandshakeEvent -= value; } } protected HandshakeEventHandler HandshakeEvent;
 
         //----------
         // INIT
@@ -120,7 +120,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
             return i;
         }
 
-        protected abstract (int, int) GetPortAndTool(StationFrame messageInt);
+        protected abstract (int port, int tool) GetPortAndTool(StationFrame messageInt);
 
         /// <summary>
         /// Parte de recepción que depende del modelo de herramienta utilizado

@@ -1,6 +1,5 @@
 using System;
 using LannoTia.Stations.Application.ContinuousMode;
-using LannoTia.Stations.Application.DataStructures;
 using LannoTia.Stations.Application.Uuid;
 using LannoTia.Stations.Domain.ContinuousMode;
 using LannoTia.Stations.Domain.Events;

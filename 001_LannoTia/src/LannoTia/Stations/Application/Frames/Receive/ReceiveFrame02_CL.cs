@@ -9,9 +9,7 @@ using LannoTia.Stations.Domain.Thermocouple;
 using LannoTia.Stations.Domain.Ports;
 using LannoTia.Stations.Infrastructure;
 using LannoTia.Shared.App.Domain;
-using LannoTia.Shared.Security.Encrypt;
 using System.Text;
-using LannoTia.Shared.Crc;
 
 namespace LannoTia.Stations.Application.Frames.Receive
 {

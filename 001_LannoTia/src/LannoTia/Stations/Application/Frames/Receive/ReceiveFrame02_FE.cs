@@ -13,7 +13,6 @@ using LannoTia.Stations.Domain.Frames;
 using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
 
 using LannoTia.Shared.App.Domain;
-using LannoTia.Shared.Application.Interfaces;
 
 namespace LannoTia.Stations.Application.Frames.Receive
 {
@@ -24,7 +23,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                      base(stationData, externalTcData, portData, null, station_Com, stationNumDevice)
         { }
 
-        protected override (int port, int intake) GetPortAndTool(StationFrame messageInt)
+        protected override (int port, int tool) GetPortAndTool(StationFrame messageInt)
         {
             Int32 PortNum = 0;
             Int32 IntakeNum = 0;

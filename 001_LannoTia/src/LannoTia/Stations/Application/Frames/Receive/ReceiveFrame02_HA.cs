@@ -1,7 +1,6 @@
 using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
 using LannoTia.Shared.App.Domain;
 using LannoTia.Stations.Application.ContinuousMode;
-using LannoTia.Stations.Application.Settings;
 using LannoTia.Stations.Application.Uuid;
 using LannoTia.Stations.Domain.ContinuousMode;
 using LannoTia.Stations.Domain.Errors;

@@ -8,7 +8,6 @@ using LannoTia.Stations.Domain.Ports;
 using LannoTia.Stations.Domain.Station;
 using LannoTia.Stations.Domain.Thermocouple;
 using LannoTia.Stations.SoldStation.Constants;
-using LannoTia.Waiting;
 using System;
 using LannoTia.Shared.App.Domain;
 using System.Text;

@@ -1,5 +1,5 @@
 using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
-using LannoTia.Stations.Domain.Frames.StationFrame;
+using static LannoTia.Stations.Domain.Frames.StationFrame;
 using LannoTia.Stations.Domain.Ports;
 using LannoTia.Stations.Domain.Station;
 using System;

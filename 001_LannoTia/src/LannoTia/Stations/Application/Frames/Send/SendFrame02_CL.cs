@@ -143,9 +143,9 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
             byte[] data = new byte[0];
             byte command = 0x00;
-            // Any counter type other than HOURS selects 0xC2, so a new counter type would silently
+            // Any counter type other than GLOBAL_COUNTER selects 0xC2, so a new counter type would silently
             // read that counter.
-            if (eType == CountersData.CounterTypes.HOURS)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
                 command = 0xC0;
             else
                 command = 0xC2;
@@ -157,7 +157,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             byte command = 0x00;
             // Each reset code is one above its read code: 0xC1 pairs with 0xC0, and 0xC3 with
             // 0xC2.
-            if (eType == CountersData.CounterTypes.HOURS)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
                 command = 0xC1;
             else
                 command = 0xC3;

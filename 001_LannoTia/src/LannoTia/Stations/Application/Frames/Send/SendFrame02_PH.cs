@@ -524,34 +524,34 @@ namespace LannoTia.Stations.Application.Frames.Send
 
     #region Counters
     #region Trip data
-    public void ReadPlugTime (Port Port, Ports.CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
+    public void ReadPlugTime (Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
     {
       byte[] infoPort = new byte[1];
       infoPort[0] = (byte)Port;
-      byte cmdCode = (eType == Ports.CountersData.CounterTypes.TRIP) ? (byte)ECommandCode.READ_TRIP_PLUG : (byte)ECommandCode.READ_GLOBAL_PLUG;
+      byte cmdCode = (eType == CountersData.CounterTypes.PARTIAL_COUNTER) ? (byte)ECommandCode.READ_TRIP_PLUG : (byte)ECommandCode.READ_GLOBAL_PLUG;
       SendMessage (infoPort, cmdCode, false, true, priority);
     }
 
-    public void WritePlugTime (Port Port, Ports.CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
+    public void WritePlugTime (Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
     {
       // Four little-endian bytes of the counter come first, then the port in byte 4. The TRIP type
       // selects the trip command and every other type selects the global one.
       var infoPort = new byte[5];
       System.Array.Copy (BitConverter.GetBytes (value), 0, infoPort, 0, 4);
       infoPort[4] = (byte)Port;
-      byte cmdCode = (eType == Ports.CountersData.CounterTypes.TRIP) ? (byte)ECommandCode.WRITE_TRIP_PLUG : (byte)ECommandCode.WRITE_GLOBAL_PLUG;
+      byte cmdCode = (eType == CountersData.CounterTypes.PARTIAL_COUNTER) ? (byte)ECommandCode.WRITE_TRIP_PLUG : (byte)ECommandCode.WRITE_GLOBAL_PLUG;
       SendMessage (infoPort, cmdCode, false, true, priority);
     }
 
-    public void ReadWorkTime (Port Port, Ports.CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
+    public void ReadWorkTime (Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
     {
       byte[] infoPort = new byte[1];
       infoPort[0] = (byte)Port;
-      byte cmdCode = (eType == Ports.CountersData.CounterTypes.TRIP) ? (byte)ECommandCode.READ_TRIP_WORK : (byte)ECommandCode.READ_GLOBAL_WORK;
+      byte cmdCode = (eType == CountersData.CounterTypes.PARTIAL_COUNTER) ? (byte)ECommandCode.READ_TRIP_WORK : (byte)ECommandCode.READ_GLOBAL_WORK;
       SendMessage (infoPort, cmdCode, false, true, priority);
     }
 
-    public void WriteWorkTime (Port Port, Ports.CountersData.CounterTypes eType, int manualPower, int manualTemp, int modeProfile, StationFrame.Priority priority = StationFrame.Priority.Hight)
+    public void WriteWorkTime (Port Port, CountersData.CounterTypes eType, int manualPower, int manualTemp, int modeProfile, StationFrame.Priority priority = StationFrame.Priority.Hight)
     {
       // Three 4-byte counters in the order manual power, manual temperature, profile mode, then
       // the port in byte 12, giving 13 bytes.
@@ -561,19 +561,19 @@ namespace LannoTia.Stations.Application.Frames.Send
       System.Array.Copy (BitConverter.GetBytes (manualTemp), 0, infoPort, 4, 4);
       System.Array.Copy (BitConverter.GetBytes (modeProfile), 0, infoPort, 8, 4);
       infoPort[12] = (byte)Port;
-      byte cmdCode = (eType == Ports.CountersData.CounterTypes.TRIP) ? (byte)ECommandCode.WRITE_TRIP_WORK : (byte)ECommandCode.WRITE_GLOBAL_WORK;
+      byte cmdCode = (eType == CountersData.CounterTypes.PARTIAL_COUNTER) ? (byte)ECommandCode.WRITE_TRIP_WORK : (byte)ECommandCode.WRITE_GLOBAL_WORK;
       SendMessage (infoPort, cmdCode, false, true, priority);
     }
 
-    public void ReadWorkCycles (Port Port, Ports.CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
+    public void ReadWorkCycles (Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
     {
       byte[] infoPort = new byte[1];
       infoPort[0] = (byte)Port;
-      byte cmdCode = (eType == Ports.CountersData.CounterTypes.TRIP) ? (byte)ECommandCode.READ_TRIP_WORK_CYCLES : (byte)ECommandCode.READ_GLOBAL_WORK_CYCLES;
+      byte cmdCode = (eType == CountersData.CounterTypes.PARTIAL_COUNTER) ? (byte)ECommandCode.READ_TRIP_WORK_CYCLES : (byte)ECommandCode.READ_GLOBAL_WORK_CYCLES;
       SendMessage (infoPort, cmdCode, false, true, priority);
     }
 
-    public void WriteWorkCycles (Port Port, Ports.CountersData.CounterTypes eType, int manualPower, int manualTemp, int modeProfile, StationFrame.Priority priority = StationFrame.Priority.Hight)
+    public void WriteWorkCycles (Port Port, CountersData.CounterTypes eType, int manualPower, int manualTemp, int modeProfile, StationFrame.Priority priority = StationFrame.Priority.Hight)
     {
       // Same 13-byte layout as WriteWorkTime, with the cycle counters in the same order.
       var infoPort = new byte[13];
@@ -582,7 +582,7 @@ namespace LannoTia.Stations.Application.Frames.Send
       System.Array.Copy (BitConverter.GetBytes (manualTemp), 0, infoPort, 4, 4);
       System.Array.Copy (BitConverter.GetBytes (modeProfile), 0, infoPort, 8, 4);
       infoPort[12] = (byte)Port;
-      byte cmdCode = (eType == Ports.CountersData.CounterTypes.TRIP) ? (byte)ECommandCode.WRITE_TRIP_WORK_CYCLES : (byte)ECommandCode.WRITE_GLOBAL_WORK_CYCLES;
+      byte cmdCode = (eType == CountersData.CounterTypes.PARTIAL_COUNTER) ? (byte)ECommandCode.WRITE_TRIP_WORK_CYCLES : (byte)ECommandCode.WRITE_GLOBAL_WORK_CYCLES;
       SendMessage (infoPort, cmdCode, false, true, priority);
     }
     #endregion

@@ -4,8 +4,6 @@ using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
 using LannoTia.Search.Domain;
 using LannoTia.Shared.App;
 using LannoTia.Shared.App.Domain;
-using LannoTia.Shared.App.TriggerManagement;
-using LannoTia.Shared.App.TriggerManagement.Args;
 using LannoTia.Stations.Domain.ContinuousMode;
 using LannoTia.Stations.Domain.Frames;
 using LannoTia.Stations.Domain.Peripherals;
@@ -1071,9 +1069,9 @@ namespace LannoTia.Stations.Application.Frames.Send
             {
                 Array.Copy(System.Text.Encoding.UTF8.GetBytes("PD"), 0, data, 20, 2);
             }
-            // Port.NONE maps to "00" and NUM_2 to NUM_4 map to "01" to "03". Every other port
+            // NUM_1 to NUM_4 map to "00" to "03", as the station reports them. Every other port
             // value, whatever it is, is sent as "05".
-            if (peripheralData.PortAttached == Port.NONE)
+            if (peripheralData.PortAttached == Port.NUM_1)
             {
                 Array.Copy(System.Text.Encoding.UTF8.GetBytes("00"), 0, data, 22, 2);
             }

@@ -9,7 +9,7 @@ namespace LannoTia.Stations.Application.Frames.Send
 {
     /// <summary>
     /// Sends the usage-counter commands for one tool port; the command byte picks both the counter
-    /// and whether the solder or desolder set is addressed.
+    /// and whether the global or partial set is addressed.
     /// </summary>
     internal class SendFrame02_k20_SOLD : SendFrame02_SOLD
     {
@@ -19,15 +19,15 @@ namespace LannoTia.Stations.Application.Frames.Send
         }
 
         /// <summary>
-        /// Read request: the payload is only the port byte. Solder uses 192 and desolder 208, so
-        /// each desolder code sits 16 above its solder twin.
+        /// Read request: the payload is only the port byte. Global uses 192 and partial 208, so
+        /// each partial code sits 16 above its global twin.
         /// </summary>
         public void ReadPlugTime(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 192;
             }
@@ -39,8 +39,8 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Write payload is five bytes: the signed 32-bit value, then the port. Solder 193,
-        /// desolder 209.
+        /// Write payload is five bytes: the signed 32-bit value, then the port. Global 193,
+        /// partial 209.
         /// </summary>
         public void WritePlugTime(Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
@@ -51,10 +51,10 @@ namespace LannoTia.Stations.Application.Frames.Send
             // In writes the port goes after the four value bytes, at index 4, unlike reads where
             // it is the only byte.
             data[4] = (byte)Port;
-            // Any counter type other than Solder takes the desolder code, not just the desolder
+            // Any counter type other than GLOBAL_COUNTER takes the partial code, not just the partial
             // value.
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 193;
             }
@@ -65,14 +65,14 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 194, desolder 210.
+        /// Global 194, partial 210.
         /// </summary>
         public void ReadWorkTime(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 194;
             }
@@ -84,7 +84,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 195, desolder 211; same five-byte layout as WritePlugTime.
+        /// Global 195, partial 211; same five-byte layout as WritePlugTime.
         /// </summary>
         public void WriteWorkTime(Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
@@ -92,7 +92,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             Array.Copy(BitConverter.GetBytes(value), 0, data, 0, 4);
             data[4] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 195;
             }
@@ -103,14 +103,14 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 196, desolder 212.
+        /// Global 196, partial 212.
         /// </summary>
         public void ReadSleepTime(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 196;
             }
@@ -121,7 +121,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 197, desolder 213.
+        /// Global 197, partial 213.
         /// </summary>
         public void WriteSleepTime(Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
@@ -129,7 +129,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             Array.Copy(BitConverter.GetBytes(value), 0, data, 0, 4);
             data[4] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 197;
             }
@@ -140,14 +140,14 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 198, desolder 214.
+        /// Global 198, partial 214.
         /// </summary>
         public void ReadHiberTime(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 198;
             }
@@ -158,7 +158,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 199, desolder 215.
+        /// Global 199, partial 215.
         /// </summary>
         public void WriteHiberTime(Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
@@ -166,7 +166,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             Array.Copy(BitConverter.GetBytes(value), 0, data, 0, 4);
             data[4] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 199;
             }
@@ -177,7 +177,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 200, desolder 216. This class sends no write for idle time, so codes 201 and 217
+        /// Global 200, partial 216. This class sends no write for idle time, so codes 201 and 217
         /// are not used here.
         /// </summary>
         public void ReadIdleTime(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
@@ -185,7 +185,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 200;
             }
@@ -196,14 +196,14 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 202, desolder 218.
+        /// Global 202, partial 218.
         /// </summary>
         public void ReadSleepCycles(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 202;
             }
@@ -214,7 +214,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 203, desolder 219; the count goes in as an int, so a negative value is sent in
+        /// Global 203, partial 219; the count goes in as an int, so a negative value is sent in
         /// two's complement.
         /// </summary>
         public void WriteSleepCycles(Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
@@ -224,7 +224,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             data[4] = (byte)Port;
             byte command = 0;
 
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 203;
             }
@@ -235,14 +235,14 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 204, desolder 220.
+        /// Global 204, partial 220.
         /// </summary>
         public void ReadDesoldCycles(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 204;
             }
@@ -253,7 +253,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 205, desolder 221, the last code in each set of sixteen.
+        /// Global 205, partial 221, the last code in each set of sixteen.
         /// </summary>
         public void WriteDesoldCycles(Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
@@ -261,7 +261,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             Array.Copy(BitConverter.GetBytes(value), 0, data, 0, 4);
             data[4] = (byte)Port;
             byte command = 0;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 205;
             }

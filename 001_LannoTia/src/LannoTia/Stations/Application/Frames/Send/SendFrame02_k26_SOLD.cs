@@ -18,14 +18,14 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
         }
         /// <summary>
-        /// Solder 192, desolder 194, with only the port byte as payload.
+        /// Global 192, partial 194, with only the port byte as payload.
         /// </summary>
         public void ReadCounter(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             var data = new byte[1];
             data[0] = (byte)Port;
             byte command;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 192;
             }
@@ -37,7 +37,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             SendMessage(data, command, false, true, priority);
         }
         /// <summary>
-        /// Solder 193, desolder 195. The frame is 48 zero bytes and then the port at index 48.
+        /// Global 193, partial 195. The frame is 48 zero bytes and then the port at index 48.
         /// </summary>
         public void ReadResetCounters(Port Port, CountersData.CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
@@ -46,7 +46,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             Array.Clear(data, 0, data.Length);
             data[48] = (byte)Port;
             byte command;
-            if (eType == CountersData.CounterTypes.Solder)
+            if (eType == CountersData.CounterTypes.GLOBAL_COUNTER)
             {
                 command = 193;
             }

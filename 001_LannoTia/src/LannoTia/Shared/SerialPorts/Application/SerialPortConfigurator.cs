@@ -1,16 +1,18 @@
 using LannoTia.IO.Ports;
+using LannoTia.Shared.SerialPorts.Domain;
+using LannoTia.Shared.SerialPorts.Infrastructure.Repositories;
 using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Text;
 using System.Text.RegularExpressions;
 
-namespace LannoTia.Helpers.IO
+namespace LannoTia.Shared.SerialPorts.Application
 {
 	/// <summary>
 	/// Utility class to simplify communication through serial port with MILEVIA stationData.
 	/// </summary>
-	public static class MILEVIASerialPortHelper
+	public static class SerialPortConfigurator
 	{
 		/// <summary>
 		/// Attempts to open the specified serial port. If the port is already open, nothing happens.
@@ -39,7 +41,7 @@ namespace LannoTia.Helpers.IO
                 serialPort.Open();
                 // Registration throws if the name is already registered, which also makes the
                 // method return false.
-                SerialsPortsOpened.Instance.Add(serialPort.PortName, serialPort);
+                SerialsPortsOpenedRepository.Instance.Add(serialPort.PortName, serialPort);
 
                 //We clean the buffers or a communication error will occur afterwards.
                 serialPort.DiscardInBuffer();
@@ -136,7 +138,7 @@ namespace LannoTia.Helpers.IO
                     serialPort.Close();
 					serialPort.Dispose();
 					serialPort = null;
-                    SerialsPortsOpened.Instance.Remove(sPortName);
+                    SerialsPortsOpenedRepository.Instance.Remove(sPortName);
 
                 }
 			}
@@ -194,6 +196,7 @@ namespace LannoTia.Helpers.IO
 
 
 
+#if OLD_VERSION
     /// <summary>
     /// 
     /// Represents serial port configuration
@@ -241,4 +244,5 @@ namespace LannoTia.Helpers.IO
             return _openPorts.Contains(portName);
         }
     }
+#endif
 }
