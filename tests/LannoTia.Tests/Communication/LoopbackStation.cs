@@ -91,6 +91,20 @@ namespace LannoTia.Tests.Communication
             SendRaw(_encoder.GetStuffedFrame());
         }
 
+        /// <summary>
+        /// Answers every request from now on with a frame of the same command carrying what
+        /// <paramref name="answer"/> returns for it.
+        /// </summary>
+        public void Serve(Func<StationFrame, byte[]> answer)
+        {
+            new Thread(() =>
+            {
+                StationFrame request;
+                while ((request = ReadFrame(int.MaxValue)) != null)
+                    Reply(new StationFrame { Command = request.Command, FID = request.FID, Data = answer(request), IsResponse = true });
+            }) { IsBackground = true }.Start();
+        }
+
         public void Dispose()
         {
             Com.Dispose();

@@ -427,9 +427,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         StationId = _stationData.Info.UUID,
                         StationPort = iPort
                     };
-                    // The event key repeats the pedal-mode key, while the value updates
-                    // FilterStatus.
-                    oEvent.Events.Add(("pedal_mode", value));
+                    oEvent.Events.Add(("filter_status", value));
 
                     SetValueFromStation.SetValueAndNotify(
                         ref _portData[iPort].ToolStatus.FilterStatus, value, oEvent
