@@ -138,18 +138,14 @@ namespace LannoTia.Stations.Application.Communication
                 dataBytes[dataBytes.Length - 2] = Convert.ToByte(CalculateChk(str));  // add checkSum
                 dataBytes[dataBytes.Length - 1] = Convert.ToByte('\0');  // add 0x0 byte
                 int retry = MAX_RETRY_COMMAND;
-                while (retry > 0)
+                bool written = false;
+                while (retry > 0 && !written)
                 {
                     serialPort.Write(dataBytes, 0, dataBytes.Length); // Write command to port
                     retry--;
-                    if (!ackResponse || ReadAck(serialPort))
-                    {
-                        break;
-                    }
+                    written = !ackResponse || ReadAck(serialPort);
                 }
-                // Worked example: success on the tenth and last try leaves retry at 0, so it is
-                // reported as failure.
-                return retry > 0;
+                return written;
             }
             catch (Exception)
             {
@@ -166,7 +162,7 @@ namespace LannoTia.Stations.Application.Communication
             {
                 chk += (byte)str[i];    // sum all bytes
             }
-            // Example: "O" is 0x4F, the low byte stays 0x4F and OR 0x20 keeps it 0x4F; a sum of
+            // Example: "O" is 0x4F, the low byte stays 0x4F and OR 0x20 makes it 0x6F; a sum of
             // 0x105 gives 0x05 | 0x20 = 0x25. The OR keeps the byte out of the control-character
             // range.
             chk &= 0xFF;    // Use only low part

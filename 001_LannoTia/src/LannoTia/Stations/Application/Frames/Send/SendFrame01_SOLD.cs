@@ -821,10 +821,10 @@ namespace LannoTia.Stations.Application.Frames.Send
         public void ReadPlugTime(CounterTypes eType, StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
             // Partial and total counters share one layout; only the code changes, 0xC0-range for
-            // partial and 0xF0-range for every other CounterTypes value.
+            // the global counters and 0xF0-range for every other CounterTypes value.
             byte[] Data = new byte[0];
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC0;
             }
@@ -853,7 +853,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             }
 
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC1;
             }
@@ -874,7 +874,7 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
             byte[] Data = new byte[0];
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC2;
             }
@@ -897,7 +897,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             }
 
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC3;
             }
@@ -918,7 +918,7 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
             byte[] Data = new byte[0];
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC4;
             }
@@ -941,7 +941,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             }
 
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC5;
             }
@@ -962,7 +962,7 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
             byte[] Data = new byte[0];
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC6;
             }
@@ -985,7 +985,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             }
 
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC7;
             }
@@ -1006,7 +1006,7 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
             byte[] Data = new byte[0];
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xC8;
             }
@@ -1025,7 +1025,7 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
             byte[] Data = new byte[0];
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xCA;
             }
@@ -1047,7 +1047,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             }
 
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xCB;
             }
@@ -1066,7 +1066,7 @@ namespace LannoTia.Stations.Application.Frames.Send
         {
             byte[] Data = new byte[0];
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xCC;
             }
@@ -1088,7 +1088,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             }
 
             byte CodeOperation = 0x00;
-            if (eType == CounterTypes.PARTIAL_COUNTER)
+            if (eType == CounterTypes.GLOBAL_COUNTER)
             {
                 CodeOperation = 0xCD;
             }
@@ -1114,8 +1114,7 @@ namespace LannoTia.Stations.Application.Frames.Send
             byte CodeOperation = 0x00;
             if (eType == CounterTypes.PARTIAL_COUNTER)
             {
-                // 0xFE sits in the total-counter code range, but here it is selected for partial
-                // counters.
+                // 0xFE sits in the partial-counter code range.
                 CodeOperation = 0xFE;
             }
 
