@@ -73,13 +73,32 @@ namespace LannoTia.Tests.Communication
             return _chunks.TryTake(out var chunk, timeoutMs) ? chunk : new byte[0];
         }
 
+        private readonly Queue _frames = new Queue();
+        private StationFrame _lastFrame;
+
+        /// <summary>
+        /// The next frame the PC sent. A resend of the frame before it (same command, FID and data:
+        /// the PC resends after 500 ms without a reply) is skipped.
+        /// </summary>
         public StationFrame ReadFrame(int timeoutMs = 2000)
         {
-            var frames = new Queue();
             var until = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (frames.Count == 0 && DateTime.Now < until)
-                _decoder.Decode(ReadRaw((int)Math.Max(1, (until - DateTime.Now).TotalMilliseconds)), STATION, ref frames);
-            return frames.Count > 0 ? (StationFrame)frames.Dequeue() : null;
+            while (DateTime.Now < until)
+            {
+                if (_frames.Count == 0)
+                {
+                    var frames = _frames;
+                    _decoder.Decode(ReadRaw((int)Math.Max(1, Math.Min(int.MaxValue, (until - DateTime.Now).TotalMilliseconds))), STATION, ref frames);
+                    continue;
+                }
+                var frame = (StationFrame)_frames.Dequeue();
+                bool resend = _lastFrame != null && frame.Command == _lastFrame.Command && frame.FID == _lastFrame.FID
+                              && frame.Data.SequenceEqual(_lastFrame.Data);
+                _lastFrame = frame;
+                if (!resend)
+                    return frame;
+            }
+            return null;
         }
 
         public void SendRaw(byte[] bytes) => _socket.Send(bytes);

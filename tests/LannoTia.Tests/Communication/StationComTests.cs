@@ -108,11 +108,11 @@ namespace LannoTia.Tests.Communication
 
             station.Com.Send(new byte[0], 0x21, STATION, false, true, StationFrame.Priority.Hight);
 
-            // Five tries of 500 ms, each with the same FID.
-            var first = station.ReadFrame();
-            Assert.Equal(0x21, first.Command);
-            Assert.False(error.Wait(1500));
-            Assert.Equal(first.FID, station.ReadFrame().FID);
+            // Five tries of 500 ms, each the same frame with the same FID.
+            var first = station.ReadRaw();
+            Assert.Equal(Hex("10 02 19 10 10 01 21 00 29 10 03"), first);
+            Assert.Equal(first, station.ReadRaw(1500));
+            Assert.False(error.IsSet);
             Assert.True(error.Wait(4000));
         }
     }

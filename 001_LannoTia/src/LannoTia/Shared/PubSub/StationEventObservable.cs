@@ -24,6 +24,10 @@ namespace LannoTia.Shared.PubSub
             }
         }
 
+        /// <summary>
+        /// Senders reuse one event for several topics, clearing it in between, so the observers get
+        /// a copy taken now.
+        /// </summary>
         public void Send(StationEvent value)
         {
             IObserver<StationEvent>[] observers;
@@ -31,11 +35,21 @@ namespace LannoTia.Shared.PubSub
             {
                 observers = _observers.ToArray();
             }
+            var copy = new StationEvent
+            {
+                StationControllerId = value.StationControllerId,
+                StationId = value.StationId,
+                StationExtTc = value.StationExtTc,
+                StationPort = value.StationPort,
+                StationTool = value.StationTool,
+                StationLevel = value.StationLevel
+            };
+            copy.Events.AddRange(value.Events);
             Task.Run(() =>
             {
                 foreach (var observer in observers)
                 {
-                    observer.OnNext(value);
+                    observer.OnNext(copy);
                 }
             });
         }
