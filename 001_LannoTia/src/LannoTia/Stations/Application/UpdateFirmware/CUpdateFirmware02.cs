@@ -123,6 +123,18 @@ namespace LannoTia.Stations.Application.UpdateFirmware
         {
         }
 
+        public CUpdateFirmware02(string uuid, ReceiveFrame02_HA receiveFrame, SendFrame02_HA sendFrame)
+            : this(uuid, receiveFrame, sendFrame.ClearMemoryFlash, sendFrame.AddressMemoryFlash,
+                   sendFrame.DataMemoryFlash, sendFrame.EndProgramming, sendFrame.EndBootloader)
+        {
+        }
+
+        public CUpdateFirmware02(string uuid, ReceiveFrame02_SF receiveFrame, SendFrame02_SF sendFrame)
+            : this(uuid, receiveFrame, sendFrame.ClearMemoryFlash, sendFrame.AddressMemoryFlash,
+                   sendFrame.DataMemoryFlash, sendFrame.EndProgramming, sendFrame.EndBootloader)
+        {
+        }
+
         /// <summary>
         /// Also takes the k20 and k26 pairs, which derive from these two.
         /// </summary>

@@ -50,7 +50,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                 // type and model before the lookup, because the same code can name different tools
                 // on different models.
                 tool = SearchToolArray(
-                    (int)CStationTools.GetGenericToolFromInternal(messageInt.Data[1], _stationData.Info.StationType,
+                    CStationTools.GetGenericToolFromInternal(messageInt.Data[1], _stationData.Info.StationType,
                         _stationData.Info.Model));
             }
             return (port, tool);

@@ -256,7 +256,12 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         return;
                     }
 
-                    // The program number is 1-based on the wire, so 1 maps to slot 0.
+                    // The program number is 1-based on the wire, so 1 maps to slot 0. Numbers
+                    // outside 1 to 35 are ignored, as a throw here would drop the link.
+                    if (datos[0] == 0 || datos[0] > _stationData.Settings.Programs.Length)
+                    {
+                        return;
+                    }
                     byte program_index = Convert.ToByte(datos[0] - 1);
 
                     // The eight-character name is trimmed, so padding spaces are not kept.

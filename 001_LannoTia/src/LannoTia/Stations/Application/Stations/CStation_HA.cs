@@ -1,31 +1,43 @@
 using System;
 using System.Collections.Generic;
-using StationsMILEVIA.Frames;
-using EvsaTix.Station;
-using LannoTia.Modules.SearchMILEVIA;
-using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
-using EvsaTix.Units;
-using DataMILEVIA;
-using EvsaTix.General;
-using EvsaTix.Station.CStationTools;
-using StationsMILEVIA.Files;
-using Newtonsoft.Json.Linq;
 using System.Text;
+using LannoTia.Modules.CommunicationMILEVIA.StationCommunication;
+using LannoTia.Search.Domain;
+using LannoTia.Shared.App.Domain;
+using LannoTia.Stations.Application.ContinuousMode;
+using LannoTia.Stations.Application.Events;
+using LannoTia.Stations.Application.Files;
+using LannoTia.Stations.Application.Frames.Receive;
+using LannoTia.Stations.Application.Frames.Send;
+using LannoTia.Stations.Application.UpdateData;
+using LannoTia.Stations.Application.UpdateFirmware;
+using LannoTia.Stations.Application.Uuid;
+using LannoTia.Stations.Domain.ContinuousMode;
+using LannoTia.Stations.Domain.Errors;
+using LannoTia.Stations.Domain.Events;
+using LannoTia.Stations.Domain.Features;
+using LannoTia.Stations.Domain.Frames;
+using LannoTia.Stations.Domain.Ports;
+using LannoTia.Stations.Domain.Profiles;
+using LannoTia.Stations.Domain.Station;
+using static LannoTia.Stations.Domain.Ports.CStationTools;
+using Newtonsoft.Json.Linq;
 
-namespace StationsMILEVIA
+namespace LannoTia.Stations.Application.Stations
 {
     internal class CStation_HA : Station
     {
         //Atributos
         private SendFrame02_HA _sendFrame;
         private bool m_syncFilesLocked = false;
-        private FilesManager m_filesManager;
+        private FileSender m_filesManager;
         private int _updateProgressLatValue;
 
-        public CStation_HA(CConnectionData connectionData, Station_Com station_Com, bool initializeAssistant) : base(connectionData, station_Com)
+        public CStation_HA(ConnectionConfiguration connectionData, StationCom station_Com) : base(connectionData, station_Com)
         {
-            this.StationType = eStationType.HA;
-            InitializeCom(initializeAssistant);
+            // The type is set before InitializeCom, so the frames map the HA tool codes.
+            _stationData.Info.StationType = eStationType.HA;
+            InitializeCom();
         }
 
         //Destuctor
@@ -39,31 +51,41 @@ namespace StationsMILEVIA
         }
 
         //Inicializar
-        private void InitializeCom(bool initializeAssistant)
+        private void InitializeCom()
         {
-            // The receive frame is created first because the update data, the files manager and
-            // the firmware updater all subscribe to its events or take it as an argument.
-            _receiveFrame = new ReceiveFrame02_HA(_stationData, _portData, _continuousModeQueueList, _station_Com, _stationNumDevice);
+            // The receive frame is created first because the files manager and the firmware
+            // updater subscribe to its events or take it as an argument.
+            _receiveFrame = new ReceiveFrame02_HA(_stationData, _externalTcData, _portData, _continuousModeQueueList, _station_Com, _stationNumDevice);
             _receiveFrame.EndedTransaction += this.AddEndedTransaction;
             _sendFrame = new SendFrame02_HA(_stationData, _portData, _station_Com, _stationNumDevice);
             _station_Com.ConnectionError += ConnectionError;
-            // The UID is requested before TrySetUUID. The files manager and the update data are
-            // only built when a UUID is obtained; otherwise they stay null and the members that
-            // use them must not be called.
-            _sendFrame.ReadDeviceUID();
+            // The UID is requested before TrySetUUID. The files manager is only built when a UUID
+            // is obtained; otherwise it stays null and the members that use it must not be called.
+            _sendFrame.ReadDeviceUID(StationFrame.Priority.Hight);
             if (TrySetUUID())
             {
-                m_filesManager = new FilesManager(_receiveFrame, _sendFrame);
-                _updateData = new UpdateData_HA(_station_Com, _sendFrame, _stationData, _portData);
-                _updateData.InitiallyDataEnqueued += CheckDataInitialized;
-                // Parameter, tool, selected-temperature and counter changes reported by the
-                // station are routed to the update data, which refreshes the cache.
-                _receiveFrame.Changed_StationParameters += _updateData.UpdateStationParam;
-                _receiveFrame.Changed_ToolParam += _updateData.UpdateToolParam;
-                _receiveFrame.Changed_SelectedTemperature += _updateData.UpdateAllSelectedTemperature;
-                _receiveFrame.Changed_Counters += _updateData.UpdateCounters;
+                State = StationState.Connected;
+                m_filesManager = new FileSender(_receiveFrame, _sendFrame);
             }
         }
+
+        /// <summary>
+        /// The update data starts polling here. Parameter, tool, selected-temperature and counter
+        /// changes reported by the station (change flags of the 16-byte status) are routed to it,
+        /// so it refreshes the cache.
+        /// </summary>
+        public override void Init()
+        {
+            _updateData = new UpdateData_HA(_station_Com, _sendFrame, _stationData, _portData);
+            _receiveFrame.Changed_StationParameters += _updateData.UpdateStationParam;
+            _receiveFrame.Changed_ToolParam += _updateData.UpdateToolParam;
+            _receiveFrame.Changed_SelectedTemperature += _updateData.UpdateAllSelectedTemperature;
+            _receiveFrame.Changed_Counters += _updateData.UpdateCounters;
+
+            WaitDataInitialized();
+            WaitQueryTransaction(SetTransaction());
+        }
+
         public override void EndBootloader()
         {
             _sendFrame.EndBootloader();
@@ -72,32 +94,32 @@ namespace StationsMILEVIA
         //Funciones de acceso a información
 
         //Port
-        public override EvsaTix.General.OnOff GetEnabledPort(EvsaTix.Station.Port port)
+        public override OnOff GetEnabledPort(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.EnabledPort;
         }
-        public override void SetEnabledPort(EvsaTix.Station.Port port, EvsaTix.General.OnOff enabled)
+        public override void SetEnabledPort(Port port, OnOff enabled)
         {
             CheckPortRange(port, NumPorts);
             _portData[(int)port].ToolStatus.EnabledPort = enabled;
         }
-        public override GenericStationTools GetPortToolID(EvsaTix.Station.Port port)
+        public override GenericStationTools GetPortToolID(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.ConnectedTool;
         }
 
-        public override EvsaTix.Units.CTemperature GetPortToolSelectedTemp(EvsaTix.Station.Port port)
+        public override CTemperature GetPortToolSelectedTemp(Port port)
         {
             CheckPortRange(port, NumPorts);
-            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.SelectedTemp.UTI);
+            return new CTemperature(_portData[(int)port].ToolStatus.SelectedTemp.UTI);
         }
-        public override void SetPortToolSelectedTemp(EvsaTix.Station.Port port, EvsaTix.Units.CTemperature temperature)
+        public override void SetPortToolSelectedTemp(Port port, CTemperature temperature)
         {
             CheckPortRange(port, NumPorts);
-            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxTemp();
-            EvsaTix.Units.CTemperature minTemp = this.GetStationMinTemp();
+            CTemperature maxTemp = this.GetStationMaxTemp();
+            CTemperature minTemp = this.GetStationMinTemp();
             // 65535 is let through past the min/max check. Every temperature setter here treats it
             // as a valid value to send.
             if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
@@ -118,12 +140,12 @@ namespace StationsMILEVIA
                 }
             }
         }
-        public override int GetPortToolSelectedFlow(EvsaTix.Station.Port port)
+        public override int GetPortToolSelectedFlow(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.SelectedFlow_x_Mil;
         }
-        public override void SetPortToolSelectedFlow(EvsaTix.Station.Port port, int flow)
+        public override void SetPortToolSelectedFlow(Port port, int flow)
         {
             CheckPortRange(port, NumPorts);
 
@@ -135,16 +157,20 @@ namespace StationsMILEVIA
                 WaitQueryTransaction(SetTransaction());
             }
         }
-        public override EvsaTix.Units.CTemperature GetPortToolSelectedExternalTemp(EvsaTix.Station.Port port)
+        /// <summary>
+        /// ReceiveFrame02_HA keeps the HA's one external TC (selected and actual temperature, mode,
+        /// connected) at _externalTcData[0], whichever port the request named.
+        /// </summary>
+        public override CTemperature GetPortToolSelectedExternalTemp(Port port)
         {
             CheckPortRange(port, NumPorts);
-            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.SelectedExtTemp.UTI);
+            return new CTemperature(_externalTcData[0].SelectedTC_Temp.UTI);
         }
-        public override void SetPortToolSelectedExternalTemp(EvsaTix.Station.Port port, EvsaTix.Units.CTemperature temperature)
+        public override void SetPortToolSelectedExternalTemp(Port port, CTemperature temperature)
         {
             CheckPortRange(port, NumPorts);
-            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxExtTemp();
-            EvsaTix.Units.CTemperature minTemp = this.GetStationMinExtTemp();
+            CTemperature maxTemp = this.GetStationMaxExtTemp();
+            CTemperature minTemp = this.GetStationMinExtTemp();
             if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
                 temperature.UTI != 65535)
             {
@@ -152,7 +178,7 @@ namespace StationsMILEVIA
             }
             else
             {
-                if (_portData[(int)port].ToolStatus.SelectedExtTemp.UTI != temperature.UTI)
+                if (_externalTcData[0].SelectedTC_Temp.UTI != temperature.UTI)
                 {
                     _sendFrame.WriteSelectExternalTemp(port, temperature);
                     _sendFrame.ReadSelectExternalTemp(port);
@@ -160,62 +186,52 @@ namespace StationsMILEVIA
                 }
             }
         }
-        public override EvsaTix.Units.CTemperature GetPortToolActualTemp(EvsaTix.Station.Port port)
+        public override CTemperature GetPortToolActualTemp(Port port)
         {
             CheckPortRange(port, NumPorts); 
-            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.ActualTemp.UTI);
+            return new CTemperature(_portData[(int)port].ToolStatus.ActualTemp.UTI);
         }
-        public override int GetPortActualPower(EvsaTix.Station.Port port)
+        public override int GetPortActualPower(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.Power_x_Mil;
         }
-        public override int GetPortActualFlow(EvsaTix.Station.Port port)
+        public override int GetPortActualFlow(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.Flow_x_Mil;
         }
-        public override EvsaTix.Units.CTemperature GetPortToolProtectionTC_Temp(EvsaTix.Station.Port port)
-        {
-            CheckPortRange(port, NumPorts);
-            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.ProtectionTC_Temp.UTI);
-        }
-        public override EvsaTix.Units.CTemperature GetPortActualExternalTemp(EvsaTix.Station.Port port)
-        {
-            CheckPortRange(port, NumPorts);
-            return new EvsaTix.Units.CTemperature(_portData[(int)port].ToolStatus.ActualExtTemp.UTI);
-        }
-        public override EvsaTix.Station.CToolError.ToolError GetPortError(EvsaTix.Station.Port port)
+        public override CToolError.ToolError GetPortError(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.ToolError;
         }
-        public override EvsaTix.General.OnOff GetPortStandStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortStandStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.Stand_OnOff;
         }
-        public override EvsaTix.General.OnOff GetPortPedalStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortPedalStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.PedalStatus_OnOff;
         }
-        public override EvsaTix.General.OnOff GetPortPedalConnectedStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortPedalConnectedStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.PedalConnected_OnOff;
         }
-        public override EvsaTix.General.OnOff GetPortSuctionRequestedStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortSuctionRequestedStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.SuctionRequestedStatus_OnOff;
         }
-        public override EvsaTix.General.OnOff GetPortSuctionStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortSuctionStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.SuctionStatus_OnOff;
         }
-        public override void SetPortSuctionStatus(EvsaTix.Station.Port port, EvsaTix.General.OnOff onoff)
+        public override void SetPortSuctionStatus(Port port, OnOff onoff)
         {
             CheckPortRange(port, NumPorts);
             if (_portData[(int)port].ToolStatus.SuctionStatus_OnOff != onoff)
@@ -225,17 +241,17 @@ namespace StationsMILEVIA
                 WaitQueryTransaction(SetTransaction());
             }
         }
-        public override EvsaTix.General.OnOff GetPortHeaterRequestedStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortHeaterRequestedStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.HeaterRequestedStatus_OnOff;
         }
-        public override EvsaTix.General.OnOff GetPortHeaterStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortHeaterStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.HeaterStatus_OnOff;
         }
-        public override void SetPortHeaterStatus(EvsaTix.Station.Port port, EvsaTix.General.OnOff onoff)
+        public override void SetPortHeaterStatus(Port port, OnOff onoff)
         {
             CheckPortRange(port, NumPorts);
 
@@ -246,46 +262,46 @@ namespace StationsMILEVIA
                 WaitQueryTransaction(SetTransaction());
             }
         }
-        public override EvsaTix.General.OnOff GetPortCoolingStatus(EvsaTix.Station.Port port)
+        public override OnOff GetPortCoolingStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.CoolingStatus_OnOff;
         }
-        public override int GetPortTimeToStopStatus(EvsaTix.Station.Port port)
+        public override int GetPortTimeToStopStatus(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].ToolStatus.TimeToStop;
         }
-        public override void ResetPortToolSettings(EvsaTix.Station.Port port, EvsaTix.Station.CStationTools.GenericStationTools tool)
+        public override void ResetPortToolSettings(Port port, GenericStationTools tool)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
             this._sendFrame.ResetPortTool(port, tool);
         }
-        public override ToolTemperatureLevels GetPortToolSelectedTempLevel(EvsaTix.Station.Port port, EvsaTix.Station.CStationTools.GenericStationTools tool)
+        public override ToolTemperatureLevels GetPortToolSelectedTempLevel(Port port, GenericStationTools tool)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return (ToolTemperatureLevels)this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsTempSelect;
+            return (ToolTemperatureLevels)this._portData[(int)port].ToolSettings[GetToolIndex(tool)].Levels.LevelsTempSelect;
 
         }
-        public override OnOff GetPortToolSelectedTempLevelsEnabled(EvsaTix.Station.Port port, EvsaTix.Station.CStationTools.GenericStationTools tool)
+        public override OnOff GetPortToolSelectedTempLevelsEnabled(Port port, GenericStationTools tool)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsOnOff;
+            return this._portData[(int)port].ToolSettings[GetToolIndex(tool)].Levels.LevelsOnOff;
 
         }
-        public override void SetPortToolSelectedTempLevels(EvsaTix.Station.Port port,
-                                                           EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                           EvsaTix.Station.ToolTemperatureLevels level)
+        public override void SetPortToolSelectedTempLevels(Port port,
+                                                           GenericStationTools tool,
+                                                           ToolTemperatureLevels level)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
             // This setter needs the TempLevelsWithStatus feature; the other level setters do not
             // check it.
             CheckFeature(_stationData.Info.Features.TempLevelsWithStatus);
-            int toolIndex = getToolIndex(tool);
+            int toolIndex = GetToolIndex(tool);
                 // WriteLevelsTemps always takes the whole three-level block. Every single-field
                 // setter below resends the cached values for everything it does not change, so the
                 // cache must be current before these calls.
@@ -306,13 +322,13 @@ namespace StationsMILEVIA
                 this.WaitQueryTransaction(this.SetTransaction());
 
         }
-        public override void SetPortToolSelectedTempLevelsEnabled(EvsaTix.Station.Port port,
-                                                           EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                           EvsaTix.General.OnOff _onoff)
+        public override void SetPortToolSelectedTempLevelsEnabled(Port port,
+                                                           GenericStationTools tool,
+                                                           OnOff _onoff)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            int toolIndex = getToolIndex(tool);
+            int toolIndex = GetToolIndex(tool);
             // Changes only the master levels switch; the selected level and all three level blocks
             // come from the cache.
             this._sendFrame.WriteLevelsTemps(port, tool, _onoff,
@@ -333,37 +349,37 @@ namespace StationsMILEVIA
             this.WaitQueryTransaction(this.SetTransaction());
 
         }
-        public override EvsaTix.Units.CTemperature GetPortToolTempLevel(EvsaTix.Station.Port port,
-                                                                                EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                                                EvsaTix.Station.ToolTemperatureLevels level)
+        public override CTemperature GetPortToolTempLevel(Port port,
+                                                                                GenericStationTools tool,
+                                                                                ToolTemperatureLevels level)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
             // The level enum is cast through byte to index the three-entry arrays, so
-            // TempLevel1..3 map to 0..2.
-            return new EvsaTix.Units.CTemperature(this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsTemp[(int)(byte)level].UTI);
+            // FIRST_LEVEL..THIRD_LEVEL map to 0..2.
+            return new CTemperature(this._portData[(int)port].ToolSettings[GetToolIndex(tool)].Levels.LevelsTemp[(int)(byte)level].UTI);
 
         }
-        public override EvsaTix.General.OnOff GetPortToolTempLevelEnabled(EvsaTix.Station.Port port,
-                                                                                EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                                                EvsaTix.Station.ToolTemperatureLevels level)
+        public override OnOff GetPortToolTempLevelEnabled(Port port,
+                                                                                GenericStationTools tool,
+                                                                                ToolTemperatureLevels level)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsTempOnOff[(int)(byte)level];
+            return this._portData[(int)port].ToolSettings[GetToolIndex(tool)].Levels.LevelsTempOnOff[(int)(byte)level];
 
         }
 
-        public override void SetPortToolTempLevel(EvsaTix.Station.Port port,
-                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                  EvsaTix.Station.ToolTemperatureLevels level,
-                                                  EvsaTix.Units.CTemperature temperature)
+        public override void SetPortToolTempLevel(Port port,
+                                                  GenericStationTools tool,
+                                                  ToolTemperatureLevels level,
+                                                  CTemperature temperature)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
 
-            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxTemp();
-            EvsaTix.Units.CTemperature minTemp = this.GetStationMinTemp();
+            CTemperature maxTemp = this.GetStationMaxTemp();
+            CTemperature minTemp = this.GetStationMinTemp();
             if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
                 temperature.UTI != 65535)
             {
@@ -371,48 +387,48 @@ namespace StationsMILEVIA
             }
             else
             {
-                int toolIndex = getToolIndex(tool);
+                int toolIndex = GetToolIndex(tool);
                 // Only the slot matching the chosen level takes the new temperature; the other two
                 // keep their cached values.
                 this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
-                                                 (level == ToolTemperatureLevels.TempLevel1 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0]),
+                                                 (level == ToolTemperatureLevels.FIRST_LEVEL ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0]),
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
-                                                 (level == ToolTemperatureLevels.TempLevel2 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1]),
+                                                 (level == ToolTemperatureLevels.SECOND_LEVEL ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1]),
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
-                                                 (level == ToolTemperatureLevels.TempLevel3 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2]),
+                                                 (level == ToolTemperatureLevels.THIRD_LEVEL ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2]),
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
                  this._sendFrame.ReadLevelsTemps(port, tool);
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override void SetPortToolTempLevelEnabled(EvsaTix.Station.Port port,
-                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                  EvsaTix.Station.ToolTemperatureLevels level,
-                                                  EvsaTix.General.OnOff onoff)
+        public override void SetPortToolTempLevelEnabled(Port port,
+                                                  GenericStationTools tool,
+                                                  ToolTemperatureLevels level,
+                                                  OnOff onoff)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            int toolIndex = getToolIndex(tool);
+            int toolIndex = GetToolIndex(tool);
             // Only the chosen level's enabled flag changes; temperatures, flows and external
             // temperatures are resent from the cache.
             this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
-                                             (level == ToolTemperatureLevels.TempLevel1 ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0]),
+                                             (level == ToolTemperatureLevels.FIRST_LEVEL ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0]),
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
-                                             (level == ToolTemperatureLevels.TempLevel2 ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1]),
+                                             (level == ToolTemperatureLevels.SECOND_LEVEL ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1]),
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
-                                             (level == ToolTemperatureLevels.TempLevel3 ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2]),
+                                             (level == ToolTemperatureLevels.THIRD_LEVEL ? onoff : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2]),
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
@@ -420,22 +436,22 @@ namespace StationsMILEVIA
             this.WaitQueryTransaction(this.SetTransaction());
 
         }
-        public override void SetPortToolLevels(EvsaTix.Station.Port port,
-                                               EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                               EvsaTix.General.OnOff LevelsOnOff,
-                                               EvsaTix.Station.ToolTemperatureLevels LevelSelected,
-                                               EvsaTix.General.OnOff Level1OnOff,
-                                               EvsaTix.Units.CTemperature Level1Temp,
+        public override void SetPortToolLevels(Port port,
+                                               GenericStationTools tool,
+                                               OnOff LevelsOnOff,
+                                               ToolTemperatureLevels LevelSelected,
+                                               OnOff Level1OnOff,
+                                               CTemperature Level1Temp,
                                                int flowLevel1,
-                                               EvsaTix.Units.CTemperature tempExternalLevel1,
-                                               EvsaTix.General.OnOff Level2OnOff,
-                                               EvsaTix.Units.CTemperature Level2Temp,
+                                               CTemperature tempExternalLevel1,
+                                               OnOff Level2OnOff,
+                                               CTemperature Level2Temp,
                                                int flowLevel2,
-                                               EvsaTix.Units.CTemperature tempExternalLevel2,
-                                               EvsaTix.General.OnOff Level3OnOff,
-                                               EvsaTix.Units.CTemperature Level3Temp,
+                                               CTemperature tempExternalLevel2,
+                                               OnOff Level3OnOff,
+                                               CTemperature Level3Temp,
                                                int flowLevel3,
-                                               EvsaTix.Units.CTemperature tempExternalLevel3)
+                                               CTemperature tempExternalLevel3)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
@@ -456,28 +472,28 @@ namespace StationsMILEVIA
                 // The temperatures are copied into new CTemperature instances from their UTI
                 // values before sending.
                 this._sendFrame.WriteLevelsTemps(port, tool, LevelsOnOff, LevelSelected,
-                                        Level1OnOff, new EvsaTix.Units.CTemperature(Level1Temp.UTI),
-                                        flowLevel1, new EvsaTix.Units.CTemperature(tempExternalLevel1.UTI),
-                                        Level2OnOff, new EvsaTix.Units.CTemperature(Level2Temp.UTI), flowLevel2,
-                                        new EvsaTix.Units.CTemperature(tempExternalLevel2.UTI),
-                                        Level3OnOff, new EvsaTix.Units.CTemperature(Level3Temp.UTI), flowLevel3,
-                                        new EvsaTix.Units.CTemperature(tempExternalLevel3.UTI));
+                                        Level1OnOff, new CTemperature(Level1Temp.UTI),
+                                        flowLevel1, new CTemperature(tempExternalLevel1.UTI),
+                                        Level2OnOff, new CTemperature(Level2Temp.UTI), flowLevel2,
+                                        new CTemperature(tempExternalLevel2.UTI),
+                                        Level3OnOff, new CTemperature(Level3Temp.UTI), flowLevel3,
+                                        new CTemperature(tempExternalLevel3.UTI));
                 this._sendFrame.ReadLevelsTemps(port, tool);
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override int GetPortToolFlowLevel(EvsaTix.Station.Port port,
-                                                   EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                   EvsaTix.Station.ToolTemperatureLevels level)
+        public override int GetPortToolFlowLevel(Port port,
+                                                   GenericStationTools tool,
+                                                   ToolTemperatureLevels level)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return System.Convert.ToInt32(this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsFlow[(int)(byte)level]);
+            return System.Convert.ToInt32(this._portData[(int)port].ToolSettings[GetToolIndex(tool)].Levels.LevelsFlow[(int)(byte)level]);
 
         }
-        public override void SetPortToolFlowLevel(EvsaTix.Station.Port port,
-                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                  EvsaTix.Station.ToolTemperatureLevels level,
+        public override void SetPortToolFlowLevel(Port port,
+                                                  GenericStationTools tool,
+                                                  ToolTemperatureLevels level,
                                                   int flow)
         {
             this.CheckPortRange(port, this.NumPorts);
@@ -487,44 +503,44 @@ namespace StationsMILEVIA
             {
                 this.ThrowExceptionFlowRange();
             }
-            int toolIndex = getToolIndex(tool);
+            int toolIndex = GetToolIndex(tool);
             // Only the chosen level's flow is replaced.
             this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
-                                             (level == ToolTemperatureLevels.TempLevel1 ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0]),
+                                             (level == ToolTemperatureLevels.FIRST_LEVEL ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0]),
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
-                                             (level == ToolTemperatureLevels.TempLevel2 ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1]),
+                                             (level == ToolTemperatureLevels.SECOND_LEVEL ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1]),
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
-                                             (level == ToolTemperatureLevels.TempLevel3 ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2]),
+                                             (level == ToolTemperatureLevels.THIRD_LEVEL ? flow : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2]),
                                              this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]);
             this._sendFrame.ReadLevelsTemps(port, tool);
             this.WaitQueryTransaction(this.SetTransaction());
         }
-        public override EvsaTix.Units.CTemperature GetPortToolExternalTempLevel(EvsaTix.Station.Port port,
-                                           EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                           EvsaTix.Station.ToolTemperatureLevels level)
+        public override CTemperature GetPortToolExternalTempLevel(Port port,
+                                           GenericStationTools tool,
+                                           ToolTemperatureLevels level)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return new EvsaTix.Units.CTemperature(this._portData[(int)port].ToolSettings[getToolIndex(tool)].Levels.LevelsExtTemp[(int)(byte)level].UTI);
+            return new CTemperature(this._portData[(int)port].ToolSettings[GetToolIndex(tool)].Levels.LevelsExtTemp[(int)(byte)level].UTI);
 
         }
-        public override void SetPortToolExternalTempLevel(EvsaTix.Station.Port port,
-                                                       EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                       EvsaTix.Station.ToolTemperatureLevels level,
-                                                       EvsaTix.Units.CTemperature temperature)
+        public override void SetPortToolExternalTempLevel(Port port,
+                                                       GenericStationTools tool,
+                                                       ToolTemperatureLevels level,
+                                                       CTemperature temperature)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
 
-            EvsaTix.Units.CTemperature maxTemp = this.GetStationMaxTemp();
-            EvsaTix.Units.CTemperature minTemp = this.GetStationMinTemp();
+            CTemperature maxTemp = this.GetStationMaxTemp();
+            CTemperature minTemp = this.GetStationMinTemp();
             if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
                 temperature.UTI != 65535)
             {
@@ -532,57 +548,61 @@ namespace StationsMILEVIA
             }
             else
             {
-                int toolIndex = getToolIndex(tool);
+                int toolIndex = GetToolIndex(tool);
                 // Only the chosen level's external temperature is replaced.
                 this._sendFrame.WriteLevelsTemps(port, tool, this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsOnOff,
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempSelect,
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[0],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[0],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[0],
-                                                 (level == ToolTemperatureLevels.TempLevel1 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0]),
+                                                 (level == ToolTemperatureLevels.FIRST_LEVEL ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[0]),
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[1],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[1],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[1],
-                                                 (level == ToolTemperatureLevels.TempLevel2 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1]),
+                                                 (level == ToolTemperatureLevels.SECOND_LEVEL ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[1]),
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTempOnOff[2],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsTemp[2],
                                                  this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsFlow[2],
-                                                 (level == ToolTemperatureLevels.TempLevel3 ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]));
+                                                 (level == ToolTemperatureLevels.THIRD_LEVEL ? temperature : this._portData[(int)port].ToolSettings[toolIndex].Levels.LevelsExtTemp[2]));
                 this._sendFrame.ReadLevelsTemps(port, tool);
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override ToolExternalTCMode GetPortToolExternalTCMode(EvsaTix.Station.Port port,
+        /// <summary>
+        /// The base keys the external TC mode by TC index; on the HA (one port, one TC) the index
+        /// is also the port the frame carries, and the reply is kept on _externalTcData[0].
+        /// </summary>
+        public override ToolExternalTCMode GetPortToolExternalTCMode(int iTc,
                                                                 GenericStationTools tool)
         {
-            this.CheckPortRange(port, this.NumPorts);
+            this.CheckPortRange((Port)iTc, this.NumPorts);
             CheckToolSupported(tool);
-            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].ExternalTCMode;
+            return _externalTcData[0].Mode;
         }
 
-        public override void SetPortToolExternalTCMode(EvsaTix.Station.Port port,
-                                               EvsaTix.Station.CStationTools.GenericStationTools tool,
+        public override void SetPortToolExternalTCMode(int iTc,
+                                               GenericStationTools tool,
                                                ToolExternalTCMode mode)
         {
-            this.CheckPortRange(port, this.NumPorts);
+            this.CheckPortRange((Port)iTc, this.NumPorts);
             CheckToolSupported(tool);
-            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].ExternalTCMode != mode)
+            if (_externalTcData[0].Mode != mode)
             {
-                this._sendFrame.WriteExternalTCMode(port, tool, mode);
-                this._sendFrame.ReadExternalTCMode(port, tool);
+                this._sendFrame.WriteExternalTCMode(iTc, tool, mode);
+                this._sendFrame.ReadExternalTCMode(iTc, tool);
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override int GetPortToolTimeToStop(EvsaTix.Station.Port port,
-                                        EvsaTix.Station.CStationTools.GenericStationTools tool)
+        public override int GetPortToolTimeToStop(Port port,
+                                        GenericStationTools tool)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].TimeToStop;
+            return this._portData[(int)port].ToolSettings[GetToolIndex(tool)].TimeToStop;
         }
 
-        public override void SetPortToolTimeToStop(EvsaTix.Station.Port port,
-                                          EvsaTix.Station.CStationTools.GenericStationTools tool,
+        public override void SetPortToolTimeToStop(Port port,
+                                          GenericStationTools tool,
                                           int value)
         {
             this.CheckPortRange(port, this.NumPorts);
@@ -592,23 +612,23 @@ namespace StationsMILEVIA
             {
                 this.ThrowExceptionTimeRange();
             }
-            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].TimeToStop != value)
+            if (this._portData[(int)port].ToolSettings[GetToolIndex(tool)].TimeToStop != value)
             {
                 this._sendFrame.WriteTimeToStop(port, tool, value);
                 this._sendFrame.ReadTimeToStop(port, tool);
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override CTemperature GetPortToolAdjustTemp(EvsaTix.Station.Port port, GenericStationTools tool)
+        public override CTemperature GetPortToolAdjustTemp(Port port, GenericStationTools tool)
         {
             CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return new CTemperature(_portData[(int)port].ToolSettings[getToolIndex(tool)].AdjustTemp.UTI);
+            return new CTemperature(_portData[(int)port].ToolSettings[GetToolIndex(tool)].AdjustTemp.UTI);
         }
 
-        public override void SetPortToolAdjustTemp(EvsaTix.Station.Port port,
-                                                   EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                   EvsaTix.Units.CTemperature temperature)
+        public override void SetPortToolAdjustTemp(Port port,
+                                                   GenericStationTools tool,
+                                                   CTemperature temperature)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
@@ -618,7 +638,7 @@ namespace StationsMILEVIA
             {
                 this.ThrowExceptionTemperatureRange();
             }
-            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].AdjustTemp.UTI != temperature.UTI)
+            if (this._portData[(int)port].ToolSettings[GetToolIndex(tool)].AdjustTemp.UTI != temperature.UTI)
             {
                 this._sendFrame.WriteAjustTemp(port, tool, temperature);
                 this._sendFrame.ReadAjustTemp(port, tool);
@@ -626,40 +646,40 @@ namespace StationsMILEVIA
             }
         }
 
-        public override EvsaTix.Station.CToolStartMode GetPortToolStartMode(EvsaTix.Station.Port port,
-                                                                      EvsaTix.Station.CStationTools.GenericStationTools tool)
+        public override CToolStartMode GetPortToolStartMode(Port port,
+                                                                      GenericStationTools tool)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].StartMode;
+            return this._portData[(int)port].ToolSettings[GetToolIndex(tool)].StartMode;
         }
-        public override void SetPortToolStartMode(EvsaTix.Station.Port port,
-                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                  EvsaTix.Station.CToolStartMode value)
+        public override void SetPortToolStartMode(Port port,
+                                                  GenericStationTools tool,
+                                                  CToolStartMode value)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
             // The comparison is by reference, so a new CToolStartMode instance always causes a
             // write.
-            if (!object.ReferenceEquals(this._portData[(int)port].ToolSettings[getToolIndex(tool)].StartMode, value))
+            if (!object.ReferenceEquals(this._portData[(int)port].ToolSettings[GetToolIndex(tool)].StartMode, value))
             {
                 this._sendFrame.WriteStartMode(port, tool, value);
                 this._sendFrame.ReadStartMode(port, tool);
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override OnOff GetPortToolProfileMode(EvsaTix.Station.Port port,
-                                            EvsaTix.Station.CStationTools.GenericStationTools tool)
+        public override OnOff GetPortToolProfileMode(Port port,
+                                            GenericStationTools tool)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
-            return this._portData[(int)port].ToolSettings[getToolIndex(tool)].ProfileMode;
+            return this._portData[(int)port].ToolSettings[GetToolIndex(tool)].ProfileMode;
         }
 
         /// <summary>
         /// Unlike the per-tool variant, this always sends the frame, even if nothing changed.
         /// </summary>
-        public override void SetPortProfileMode(EvsaTix.Station.Port port, EvsaTix.General.OnOff onoff)
+        public override void SetPortProfileMode(Port port, OnOff onoff)
         {
             this.CheckPortRange(port, this.NumPorts);
             this._sendFrame.WriteProfileMode(port, onoff);
@@ -668,14 +688,14 @@ namespace StationsMILEVIA
 
         }
 
-        public override void SetPortToolProfileMode(EvsaTix.Station.Port port,
-                                                  EvsaTix.Station.CStationTools.GenericStationTools tool,
-                                                  EvsaTix.General.OnOff onoff)
+        public override void SetPortToolProfileMode(Port port,
+                                                  GenericStationTools tool,
+                                                  OnOff onoff)
         {
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
             // The tool is only used for the cache comparison; the frame itself is per port.
-            if (this._portData[(int)port].ToolSettings[getToolIndex(tool)].ProfileMode != onoff)
+            if (this._portData[(int)port].ToolSettings[GetToolIndex(tool)].ProfileMode != onoff)
             {
                 this._sendFrame.WriteProfileMode(port, onoff);
                 this._sendFrame.ReadProfileMode(port);
@@ -683,18 +703,19 @@ namespace StationsMILEVIA
             }
 
         }
-        public override EvsaTix.Station.ControlModeConnection GetControlMode()
+        public override ControlModeConnection GetControlMode()
         {
             return this._stationData.Status.ControlMode;
         }
         /// <summary>
-        /// An empty string is passed with the mode.
+        /// The frame carries ":C" or ":M" only, as in the other current stations (the old
+        /// machine-name argument, sent empty here, is gone).
         /// </summary>
-        public override void SetControlMode(EvsaTix.Station.ControlModeConnection mode)
+        public override void SetControlMode(ControlModeConnection mode)
         {
             if (this._stationData.Status.ControlMode != mode)
             {
-                this._sendFrame.WriteConnectStatus(mode,"");
+                this._sendFrame.WriteConnectStatus(mode);
                 this._sendFrame.ReadConnectStatus();
                 this.WaitQueryTransaction(this.SetTransaction());
             }
@@ -704,7 +725,7 @@ namespace StationsMILEVIA
         {
             return this._stationData.Status.RemoteMode;
         }
-        public override void SetRemoteMode(EvsaTix.General.OnOff _OnOff)
+        public override void SetRemoteMode(OnOff _OnOff)
         {
             if (this._stationData.Status.RemoteMode != _OnOff)
             {
@@ -718,19 +739,19 @@ namespace StationsMILEVIA
         /// streaming on every port only when it is not already streaming, so several readers share
         /// one stream.
         /// </summary>
-        public override uint StartContinuousMode(EvsaTix.Station.CContinuousModeStatus continuousModeStatus)
+        public override uint StartContinuousMode(CContinuousModeStatus continuousModeStatus)
         {
             uint queueID;
             queueID = _continuousModeQueueList.NewQueue(continuousModeStatus,
-                                                        new DataMILEVIA.ContinuousModeQueue_HA());
-            if (this._stationData.Status.ContinuousModeStatus.speed == CContinuousModeStatus.SpeedContinuousMode.none)
+                                                        new ContinuousModeQueue_HA());
+            if (this._stationData.Status.ContinuousModeStatus.speed == CContinuousModeStatus.SpeedContinuousMode.OFF)
             {
                 CContinuousModeStatus contStatus = new CContinuousModeStatus();
                 // The port mask covers every port the station reports. For example, with two ports
                 // both bits are set.
                 contStatus.SetPortsFromCount(_portData.Length);
                 this._sendFrame.WriteContiMode(contStatus.GetByteFromPorts(), 
-                                              CContinuousModeStatus.SpeedContinuousMode.fast);
+                                              CContinuousModeStatus.SpeedContinuousMode.T_10mS);
                 this._sendFrame.ReadContiMode();
                 this.WaitQueryTransaction(this.SetTransaction());
             }
@@ -748,7 +769,7 @@ namespace StationsMILEVIA
                 CContinuousModeStatus contStatus = new CContinuousModeStatus();
                 contStatus.SetPortsFromCount(_portData.Length);
                 this._sendFrame.WriteContiMode(contStatus.GetByteFromPorts(),
-                                                  CContinuousModeStatus.SpeedContinuousMode.none);
+                                                  CContinuousModeStatus.SpeedContinuousMode.OFF);
                 this._sendFrame.ReadContiMode();
                 this.WaitQueryTransaction(this.SetTransaction());
             }
@@ -861,7 +882,7 @@ namespace StationsMILEVIA
         /// </summary>
         public override void SetNewStationUUID()
         {
-            ClsStationUID _stationUID = new ClsStationUID();
+            UuidGenerator _stationUID = new UuidGenerator();
             _stationUID.NewGUIDS();
             this._sendFrame.WriteDeviceUID(_stationUID.StationData);
             this._sendFrame.ReadDeviceUID();
@@ -899,15 +920,15 @@ namespace StationsMILEVIA
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override EvsaTix.Units.CTemperature GetStationMaxTemp()
+        public override CTemperature GetStationMaxTemp()
         {
-            return new EvsaTix.Units.CTemperature(_stationData.Settings.MaxTemp.UTI);
+            return new CTemperature(_stationData.Settings.MaxTemp.UTI);
         }
 
-        public override void SetStationMaxTemp(EvsaTix.Units.CTemperature temperature)
+        public override void SetStationMaxTemp(CTemperature temperature)
         {
-            EvsaTix.Units.CTemperature maxTemp = this.Features_MaxTemp();
-            EvsaTix.Units.CTemperature minTemp = this.Features_MinTemp();
+            CTemperature maxTemp = this.Features_MaxTemp();
+            CTemperature minTemp = this.Features_MinTemp();
             // Station limits are checked against the feature limits, not against the current
             // station limits.
             if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
@@ -926,15 +947,15 @@ namespace StationsMILEVIA
                 }
             }
         }
-        public override EvsaTix.Units.CTemperature GetStationMinTemp()
+        public override CTemperature GetStationMinTemp()
         {
-            return new EvsaTix.Units.CTemperature(_stationData.Settings.MinTemp.UTI);
+            return new CTemperature(_stationData.Settings.MinTemp.UTI);
         }
 
-        public override void SetStationMinTemp(EvsaTix.Units.CTemperature temperature)
+        public override void SetStationMinTemp(CTemperature temperature)
         {
-            EvsaTix.Units.CTemperature maxTemp = this.Features_MaxTemp();
-            EvsaTix.Units.CTemperature minTemp = this.Features_MinTemp();
+            CTemperature maxTemp = this.Features_MaxTemp();
+            CTemperature minTemp = this.Features_MinTemp();
             if ((temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI) &&
                 temperature.UTI != 65535)
             {
@@ -1005,14 +1026,14 @@ namespace StationsMILEVIA
 
         //*****************************************
         //External Temperatures
-        public override EvsaTix.Units.CTemperature GetStationMaxExtTemp()
+        public override CTemperature GetStationMaxExtTemp()
         {
-            return new EvsaTix.Units.CTemperature(_stationData.Settings.MaxExtTemp.UTI);
+            return new CTemperature(_stationData.Settings.MaxExtTemp.UTI);
         }
-        public override void SetStationMaxExtTemp(EvsaTix.Units.CTemperature temperature)
+        public override void SetStationMaxExtTemp(CTemperature temperature)
         {
-            EvsaTix.Units.CTemperature maxTemp = _stationData.Info.Features.ExtTCMaxTemp;
-            EvsaTix.Units.CTemperature minTemp = _stationData.Info.Features.ExtTCMinTemp;
+            CTemperature maxTemp = _stationData.Info.Features.ExtTCMaxTemp;
+            CTemperature minTemp = _stationData.Info.Features.ExtTCMinTemp;
             // External limits are checked against the ExtTC feature range, and 65535 is not
             // exempted here.
             if (temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI)
@@ -1030,15 +1051,15 @@ namespace StationsMILEVIA
             }
         }
 
-        public override EvsaTix.Units.CTemperature GetStationMinExtTemp()
+        public override CTemperature GetStationMinExtTemp()
         {
-            return new EvsaTix.Units.CTemperature(_stationData.Settings.MinExtTemp.UTI);
+            return new CTemperature(_stationData.Settings.MinExtTemp.UTI);
         }
 
-        public override void SetStationMinExtTemp(EvsaTix.Units.CTemperature temperature)
+        public override void SetStationMinExtTemp(CTemperature temperature)
         {
-            EvsaTix.Units.CTemperature maxTemp = _stationData.Info.Features.ExtTCMaxTemp;
-            EvsaTix.Units.CTemperature minTemp = _stationData.Info.Features.ExtTCMinTemp;
+            CTemperature maxTemp = _stationData.Info.Features.ExtTCMaxTemp;
+            CTemperature minTemp = _stationData.Info.Features.ExtTCMinTemp;
             if (temperature.UTI > maxTemp.UTI || temperature.UTI < minTemp.UTI)
             {
                 this.ThrowExceptionTemperatureRange();
@@ -1054,12 +1075,12 @@ namespace StationsMILEVIA
             }
         }
         //*****************************************
-        public override EvsaTix.Units.CTemperature.TemperatureUnit GetStationTempUnits()
+        public override CTemperature.TemperatureUnit GetStationTempUnits()
         {
             return _stationData.Settings.Unit;
         }
 
-        public override void SetStationTempUnits(EvsaTix.Units.CTemperature.TemperatureUnit units)
+        public override void SetStationTempUnits(CTemperature.TemperatureUnit units)
         {
 
             if (this._stationData.Settings.Unit != units)
@@ -1074,7 +1095,7 @@ namespace StationsMILEVIA
             return _stationData.Settings.Beep;
         }
 
-        public override void SetStationBeep(EvsaTix.General.OnOff beep)
+        public override void SetStationBeep(OnOff beep)
         {
             if (this._stationData.Settings.Beep != beep)
             {
@@ -1083,27 +1104,27 @@ namespace StationsMILEVIA
                 this.WaitQueryTransaction(this.SetTransaction());
             }
         }
-        public override int GetPortToolPluggedMinutes(EvsaTix.Station.Port port)
+        public override int GetPortToolPluggedMinutes(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].Counters.ContPlugMinutes;
         }
-        public override int GetPortToolWorkMinutes(EvsaTix.Station.Port port)
+        public override int GetPortToolWorkMinutes(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].Counters.ContWorkMinutes;
         }
-        public override int GetPortToolIdleMinutes(EvsaTix.Station.Port port)
+        public override int GetPortToolIdleMinutes(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].Counters.ContIdleMinutes;
         }
-        public override int GetPortToolWorkCycles(EvsaTix.Station.Port port)
+        public override int GetPortToolWorkCycles(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].Counters.ContWorkCycles;
         }
-        public override int GetPortToolSuctionCycles(EvsaTix.Station.Port port)
+        public override int GetPortToolSuctionCycles(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].Counters.ContSuctionCycles;
@@ -1117,38 +1138,38 @@ namespace StationsMILEVIA
             int[] newMinuts = new int[4];
             for (int i = 0; i <= NumPorts - 1; i++)
             {
-                _sendFrame.WriteWorkTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
-                _sendFrame.WritePlugTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
-                _sendFrame.WriteWorkCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
-                _sendFrame.WriteSuctionCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS, newMinuts[i]);
-                _sendFrame.ReadPlugTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
-                _sendFrame.ReadWorkTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
-                _sendFrame.ReadWorkCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
-                _sendFrame.ReadSuctionCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTERS);
+                _sendFrame.WriteWorkTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER, newMinuts[i]);
+                _sendFrame.WritePlugTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER, newMinuts[i]);
+                _sendFrame.WriteWorkCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER, newMinuts[i]);
+                _sendFrame.WriteSuctionCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER, newMinuts[i]);
+                _sendFrame.ReadPlugTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER);
+                _sendFrame.ReadWorkTime((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER);
+                _sendFrame.ReadWorkCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER);
+                _sendFrame.ReadSuctionCycles((Port)i, CountersData.CounterTypes.GLOBAL_COUNTER);
                 WaitQueryTransaction(SetTransaction());
             }
         }
-        public override int GetPortToolPluggedMinutesPartial(EvsaTix.Station.Port port)
+        public override int GetPortToolPluggedMinutesPartial(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].PartialCounters.ContPlugMinutes;
         }
-        public override int GetPortToolWorkMinutesPartial(EvsaTix.Station.Port port)
+        public override int GetPortToolWorkMinutesPartial(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].PartialCounters.ContWorkMinutes;
         }
-        public override int GetPortToolIdleMinutesPartial(EvsaTix.Station.Port port)
+        public override int GetPortToolIdleMinutesPartial(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].PartialCounters.ContIdleMinutes;
         }
-        public override int GetPortToolWorkCyclesPartial(EvsaTix.Station.Port port)
+        public override int GetPortToolWorkCyclesPartial(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].PartialCounters.ContWorkCycles;
         }
-        public override int GetPortToolSuctionCyclesPartial(EvsaTix.Station.Port port)
+        public override int GetPortToolSuctionCyclesPartial(Port port)
         {
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].PartialCounters.ContSuctionCycles;
@@ -1156,18 +1177,18 @@ namespace StationsMILEVIA
         /// <summary>
         /// Zeroes the four partial counters of one port in one transaction, then reads them back.
         /// </summary>
-        public override void ResetStationCountersPartial(EvsaTix.Station.Port port)
+        public override void ResetStationCountersPartial(Port port)
         {
             CheckPortRange(port, NumPorts);
             // The writes are queued before the reads so the read-backs report the zeroed values.
-            _sendFrame.WriteWorkTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
-            _sendFrame.WritePlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
-            _sendFrame.WriteWorkCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
-            _sendFrame.WriteSuctionCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS, 0);
-            _sendFrame.ReadPlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
-            _sendFrame.ReadWorkTime(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
-            _sendFrame.ReadWorkCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
-            _sendFrame.ReadSuctionCycles(port, CountersData.CounterTypes.PARTIAL_COUNTERS);
+            _sendFrame.WriteWorkTime(port, CountersData.CounterTypes.PARTIAL_COUNTER, 0);
+            _sendFrame.WritePlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTER, 0);
+            _sendFrame.WriteWorkCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER, 0);
+            _sendFrame.WriteSuctionCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER, 0);
+            _sendFrame.ReadPlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTER);
+            _sendFrame.ReadWorkTime(port, CountersData.CounterTypes.PARTIAL_COUNTER);
+            _sendFrame.ReadWorkCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER);
+            _sendFrame.ReadSuctionCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER);
             WaitQueryTransaction(SetTransaction());
             
         }
@@ -1193,7 +1214,7 @@ namespace StationsMILEVIA
                 _stationData.Settings.Robot.StopBits != robotData.StopBits ||
                 _stationData.Settings.Robot.Parity != robotData.Parity)
             {
-                if(_stationData.Settings.Robot.Status == OnOff.Off)
+                if(_stationData.Settings.Robot.Status == OnOff._OFF)
                 {
                     _sendFrame.WriteRobotConfiguration(robotData);
                     _sendFrame.ReadRobotConfiguration();
@@ -1356,9 +1377,9 @@ namespace StationsMILEVIA
         /// Marks an acknowledgement point after the queued frames. The returned ID is what
         /// WaitQueryTransaction blocks on.
         /// </summary>
-        public override uint SetTransaction()
+        public override uint SetTransaction(StationFrame.Priority priority = StationFrame.Priority.Hight)
         {
-            return _sendFrame.MarkACK();
+            return _sendFrame.MarkACK(priority);
         }
         /// <summary>
         /// On a lost connection the files manager is disposed and set to null before listeners are
@@ -1375,15 +1396,16 @@ namespace StationsMILEVIA
         }
 
         /// <summary>
-        /// Throws if the station lacks FirmwareUpdate. Publishes "updateinprogress On" before
+        /// Throws if the station lacks FirmwareUpdate. Publishes update_in_progress true before
         /// starting. The updater is created once and reused, so its event handlers are attached
         /// only on the first update.
         /// </summary>
         public override void UpdateMicrosFirmware(string softwareVersion, string model, byte[] firmware)
         {
             CheckFeature(_stationData.Info.Features.FirmwareUpdate);
-            StationMessageMonitor.GetInstance().StationMessage
-                (string.Format("station/{0}/status/updateinprogress/{1}", UUID, OnOff.On));
+            var stationEvent = new StationEvent() { StationId = UUID };
+            stationEvent.Events.Add(("update_in_progress", true));
+            StationMessageMonitor.GetInstance().Send(stationEvent);
             // Resets the last reported progress so the first progress event of this update is
             // always published.
             _updateProgressLatValue = 0;
@@ -1397,14 +1419,15 @@ namespace StationsMILEVIA
                                           _stationData.Info.Protocol, model, firmware);
         }
         /// <summary>
-        /// Listeners are told first, then "updateinprogress Off" is published for the UUID the
+        /// Listeners are told first, then update_in_progress false is published for the UUID the
         /// updater reports.
         /// </summary>
         private void Event_UpdateMicroFirmwareFinished(string _UUID)
         {
             this.UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
-            StationMessageMonitor.GetInstance().StationMessage
-                (string.Format("station/{0}/status/updateinprogress/{1}", _UUID, OnOff.Off));
+            var stationEvent = new StationEvent() { StationId = _UUID };
+            stationEvent.Events.Add(("update_in_progress", false));
+            StationMessageMonitor.GetInstance().Send(stationEvent);
         }
 
         /// <summary>
@@ -1417,8 +1440,9 @@ namespace StationsMILEVIA
             if (progress != _updateProgressLatValue)
             {
                 _updateProgressLatValue = progress;
-                StationMessageMonitor.GetInstance().
-                    StationMessage(string.Format("station/{0}/status/updateprogressvalue/{1}", UUID, progress.ToString()));
+                var stationEvent = new StationEvent() { StationId = UUID };
+                stationEvent.Events.Add(("update_in_progress_value", progress));
+                StationMessageMonitor.GetInstance().Send(stationEvent);
             }
         }
         /// <summary>
@@ -1442,39 +1466,6 @@ namespace StationsMILEVIA
             }
 
             return progress;
-        }
-
-        /// <summary>
-        /// Tool slots are looked up on port 0 only, so every port is assumed to have the same tool
-        /// list. Returns -1 when the tool is not found.
-        /// </summary>
-        private int getToolIndex(GenericStationTools tool)
-        {
-            for (int i = 0; i < this._portData[0].ToolSettings.Length; i++)
-            {
-                if (this._portData[0].ToolSettings[i].Tool == tool)
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
-        private bool isToolSupported(GenericStationTools tool)
-        {
-            return getToolIndex(tool) != -1;
-        }
-
-        /// <summary>
-        /// Every tool-specific accessor calls this first. That keeps the -1 from getToolIndex from
-        /// ever being used as an array index.
-        /// </summary>
-        protected void CheckToolSupported(GenericStationTools tool)
-        {
-            if (!isToolSupported(tool))
-            {
-                this.ThrowExceptionToolNotSupported();
-            }
         }
 
         /// <summary>
