@@ -1,3 +1,4 @@
+using System;
 using LannoTia.IO.Ports;
 
 using System.Collections.Generic;
@@ -49,7 +50,12 @@ namespace SerialPortProviders
             }
         }
 
-        public int BytesToRead => _port.BytesToRead;
+        /// <summary>
+        /// Bytes already taken from the port by ReadByte and not yet handed out.
+        /// </summary>
+        private readonly Queue<byte> _received = new Queue<byte>();
+
+        public int BytesToRead => _received.Count + _port.BytesToRead;
 
         public int DataBits
         {
@@ -190,9 +196,20 @@ namespace SerialPortProviders
             _port.Open();
         }
 
+        /// <summary>
+        /// On Linux each read of the port costs about a millisecond, which a station's continuous
+        /// stream outruns when read a byte at a time, so one read takes every byte waiting.
+        /// </summary>
         public int ReadByte()
         {
-            return _port.ReadByte();
+            if (_received.Count == 0)
+            {
+                byte[] buffer = new byte[Math.Max(1, _port.BytesToRead)];
+                int count = _port.Read(buffer, 0, buffer.Length);
+                for (int i = 0; i < count; i++)
+                    _received.Enqueue(buffer[i]);
+            }
+            return _received.Dequeue();
         }
 
         /// <summary>

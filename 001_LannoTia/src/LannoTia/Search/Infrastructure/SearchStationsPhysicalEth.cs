@@ -223,6 +223,8 @@ namespace LannoTia.Search.Infrastructure
             };
 
             _tcpPort.DataReceived -= WinSockIn_DataReceived;
+            // The client now belongs to the station: the end of the search must not dispose it.
+            _tcpPort = null;
 
             NewConnection?.Invoke(_conectionConfiguration);
         }

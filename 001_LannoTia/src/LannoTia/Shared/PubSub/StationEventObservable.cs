@@ -1,13 +1,12 @@
 using LannoTia.Stations.Domain.Events;
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 
 namespace LannoTia.Shared.PubSub
 {
     /// <summary>
     /// Observer list for station events. Send hands each event to the observers subscribed at
-    /// that moment, on a background task, so a slow observer never blocks the sender.
+    /// that moment.
     /// </summary>
     internal class StationEventObservable : IObservable<StationEvent>
     {
@@ -25,8 +24,9 @@ namespace LannoTia.Shared.PubSub
         }
 
         /// <summary>
-        /// Senders reuse one event for several topics, clearing it in between, so the observers get
-        /// a copy taken now.
+        /// Delivers on the sender's thread, before Send returns: a sender may clear and reuse the
+        /// event afterwards, and Program sends "disconnection" just before it removes the station,
+        /// which MILEVIA_API must still hold when it filters the event.
         /// </summary>
         public void Send(StationEvent value)
         {
@@ -35,23 +35,13 @@ namespace LannoTia.Shared.PubSub
             {
                 observers = _observers.ToArray();
             }
-            var copy = new StationEvent
+            foreach (var observer in observers)
             {
-                StationControllerId = value.StationControllerId,
-                StationId = value.StationId,
-                StationExtTc = value.StationExtTc,
-                StationPort = value.StationPort,
-                StationTool = value.StationTool,
-                StationLevel = value.StationLevel
-            };
-            copy.Events.AddRange(value.Events);
-            Task.Run(() =>
-            {
-                foreach (var observer in observers)
-                {
-                    observer.OnNext(copy);
-                }
-            });
+                // An observer's failure stays with it, as it did when events went out on tasks;
+                // the sender is often a station's receive path.
+                try { observer.OnNext(value); }
+                catch (Exception) { }
+            }
         }
 
         private class Unsubscriber : IDisposable
