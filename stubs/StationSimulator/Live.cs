@@ -13,6 +13,7 @@ namespace StationSimulator
     {
         public byte Tool;                  // internal tool code, 0 = none
         public bool Stand = true;
+        public bool Extractor;             // SOLD: extractor flag of the status byte
         public double Temp = 225, Power, StandTime, SolderLeft, Energy, SolderTime;
         public int State;                  // 0 work, 1 sleep, 2 hibernation
         public double[] Tc = { 225, 225, 225, 225, 225, 225, 225, 225 };
@@ -150,6 +151,15 @@ namespace StationSimulator
             ps.Power += (target - ps.Power) * Math.Min(1, dt / 0.5);   // flow ‰
         }
 
+        /// <summary>CL: the door (read 0x38) opened or closed at the station; each opening counts.</summary>
+        public void Door(bool open)
+        {
+            if (Type != "CL") { Log("door: this station has none"); return; }
+            if (open && Get(0x38, new byte[0])[0] == 0) Count(0, "doorCyc", 1);
+            Put(0x38, new byte[0], W.B(open ? 1 : 0));
+            Log("door " + (open ? "open" : "closed"));
+        }
+
         private void Cleaner(int p, PortSim ps, double min)
         {
             Count(p, "plug", min);
@@ -162,10 +172,10 @@ namespace StationSimulator
         #endregion
 
         #region Live replies
-        private byte IronFlags01(PortSim ps) => (byte)((ps.State == 1 ? 1 : 0) | (ps.State == 2 ? 2 : 0));
+        private byte IronFlags01(PortSim ps) => (byte)((ps.State == 1 ? 1 : 0) | (ps.State == 2 ? 2 : 0) | (ps.Extractor ? 4 : 0));
 
         private byte IronFlags02(int p, PortSim ps, bool stream) =>
-            (byte)((ps.Stand ? 1 : 0) | (ps.State == 1 ? 2 : 0) | (ps.State == 2 ? 4 : 0)
+            (byte)((ps.Stand ? 1 : 0) | (ps.State == 1 ? 2 : 0) | (ps.State == 2 ? 4 : 0) | (ps.Extractor ? 8 : 0)
                    | (stream ? (ps.SolderLeft > 0 ? 0x40 : 0) : (Get(0x88, W.B(p))[0] != 0 ? 0x20 : 0)));
 
         private (int seconds, char mode) Future(int p, PortSim ps)

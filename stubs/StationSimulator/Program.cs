@@ -16,6 +16,8 @@
 //   stand on|off [port]        tool into / out of its stand (sleep and hibernation follow the delays)
 //   solder <seconds> [port]    take the tool out and solder: power rises, temperature dips
 //   tool <code>|none [port]    plug a tool (internal code, 2 = T245, HA 1 = JT) or unplug it
+//   extractor on|off [port]    SOLD: the tool's extractor (fume suction of the iron) on / off
+//   door open|closed           CL: the cleaner's door opened / closed at the station
 //   set <cmd> <hex>            change a value at the station, as the PC's write <cmd> <hex> would
 //                              (e.g. "set 51 4E0C00" = 350 °C on port 0); flags the change bits
 //   speedup <factor>           run sleep/hibernation delays and counters <factor> times faster
@@ -164,7 +166,9 @@ namespace StationSimulator
                         case "quit": case "exit": return false;
                         case "stand": sim.PortAt(Port(2)).Stand = w.Length > 1 && w[1] == "on"; sim.Log($"port {Port(2)}: tool {(sim.PortAt(Port(2)).Stand ? "in" : "out of")} the stand"); break;
                         case "solder": sim.StartSoldering(Port(2), double.Parse(w[1], CultureInfo.InvariantCulture)); break;
+                        case "extractor": sim.PortAt(Port(2)).Extractor = w.Length > 1 && w[1] == "on"; sim.Log($"port {Port(2)}: extractor {w[1]}"); break;
                         case "tool": sim.PortAt(Port(2)).Tool = w[1] == "none" ? (byte)0 : byte.Parse(w[1]); sim.Log($"port {Port(2)}: tool {w[1]}"); break;
+                        case "door": sim.Door(w.Length > 1 && w[1] == "open"); break;
                         case "set":
                             if (!sim.FrontPanelWrite(Convert.ToByte(w[1], 16), Convert.FromHexString(w.Length > 2 ? w[2] : "")))
                                 sim.Log($"set: {w[1]} is no write command of this station");

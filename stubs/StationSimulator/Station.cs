@@ -279,7 +279,8 @@ namespace StationSimulator
             if (_spec.Files && HandleFile(f, d)) return;
             if (f.Command == _spec.ResetParams && _spec.ResetParams != 0)
             {
-                _store.Keys.Where(k => !k.StartsWith(_spec.UidRead.ToString("X2"))).ToList().ForEach(k => _store.Remove(k));
+                // The UID and the continuous-mode setting (a link state, not a parameter) stay.
+                _store.Keys.Where(k => !k.StartsWith(_spec.UidRead.ToString("X2")) && !k.StartsWith(_spec.ContRead.ToString("X2"))).ToList().ForEach(k => _store.Remove(k));
                 Reply(f, new byte[0]);
                 return;
             }

@@ -108,7 +108,7 @@ namespace StationSimulator
                 R(0xBA, 0xB9, 0, 1, (s, k) => W.B(0)),                           // type of ground (write < read)
                 R(0xE9, 0xEA, 0, -1, null, 0xE0),                                // control mode over Ethernet
                 R(0xE7, 0xE8, 0, 23, (s, k) => s.EthernetSeed()),
-                R(0xF9, 0x00, 0, 1, (s, k) => W.B(0)),                           // peripheral count
+                R(0xF9, 0x00, 0, 1, (s, k) => W.B(1)),                           // peripheral count: one pedal
                 R(0xFA, 0xFB, 1, 31, (s, k) => W.Cat(W.Txt("01SIM1" + "20260101000000" + "PD00SLPS00"), k)),
                 R(0xFC, 0x00, 1, 3, (s, k) => W.Cat(W.B(0, 'C'), k)),
             };

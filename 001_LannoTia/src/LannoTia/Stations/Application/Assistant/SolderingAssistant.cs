@@ -53,8 +53,9 @@ namespace LannoTia.Stations.Application.Assistant
             }
             _unsubscriber = StationMessageMonitor.GetInstance().Subscribe(this);
 
-            // The analysis loop runs on a pool thread until Dispose clears the flag.
-            Task.Run(() => { Do_SolderingAnalysis(); });
+            // The analysis loop runs on a thread of its own (not a pool thread, which it would hold
+            // for the station's lifetime) until Dispose clears the flag.
+            Task.Factory.StartNew(Do_SolderingAnalysis, TaskCreationOptions.LongRunning);
         }
         #endregion
 

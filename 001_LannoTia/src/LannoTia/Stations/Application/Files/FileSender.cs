@@ -152,7 +152,11 @@ namespace LannoTia.Stations.Application.Files
             _progress = 0;
 
             _sendFrame.WriteFile_Start(name, _writeData.Length, StationFrame.Priority.Hight);
-            return WaitProcessFile();
+            bool sent = WaitProcessFile();
+            // Progress belongs to the transfer in flight: a caller counting several files must
+            // not see this one's bytes again under the next file's number.
+            _progress = 0;
+            return sent;
         }
 
         private void Event_ResponseStartWritingFile(bool bACK)
@@ -199,7 +203,8 @@ namespace LannoTia.Stations.Application.Files
             {
                 // A file whose length is an exact multiple of 128 also reaches 0 here on the
                 // following sequence. An empty file goes straight to the end frame at sequence 0.
-                length = _writeData.Length - LENGTH_FILE * _sequenceProfileManaging;
+                // Past the last block the difference is negative; it counts as 0.
+                length = Math.Max(0, _writeData.Length - LENGTH_FILE * _sequenceProfileManaging);
             }
 
             // _progress counts bytes handed to blocks so far. It ends equal to the file length,

@@ -26,6 +26,8 @@ namespace LannoTia.Stations.Application.Stations
         private readonly CUpdateFirmwareBoot _uBoot = new CUpdateFirmwareBoot();
 
         protected bool _threadMaintenanceConnectionAlive = true;
+        private readonly Task _maintenance;
+        private volatile bool _updating;
 
         /// <summary>
         /// The base class is given null for both of its arguments. The UUID combines port name,
@@ -49,7 +51,7 @@ namespace LannoTia.Stations.Application.Stations
             _stationData.Info.UUID = newSerialPort.PortName + "_" + SoftwareVersion + "_" + HardwareVersion;
 
 
-            _ = Task.Run(() => { MaintenanceConnectionProcess(); });
+            _maintenance = Task.Run(() => { MaintenanceConnectionProcess(); });
         }
 
         public override void Dispose()
@@ -83,8 +85,12 @@ namespace LannoTia.Stations.Application.Stations
             return _stationData.Info.Features;
         }
 
+        /// <summary>
+        /// Returns at once with IsUpdating already true; the update runs on a task.
+        /// </summary>
         public override void UpdateMicrosFirmware(string softwareVersion, string model, byte[] firmware)
         {
+            _updating = true;
             _ = Task.Run(() => { UpdateMicrosFirmwareProcess(softwareVersion, firmware); });
         }
 
@@ -94,12 +100,14 @@ namespace LannoTia.Stations.Application.Stations
             evt.Events.Add(("update_in_progress", true));
             StationMessageMonitor.GetInstance().Send(evt);                
 
-            // Polling stops before the update begins so that version reads do not share the serial
-            // port with the firmware transfer. The flag is never set back to true, so polling
-            // stays off after the update.
+            // Polling stops, and its last read ends, before the update begins so that version
+            // reads do not share the serial port with the firmware transfer. The flag is never set
+            // back to true, so polling stays off after the update.
             _threadMaintenanceConnectionAlive = false;
+            _maintenance.Wait();
 
             _uBoot.UpdateFirmware(_serialPort, softwareVersion, _stationData.Info.Version_Hardware, firmware);
+            _updating = false;
 
             evt.Events.Clear();
             evt.Events.Add(("update_in_progress", false));
@@ -110,7 +118,7 @@ namespace LannoTia.Stations.Application.Stations
 
         public override bool IsUpdating()
         {
-            return _uBoot.IsUpdating;
+            return _updating;
         }
 
         public override int GetUpdaterPogress()

@@ -365,7 +365,7 @@ namespace LannoTia.Stations.Application.Stations
             CheckPortRange(port, NumPorts);
             return _portData[(int)port].PartialCounters.ContDoorOpenCycles;
         }
-        internal void ResetStationCountersPartial()
+        public override void ResetStationCountersPartial(Port port)
         {
             // Same as the global reset but for the partial counters, which the *Partial getters
             // read.
@@ -421,13 +421,13 @@ namespace LannoTia.Stations.Application.Stations
 
         private void Event_UpdateMicroFirmwareFinished(string _UUID)
         {
-            // The finished event is raised before the "update_in_progress" false message, so
-            // listeners of both see the completion callback first.
-            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
-
+            // "update_in_progress" false goes out before the finished event, which drops the
+            // station: MILEVIA_API passes on events of stations it holds only.
             var stationEvent = new StationEvent() { StationId = _UUID };
             stationEvent.Events.Add(("update_in_progress", false));
             StationMessageMonitor.GetInstance().Send(stationEvent);
+
+            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
         }
 
         private void Event_UpdateProgressChanged(int progress)

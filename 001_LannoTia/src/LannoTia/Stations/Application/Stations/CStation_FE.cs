@@ -927,10 +927,12 @@ namespace LannoTia.Stations.Application.Stations
 
         private void Event_UpdateMicroFirmwareFinished(string _UUID)
         {
-            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
+            // Sent before the finished event drops the station (MILEVIA_API passes on events of
+            // stations it holds only).
             StationEvent stationMessage = new StationEvent() { StationId = _UUID };
             stationMessage.Events.Add(("update_in_progress", false));
             StationMessageMonitor.GetInstance().Send(stationMessage);
+            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
         }
 
         private void Event_UpdateProgressChanged(int progress)

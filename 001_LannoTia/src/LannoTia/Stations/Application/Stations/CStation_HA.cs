@@ -577,8 +577,11 @@ namespace LannoTia.Stations.Application.Stations
         {
             this.CheckPortRange((Port)iTc, this.NumPorts);
             CheckToolSupported(tool);
-            return _externalTcData[0].Mode;
+            return ToolExternalTcMode(iTc, tool);
         }
+
+        private ToolExternalTCMode ToolExternalTcMode(int iTc, GenericStationTools tool) =>
+            ((ReceiveFrame02_HA)_receiveFrame).ToolExternalTcMode.GetValueOrDefault((iTc, GetToolIndex(tool)), _externalTcData[0].Mode);
 
         public override void SetPortToolExternalTCMode(int iTc,
                                                GenericStationTools tool,
@@ -586,7 +589,7 @@ namespace LannoTia.Stations.Application.Stations
         {
             this.CheckPortRange((Port)iTc, this.NumPorts);
             CheckToolSupported(tool);
-            if (_externalTcData[0].Mode != mode)
+            if (ToolExternalTcMode(iTc, tool) != mode)
             {
                 this._sendFrame.WriteExternalTCMode(iTc, tool, mode);
                 this._sendFrame.ReadExternalTCMode(iTc, tool);
@@ -853,6 +856,18 @@ namespace LannoTia.Stations.Application.Stations
         public override int NumPorts
         {
             get { return _portData.Length; }
+        }
+        /// <summary>The external TC read (ReceiveFrame02_HA keeps it at _externalTcData[0]).</summary>
+        public override int NumExtTc => _externalTcData.Length;
+        public override bool GetExternalTcIsconnected(int iTc)
+        {
+            CheckPortRange((Port)iTc, NumExtTc);
+            return _externalTcData[iTc].IsConnected;
+        }
+        public override CTemperature GetActualExternalTCTemp(byte TCchannel)
+        {
+            CheckPortRange((Port)TCchannel, NumExtTc);
+            return new CTemperature(_externalTcData[TCchannel].TC_Temp.UTI);
         }
 
         public override string GetStationName()
@@ -1419,15 +1434,16 @@ namespace LannoTia.Stations.Application.Stations
                                           _stationData.Info.Protocol, model, firmware);
         }
         /// <summary>
-        /// Listeners are told first, then update_in_progress false is published for the UUID the
-        /// updater reports.
+        /// update_in_progress false is published for the UUID the updater reports, then listeners
+        /// are told. That drops the station, and MILEVIA_API passes on events of the stations it
+        /// holds only.
         /// </summary>
         private void Event_UpdateMicroFirmwareFinished(string _UUID)
         {
-            this.UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
             var stationEvent = new StationEvent() { StationId = _UUID };
             stationEvent.Events.Add(("update_in_progress", false));
             StationMessageMonitor.GetInstance().Send(stationEvent);
+            this.UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
         }
 
         /// <summary>

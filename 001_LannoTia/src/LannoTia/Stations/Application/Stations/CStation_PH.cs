@@ -1045,19 +1045,19 @@ namespace LannoTia.Stations.Application.Stations
         }
 
         /// <summary>
-        /// This raises the finished event first, then sends update_in_progress false to the
-        /// monitor.
+        /// This sends update_in_progress false to the monitor, then raises the finished event,
+        /// which drops the station (MILEVIA_API passes on events of stations it holds only).
         /// </summary>
         void Event_UpdateMicroFirmwareFinished(string _UUID)
         {
-            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
-
             var stationEvent = new Domain.Events.StationEvent()
             {
                 StationId = _UUID
             };
             stationEvent.Events.Add(new ValueTuple<string, dynamic>("update_in_progress", false));
             Application.Events.StationMessageMonitor.GetInstance().Send(stationEvent);
+
+            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
         }
 
         void Event_UpdateProgressChanged(int progress)

@@ -693,10 +693,9 @@ namespace LannoTia.Stations.Application.Stations
             int toolIndex = GetToolIndex(tool);
             if (this._commandProtocol == Protocol.Protocol_01)
             {
-                // Protocol 01 encodes "disabled" as NO_SLEEP, so a set delay means the timer is
-                // enabled.
-                if (_portData[(int)port].ToolSettings[toolIndex].SleepTime != ToolTimeSleep.NO_SLEEP)
-                    enabled = OnOff._ON;
+                // Protocol 01 sends "disabled" as NO_SLEEP; the receiver keeps the last delay and
+                // clears the enable flag, so the flag is what tells.
+                enabled = _portData[(int)port].ToolSettings[toolIndex].SleepTimeOnOff;
             }
             else if(this._commandProtocol == Protocol.Protocol_02)
             {
@@ -739,9 +738,8 @@ namespace LannoTia.Stations.Application.Stations
             if (this._commandProtocol == Protocol.Protocol_01)
             {
                 // Under protocol 01, a write is sent only when the requested state differs from
-                // the cached one: NO_SLEEP while ON is requested, or a delay while OFF is
-                // requested. Enabling sets MINUTE_0.
-                if ((this._portData[(int)port].ToolSettings[toolIndex].SleepTime == ToolTimeSleep.NO_SLEEP) == (_onoff == OnOff._ON))
+                // the cached enable flag. Disabling writes NO_SLEEP, enabling sets MINUTE_0.
+                if (this._portData[(int)port].ToolSettings[toolIndex].SleepTimeOnOff != _onoff)
                 {
                     _sendFrame_01.WriteSleepDelay(port, tool, (_onoff == OnOff._OFF) ? ToolTimeSleep.NO_SLEEP : ToolTimeSleep.MINUTE_0);
                     _sendFrame_01.ReadSleepDelay(port, tool);
@@ -811,8 +809,7 @@ namespace LannoTia.Stations.Application.Stations
             int toolIndex = GetToolIndex(tool);
             if (this._commandProtocol == Protocol.Protocol_01)
                 {
-                    if (_portData[(int)port].ToolSettings[toolIndex].HiberTime != ToolTimeHibernation.NO_HIBERNATION)
-                        enabled = OnOff._ON;
+                    enabled = _portData[(int)port].ToolSettings[toolIndex].HiberTimeOnOff;
                 }
                 else if (this._commandProtocol == Protocol.Protocol_02)
                 {
@@ -853,9 +850,8 @@ namespace LannoTia.Stations.Application.Stations
             int toolIndex = GetToolIndex(tool);
             if (_commandProtocol == Protocol.Protocol_01)
             {
-                // This is the same test as for sleep. Enabling hibernation from NO_HIBERNATION
-                // sets MINUTE_30.
-                if ((this._portData[(int)port].ToolSettings[toolIndex].HiberTime == ToolTimeHibernation.NO_HIBERNATION) == (onoff == OnOff._ON))
+                // This is the same test as for sleep. Enabling hibernation sets MINUTE_30.
+                if (this._portData[(int)port].ToolSettings[toolIndex].HiberTimeOnOff != onoff)
                 {
                     _sendFrame_01.WriteHiberDelay(port, tool, (onoff == OnOff._OFF) ? ToolTimeHibernation.NO_HIBERNATION : ToolTimeHibernation.MINUTE_30);
                     _sendFrame_01.ReadHiberDelay(port, tool);
@@ -1643,6 +1639,12 @@ namespace LannoTia.Stations.Application.Stations
                     ((SendFrame02_k20_SOLD)_sendFrame_02).WritePlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTER, 0);
                     ((SendFrame02_k20_SOLD)_sendFrame_02).WriteSleepCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER, 0);
                     ((SendFrame02_k20_SOLD)_sendFrame_02).WriteDesoldCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER, 0);
+                    // k20 has no idle write (the idle counter is read-only); the others are read
+                    // back, so the partial counters show the reset at once.
+                    var k20 = (SendFrame02_k20_SOLD)_sendFrame_02;
+                    k20.ReadPlugTime(port, CountersData.CounterTypes.PARTIAL_COUNTER); k20.ReadWorkTime(port, CountersData.CounterTypes.PARTIAL_COUNTER);
+                    k20.ReadSleepTime(port, CountersData.CounterTypes.PARTIAL_COUNTER); k20.ReadHiberTime(port, CountersData.CounterTypes.PARTIAL_COUNTER);
+                    k20.ReadSleepCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER); k20.ReadDesoldCycles(port, CountersData.CounterTypes.PARTIAL_COUNTER);
                 }
             }
 
@@ -1971,7 +1973,7 @@ namespace LannoTia.Stations.Application.Stations
         public override void SetPeripheralConfiguration(int peripheralID, CPeripheralData peripheralData)
         {
             // The check uses peripheralData.ID, while the frame is sent with peripheralID.
-            if (_stationData.Peripherals.Count < peripheralData.ID)
+            if (_stationData.Peripherals.Count <= peripheralData.ID)
                 ThrowExceptionPeripheralNotFound();
 
             if (_commandProtocol == Protocol.Protocol_02)
@@ -2064,6 +2066,15 @@ namespace LannoTia.Stations.Application.Stations
 
         private void OnReceivedHandshake()
         {
+            // A protocol 02 station that announces itself again (reboot, link lost) has its
+            // stream off: it is switched on again for the open queues (the assistant's at least).
+            if (_sendFrame_02 != null && _continuousModeQueueList.QueueCount() > 0)
+            {
+                CContinuousModeStatus c = new CContinuousModeStatus();
+                c.SetPortsFromCount(_portData.Length);
+                _sendFrame_02.WriteContiMode(c.GetByteFromPorts(), CContinuousModeStatus.SpeedContinuousMode.T_10mS);
+                _sendFrame_02.ReadContiMode();
+            }
             // After a handshake, CONTROL mode is written again so that it survives a reconnection.
             if (_stationData.Status.ControlMode == Domain.Station.ControlModeConnection.CONTROL)
                 SetControlMode(Domain.Station.ControlModeConnection.CONTROL);
@@ -2100,8 +2111,8 @@ namespace LannoTia.Stations.Application.Stations
 
             if (_commandProtocol == Protocol.Protocol_02)
             {
-                // The file-based path reuses the station's file sender and adds no finished
-                // handler, so no "update_in_progress false" is sent on that path.
+                // The file-based path reuses the station's file sender. It ends like the others,
+                // with "update_in_progress false" and the finished event.
                 if (_stationData.Info.Features.FirmwareUpdateWithFile)
                 {
                     if (_updateFirmwareFile == null)
@@ -2110,6 +2121,7 @@ namespace LannoTia.Stations.Application.Stations
                         // derives from ReceiveFrame02_SOLD.
                         _updateFirmwareFile = new CUpdateFirmwareFile(_filesManager, (ReceiveFrame02_SOLD)_receiveFrame, _sendFrame_02);
                         _updateFirmwareFile.ProgressChanged += Event_UpdateProgressChanged;
+                        _updateFirmwareFile.UpdateFinished += () => Event_UpdateMicroFirmwareFinished(UUID);
                     }
                     _updateFirmwareFile.UpdateFirmware(softwareVersion, firmware);
                     return;
@@ -2129,12 +2141,13 @@ namespace LannoTia.Stations.Application.Stations
 
         private void Event_UpdateMicroFirmwareFinished(string _UUID)
         {
-            // The finished event is raised before the "update_in_progress false" message.
-            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
-
+            // "update_in_progress false" goes out before the finished event, which drops the
+            // station: MILEVIA_API passes on events of stations it holds only.
             var stationEvent = new StationEvent { StationId = _UUID };
             stationEvent.Events.Add(("update_in_progress", false));
             StationMessageMonitor.GetInstance().Send(stationEvent);
+
+            UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
         }
 
         private void Event_UpdateProgressChanged(int progress)

@@ -69,6 +69,18 @@ namespace LannoTia.Stations.Application.UpdateData
         {
             _sendFrame.ReadConnectStatus(StationFrame.Priority.BelowNormal);
             _sendFrame.ReadRobotConfiguration(StationFrame.Priority.BelowNormal);
+            // The settings CStation_FE's getters return; nothing else reads them from the station.
+            _sendFrame.ReadSuctionLevel(StationFrame.Priority.BelowNormal);
+            _sendFrame.ReadSelectFlow(StationFrame.Priority.BelowNormal);
+            _sendFrame.ReadFilterStatus(StationFrame.Priority.BelowNormal);
+            for (int i = 0; i < _portData.Length; i++)
+            {
+                _sendFrame.ReadStandIntakes((Port)i, StationFrame.Priority.BelowNormal);
+                _sendFrame.ReadSuctionDelay((Port)i, ToolStatus_FE.WORK, StationFrame.Priority.BelowNormal);
+                _sendFrame.ReadSuctionDelay((Port)i, ToolStatus_FE.STAND, StationFrame.Priority.BelowNormal);
+                _sendFrame.ReadActivationPedal((Port)i, StationFrame.Priority.BelowNormal);
+                _sendFrame.ReadPedalMode((Port)i, StationFrame.Priority.BelowNormal);
+            }
         }
 
         public override void UpdateProfiles()

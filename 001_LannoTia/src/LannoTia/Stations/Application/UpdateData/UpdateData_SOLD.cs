@@ -39,9 +39,10 @@ internal class UpdateData_SOLD : DataUpdater
 
         _station_Com = station_Com;
             
-        // The update loop runs on the thread pool and the constructor does not wait for it. Its
+        // The update loop runs on a thread of its own (it never ends, so it would hold a pool
+        // thread and starve the link's callbacks) and the constructor does not wait for it. Its
         // returned task is discarded, so an exception thrown inside it is never observed here.
-        _ = Task.Run(() => { UpdateDataProcess(); });
+        _ = Task.Factory.StartNew(UpdateDataProcess, TaskCreationOptions.LongRunning);
     }
 
     //--------------------------------------------------------------------
@@ -184,6 +185,7 @@ internal class UpdateData_SOLD : DataUpdater
             _sendFrame_02.ReadPINEnabled(StationFrame.Priority.BelowNormal);
             _sendFrame_02.ReadMaxTemp(StationFrame.Priority.BelowNormal);
             _sendFrame_02.ReadMinTemp(StationFrame.Priority.BelowNormal);
+            _sendFrame_02.ReadPowerLimit(StationFrame.Priority.BelowNormal);
             _sendFrame_02.ReadConnectStatus(StationFrame.Priority.BelowNormal);
             if (_stationData.Info.Features.Ethernet)
             {

@@ -101,6 +101,7 @@ namespace LannoTia.Stations.Application.UpdateFirmware
             // The port is closed and the finished event is raised whether or not the boot link
             // succeeded, so this event does not signal success.
             SerialPortConfigurator.Dispose(port);
+            _isUpdating = false;
             UpdateMicroFirmwareFinishedEvent?.Invoke(_UUID);
         }
 

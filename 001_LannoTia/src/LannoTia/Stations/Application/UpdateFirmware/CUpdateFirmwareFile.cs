@@ -27,6 +27,8 @@ namespace LannoTia.Stations.Application.UpdateFirmware
         private int _dataLength;
         private bool _readyUpdateFile;
         private bool _errorUpdateFile;
+        private readonly object _progressLock = new object();
+        private int _progressReported;
 
         //Frames
         private readonly SendFrame02_SOLD _frames02_SOLD;
@@ -40,6 +42,11 @@ namespace LannoTia.Stations.Application.UpdateFirmware
             remove => ProgressChangedEvent -= value;
         }
         public bool IsUpdating { get; private set; } = false;
+
+        /// <summary>
+        /// Raised after every update, success or not, once IsUpdating is false.
+        /// </summary>
+        internal event Action UpdateFinished;
         public CUpdateFirmwareFile(FileSender filesManager, ReceiveFrame02_SOLD receiveFrameSOLD_02, SendFrame02_SOLD frames02)
         {
             _frames02_SOLD = frames02;
@@ -58,16 +65,19 @@ namespace LannoTia.Stations.Application.UpdateFirmware
 
         public void UpdateFirmware(String swVersion, Byte[] data)
         {
-            // Returns at once. Watch IsUpdating and ProgressChanged.
+            // Returns at once, IsUpdating already true. Watch IsUpdating, ProgressChanged and
+            // UpdateFinished.
+            IsUpdating = true;
+            _progressReported = 0;
             Task.Run(() =>
             {
                 UpdateFirmwareProcess(swVersion, data);
+                IsUpdating = false;
+                UpdateFinished?.Invoke();
             });
         }
         private void UpdateFirmwareProcess(String swVersion, Byte[] data)
         {
-            IsUpdating = true;
-
             Boolean success = false;
 
             _dataLength = data.Length;
@@ -75,7 +85,6 @@ namespace LannoTia.Stations.Application.UpdateFirmware
             // An empty image sends nothing and ends the update at once.
             if (_dataLength == 0)
             {
-                IsUpdating = false;
                 return;
             }
 
@@ -88,6 +97,7 @@ namespace LannoTia.Stations.Application.UpdateFirmware
             {
                 _readyUpdateFile = false;
                 _errorUpdateFile = false;
+                _iNumPack = 0;
                 success = true;
                 List<String> listFiles = new List<String>();
 
@@ -148,23 +158,31 @@ namespace LannoTia.Stations.Application.UpdateFirmware
                 if (_readyUpdateFile & !_errorUpdateFile)
                 {
                     _frames02_SOLD.WriteRemoteMode(RemoteMode.UPDATE_AUTOMATIC, Priority.Hight);
+                    // Leaves the queued request time to go out before UpdateFinished lets the
+                    // station be disposed with its link.
+                    Thread.Sleep(1000);
                 }
             }
-
-            IsUpdating = false;
         }
         public Int32 GetUpdaterPogress()
         {
             int progress = 0;
 
-            // No packs means nothing has been sent, so progress stays 0.
-            if (_numPacks != 0)
+            // No packs means nothing has been sent, and pack 0 is the descriptor, so progress stays
+            // 0. Then: the packs before the one being sent, plus its bytes sent so far.
+            if (_numPacks != 0 && _iNumPack != 0)
             {
-                progress += (_iNumPack * MAX_SIZE_FILE) + _filesManager.GetUpdaterPogress();
-                progress = (Int32)(((Double)progress / (Double)_dataLength) * 100f);
+                progress += ((_iNumPack - 1) * MAX_SIZE_FILE) + _filesManager.GetUpdaterPogress();
+                progress = (Int32)(((Double)Math.Min(progress, _dataLength) / (Double)_dataLength) * 100f);
             }
 
-            return progress;
+            // Between two packs (the sender is back at 0, the pack number not yet moved on) and on
+            // a retry the value computed falls back; the value reported never falls in an update.
+            lock (_progressLock)
+            {
+                _progressReported = Math.Max(_progressReported, progress);
+                return _progressReported;
+            }
         }
 
         private void UpdateProgressChanged()

@@ -1229,11 +1229,9 @@ namespace LannoTia.Stations.Application.Frames.Receive
                     {
                         if (datos.Length != 2)
                             return;
-                        // The payload is only length-checked. The enabled state comes from the
-                        // stored QST settings: the port counts as enabled when either QSTActivate
-                        // or QSTStatus is 0, and disabled only when both are non-zero.
-                        OnOff newPortOnOffValue = ((byte)(_stationData.Settings.QSTActivate) == 0) ||
-                                                ((byte)(_stationData.Settings.QSTStatus) == 0) ? OnOff._ON : OnOff._OFF;
+                        // Byte 0 is the port's lock flag, as written with 0xD5: 0 means the port
+                        // is enabled.
+                        OnOff newPortOnOffValue = datos[0] == 0 ? OnOff._ON : OnOff._OFF;
 
                         StationEvent stationevent=new StationEvent { StationId = _stationData.Info.UUID, StationPort = port};
                         stationevent.Events.Add(new("enabled", newPortOnOffValue == OnOff._ON));

@@ -211,9 +211,9 @@ namespace LannoTia.Stations.Application.Frames.Receive
                     return;
                 }
                 var stationEvent = new StationEvent { StationId = _stationData.Info.UUID, StationPort = port };
-                // Each counter is a 4-byte integer read in the machine's byte order and divided by
-                // 60 with truncation, so 150 becomes 2 and 59 becomes 0. The same division is
-                // applied to the two cycle counters that follow.
+                // Each counter is a 4-byte integer read in the machine's byte order. The three times
+                // come in seconds and are divided by 60 with truncation, so 150 becomes 2 and 59
+                // becomes 0; the two cycle counts are counts.
                 int value = BitConverter.ToInt32(datos, 0) / 60;
                 stationEvent.Events.Add(("counters_plug_minutes", value));
                 SetValueFromStation.SetValueAndNotify(ref _portData[port].Counters.ContPlugMinutes, value, stationEvent);
@@ -227,11 +227,11 @@ namespace LannoTia.Stations.Application.Frames.Receive
                 stationEvent.Events.Clear();
                 stationEvent.Events.Add(("counters_cleaning_detection_mode_minutes", value));
                 SetValueFromStation.SetValueAndNotify(ref _portData[port].Counters.ContCleaningDetectionModeMinutes, value, stationEvent);
-                value = BitConverter.ToInt32(datos, 12) / 60;
+                value = BitConverter.ToInt32(datos, 12);
                 stationEvent.Events.Clear();
                 stationEvent.Events.Add(("counters_work_cycles", value));
                 SetValueFromStation.SetValueAndNotify(ref _portData[port].Counters.ContWorkCycles, value, stationEvent);
-                value = BitConverter.ToInt32(datos, 16) / 60;
+                value = BitConverter.ToInt32(datos, 16);
                 stationEvent.Events.Clear();
                 stationEvent.Events.Add(("counters_door_open_cycles", value));
                 SetValueFromStation.SetValueAndNotify(ref _portData[port].Counters.ContDoorOpenCycles, value, stationEvent);
@@ -256,11 +256,11 @@ namespace LannoTia.Stations.Application.Frames.Receive
                 stationEvent.Events.Clear();
                 stationEvent.Events.Add(("counters_partial_cleaning_detection_mode_minutes", value));
                 SetValueFromStation.SetValueAndNotify(ref _portData[port].PartialCounters.ContCleaningDetectionModeMinutes, value, stationEvent);
-                value = BitConverter.ToInt32(datos, 12) / 60;
+                value = BitConverter.ToInt32(datos, 12);
                 stationEvent.Events.Clear();
                 stationEvent.Events.Add(("counters_partial_work_cycles", value));
                 SetValueFromStation.SetValueAndNotify(ref _portData[port].PartialCounters.ContWorkCycles, value, stationEvent);
-                value = BitConverter.ToInt32(datos, 16) / 60;
+                value = BitConverter.ToInt32(datos, 16);
                 stationEvent.Events.Clear();
                 stationEvent.Events.Add(("counters_partial_door_open_cycles", value));
                 SetValueFromStation.SetValueAndNotify(ref _portData[port].PartialCounters.ContDoorOpenCycles, value, stationEvent);

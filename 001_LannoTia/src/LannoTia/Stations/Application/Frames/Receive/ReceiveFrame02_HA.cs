@@ -26,6 +26,10 @@ namespace LannoTia.Stations.Application.Frames.Receive
             StationCom station_Com, byte stationNumDevice) : base(stationData, externalTcData, portData, traceList,
                 station_Com, stationNumDevice)
         { }
+
+        /// <summary>The external TC mode is a setting of each tool (key port, tool index);
+        /// _externalTcData[0].Mode holds the last one read, whichever tool it was.</summary>
+        internal readonly System.Collections.Concurrent.ConcurrentDictionary<(int port, int tool), ToolExternalTCMode> ToolExternalTcMode = new();
         
         /// <summary>
         /// Derives the target port and tool from the frame payload. With one byte it is the port
@@ -451,6 +455,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         StationPort = port,
                         StationTool = (byte)_portData[port].ToolSettings[tool].Tool
                     };
+                    ToolExternalTcMode[(port, tool)] = ext_tc_mode;
                     stationEvent6.Events.Add(("external_tc_mode", (int)ext_tc_mode));
                     SetValueFromStation.SetValueAndNotify(ref _externalTcData[0].Mode, ext_tc_mode, stationEvent6);
 

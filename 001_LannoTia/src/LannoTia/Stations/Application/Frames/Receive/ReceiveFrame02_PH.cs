@@ -345,14 +345,15 @@ namespace LannoTia.Stations.Application.Frames.Receive
             else if (command == 0x44)
             {
                 // The payload is five bytes, but only the first four are read, as an Int32. The
-                // value is stored without raising an event.
+                // value is stored without raising an event. It is the setting (CStation_PH
+                // Get/SetPortTimeToStop); the live countdown comes with the status (0x30).
                 if (datos.Length != 5)
                     return;
 
                 if (port < 0 || port >= _portData.Length)
                     return;
 
-                _portData[port].ToolStatus.TimeToStop = BitConverter.ToInt32(datos, 0);
+                _portData[port].ToolSettings[0].TimeToStop = BitConverter.ToInt32(datos, 0);
             }
 
 

@@ -352,12 +352,6 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         return;
                     }
 
-                    // The feeding state is stored and notified in every dispenser mode.
-                    OnOff feeding = (OnOff)datos[0];
-                    StationEvent feedingEvent = new StationEvent { StationId = _stationData.Info.UUID, StationPort = port };
-                    feedingEvent.Events.Add(("feeding", feeding == OnOff._ON));
-                    SetValueFromStation.SetValueAndNotify(ref _portData[port].ToolStatus.FeedingState, feeding, feedingEvent);
-
                     // The meaning of bytes 1 and 2 depends on the dispenser mode already stored
                     // for the port. In CONTINUOUS mode they are a length in millimetres and the
                     // percent is zeroed. In the other three modes they are a percent and the
@@ -390,6 +384,13 @@ namespace LannoTia.Stations.Application.Frames.Receive
                     // The program step is taken from byte 0, the same byte used for the feeding
                     // state, and is set regardless of mode.
                     _portData[port].ToolStatus.CurrentProgramStep = datos[0];
+
+                    // The feeding state is stored and notified in every dispenser mode, after the
+                    // length or percent of the same reply, so a subscriber reads those current.
+                    OnOff feeding = (OnOff)datos[0];
+                    StationEvent feedingEvent = new StationEvent { StationId = _stationData.Info.UUID, StationPort = port };
+                    feedingEvent.Events.Add(("feeding", feeding == OnOff._ON));
+                    SetValueFromStation.SetValueAndNotify(ref _portData[port].ToolStatus.FeedingState, feeding, feedingEvent);
 
                     break;
 
