@@ -2059,6 +2059,9 @@ namespace LannoTia.Stations.Application.Stations
             if (_commandProtocol == Protocol.Protocol_01 && _updateFirmware01 != null && _updateFirmware01.IsMicroUpdatingProgress())
             {
                 _updateData.Dispose();
+                // The link goes to the boot loader: an error of the closing frame link (a read cut
+                // by the close) must not drop the station before the update has finished.
+                _station_Com.ConnectionError -= ConnectionError;
                 Task.Run(delegate { _updateFirmware01.ContinueUpdating(); });
             }
         }
