@@ -30,8 +30,9 @@ namespace MILEVIALib.Extensions
         }
 
         /// <summary>
-        /// Resamples the series by linear interpolation to round(Count * scale) points, keeping the
-        /// first and last values: a scale of 2 doubles the points, 0.5 halves them.
+        /// Resamples the series to round(Count * scale) evenly spread points, each taking the value of
+        /// the nearest original point, so the first and last values stay and whole values stay whole:
+        /// a scale of 2 doubles the points, 0.5 halves them.
         /// </summary>
         public static List<double> Rescale(this List<double> values, double scale)
         {
@@ -39,20 +40,9 @@ namespace MILEVIALib.Extensions
             var result = new List<double>(count);
             if (values.Count == 0 || count <= 0)
                 return result;
-            if (count == 1 || values.Count == 1)
-            {
-                for (int i = 0; i < count; i++)
-                    result.Add(values[0]);
-                return result;
-            }
-            double step = (double)(values.Count - 1) / (count - 1);
+            double step = count == 1 ? 0 : (double)(values.Count - 1) / (count - 1);
             for (int i = 0; i < count; i++)
-            {
-                double position = i * step;
-                int low = (int)Math.Floor(position);
-                int high = Math.Min(low + 1, values.Count - 1);
-                result.Add(values[low] + (values[high] - values[low]) * (position - low));
-            }
+                result.Add(values[(int)Math.Round(i * step)]);
             return result;
         }
 

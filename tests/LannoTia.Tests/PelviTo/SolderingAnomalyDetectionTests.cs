@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using PelviTo.AnomalyDetection;
 using Xunit;
@@ -20,6 +21,25 @@ namespace LannoTia.Tests.PelviTo
 
             Assert.InRange(like, 900, 1000);
             Assert.InRange(shorter, 0, 400);
+        }
+
+        [Fact]
+        public void AReferenceMadeFromASolderingOverFiveSecondsReadsBackAndScoresItHigh()
+        {
+            var series = new List<(int, int)>();
+            StreamingDetectSolderingTests.Idle(series, 120);
+            StreamingDetectSolderingTests.Soldering(series, 90, 60);
+            StreamingDetectSolderingTests.Idle(series, 60);
+            var detector = StreamingDetectSolderingTests.NewDetector();
+            Assert.Single(StreamingDetectSolderingTests.Run(detector, series));
+            var soldering = detector.GetSolderingInfo();
+            Assert.True(soldering.power.Count > 50);
+
+            var reference = ParserReferenceSoldering.GenerateReferenceSoldering(soldering, detector.MaintenancePower, 3150, 120, 1, "DDE_CAP26_7");
+            var detection = new SolderingAnomalyDetection { MaintenancePower = detector.MaintenancePower };
+            detection.SetReferenceSoldering(ParserReferenceSoldering.GetPower(reference));
+
+            Assert.InRange(detection.Compare(soldering.power.ToArray()), 900, 1000);
         }
     }
 }
