@@ -175,6 +175,19 @@ namespace LannoTia.Tests.EndToEnd
             Assert.False(Api.SetProfile(PH, new LannoTia.Stations.Domain.Profiles.CProfileData { Name = "", Data = System.Text.Encoding.ASCII.GetBytes(@"{ ""_Type"": ""PROFILE_SOLD"", ""_"": {} }") }));
         }
 
+        [Fact]
+        public void APreheaterWithOneThermocoupleStaysConnectedAndReportsIt()
+        {
+            const string PH1 = "4A000000000000000000000000000020";
+            using var station = new SimulatedStation($"--type PH --model PH_X_1 --uuid {PH1}");
+            _f.Session.WaitConnected(PH1);
+
+            Assert.True(Eventually(() => Api.GetStationActualExternalTCTemp(PH1, 0).UTI > 0 && Profile(PH1)["ETemp1"] != null));
+            Assert.Equal(1, Api.GetExtTcCount(PH1));
+            Refused("Port not int range", () => Api.GetStationActualExternalTCTemp(PH1, 1));
+            Assert.Null(_f.Session.Events.WaitFor("disconnection", 2000, PH1));
+        }
+
         private Newtonsoft.Json.Linq.JToken Profile(string uuid) =>
             Newtonsoft.Json.Linq.JObject.Parse(System.Text.Encoding.ASCII.GetString(Api.GetProfileList(uuid)[0].Data))["_"];
 

@@ -366,14 +366,12 @@ namespace LannoTia.Stations.Application.Stations
             json["Name"] = "";
             json["Desc"] = "";
             json["Consign"] = (byte)_stationData.Settings.Profile_Consignment;
-            json["EMode1"] = (byte)_externalTcData[0].Mode;
-            json["EMode2"] = (byte)_externalTcData[1].Mode;
-            json["EMode3"] = (byte)_externalTcData[2].Mode;
-            json["EMode4"] = (byte)_externalTcData[3].Mode;
-            json["ETemp1"] = _externalTcData[0].SelectedTC_Temp.UTI;
-            json["ETemp2"] = _externalTcData[1].SelectedTC_Temp.UTI;
-            json["ETemp3"] = _externalTcData[2].SelectedTC_Temp.UTI;
-            json["ETemp4"] = _externalTcData[3].SelectedTC_Temp.UTI;
+            // Only the model's own channels are written; SetProfile skips a missing key.
+            for (int i = 0; i < Math.Min(4, NumExtTc); i++)
+            {
+                json["EMode" + (i + 1)] = (byte)_externalTcData[i].Mode;
+                json["ETemp" + (i + 1)] = _externalTcData[i].SelectedTC_Temp.UTI;
+            }
             json["TCRegulation"] = _stationData.Settings.Profile_TCRegulation;
             json["Points"] = pointsArray;
             json["Points_Teach"] = pointsTeachArray;
@@ -609,9 +607,9 @@ namespace LannoTia.Stations.Application.Stations
 
         public override Domain.Ports.ToolExternalTCMode GetExternalTCMode(byte TCchannel)
         {
-            // Only channels 0 to 3 are accepted. A byte is never negative, so the lower check
-            // never fires.
-            if (TCchannel >= 4 || TCchannel < 0)
+            // Only the model's own channels are accepted. A byte is never negative, so the lower
+            // check never fires.
+            if (TCchannel >= NumExtTc || TCchannel < 0)
             {
                 ThrowExceptionPortRange();
             }
@@ -619,7 +617,7 @@ namespace LannoTia.Stations.Application.Stations
         }
         public override void SetExternalTCMode(Domain.Ports.ToolExternalTCMode mode, byte TCchannel)
         {
-            if (TCchannel >= 4 || TCchannel < 0)
+            if (TCchannel >= NumExtTc || TCchannel < 0)
             {
                 ThrowExceptionPortRange();
             }
@@ -634,7 +632,7 @@ namespace LannoTia.Stations.Application.Stations
 
         public override CTemperature GetExternalTCSelectedTemp(byte TCchannel)
         {
-            if (TCchannel >= 4 || TCchannel < 0)
+            if (TCchannel >= NumExtTc || TCchannel < 0)
             {
                 ThrowExceptionPortRange();
             }
@@ -642,7 +640,7 @@ namespace LannoTia.Stations.Application.Stations
         }
         public override void SetExternalTCSelectedTemp(byte TCchannel, CTemperature temperature)
         {
-            if (TCchannel >= 4 || TCchannel < 0)
+            if (TCchannel >= NumExtTc || TCchannel < 0)
             {
                 ThrowExceptionPortRange();
             }
@@ -666,7 +664,7 @@ namespace LannoTia.Stations.Application.Stations
 
         public override Domain.Thermocouple.TC_Warning GetExternalTCWarning(byte TCchannel)
         {
-            if (TCchannel >= 4 || TCchannel < 0)
+            if (TCchannel >= NumExtTc || TCchannel < 0)
             {
                 ThrowExceptionPortRange();
             }
@@ -674,7 +672,7 @@ namespace LannoTia.Stations.Application.Stations
         }
         public override CTemperature GetActualExternalTCTemp(byte TCchannel)
         {
-            if (TCchannel >= 4 || TCchannel < 0)
+            if (TCchannel >= NumExtTc || TCchannel < 0)
             {
                 ThrowExceptionPortRange();
             }

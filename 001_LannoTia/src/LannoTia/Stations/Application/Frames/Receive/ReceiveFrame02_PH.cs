@@ -206,13 +206,10 @@ namespace LannoTia.Stations.Application.Frames.Receive
 
 
                 // The four probe temperatures sit at offsets 1, 3, 5 and 7 as UInt16 values in
-                // machine byte order. They are written directly, with no change event, and always
-                // to indices 0-3 whatever the port. _externalTcData must therefore hold at least
-                // four entries.
-                _externalTcData[0].TC_Temp.UTI = BitConverter.ToUInt16(datos, 1);
-                _externalTcData[1].TC_Temp.UTI = BitConverter.ToUInt16(datos, 3);
-                _externalTcData[2].TC_Temp.UTI = BitConverter.ToUInt16(datos, 5);
-                _externalTcData[3].TC_Temp.UTI = BitConverter.ToUInt16(datos, 7);
+                // machine byte order. They are written directly, with no change event, to indices
+                // 0-3 whatever the port, for as many thermocouples as the model has.
+                for (int tc = 0; tc < Math.Min(4, _externalTcData.Length); tc++)
+                    _externalTcData[tc].TC_Temp.UTI = BitConverter.ToUInt16(datos, 1 + 2 * tc);
 
 
 
