@@ -370,6 +370,32 @@ namespace LannoTia.Tests.EndToEnd
             Refused(NOT_SUPPORTED, () => Api.SetPortToolStartMode(u, p, tool, new CToolStartMode()));
         }
 
+        [Fact]
+        public void TheFixedTemperatureIsWrittenUnderProtocol01()
+        {
+            const GenericStationTools tool = GenericStationTools.T245;
+            var p = Port.NUM_1;
+            Until(() => Api.GetStationMaxTemp(P01).UTI > 0 && Api.GetPortToolFixTemp(P01, p, tool).UTI > 0, "limits and fixed temperature");
+            int before = Api.GetPortToolFixTemp(P01, p, tool).UTI;
+            Api.SetPortToolFixTemp(P01, p, tool, T(3150));
+            Assert.Equal(3150, Api.GetPortToolFixTemp(P01, p, tool).UTI);
+            Api.SetPortToolFixTemp(P01, p, tool, T(before));
+        }
+
+        [Fact]
+        public void ResettingAToolsSettingsBringsBackTheStationsValues()
+        {
+            const GenericStationTools tool = GenericStationTools.T245;
+            var p = Port.NUM_1;
+            Api.ResetPortToolSettings(K26, p, tool);
+            int station = Api.GetPortToolTempLevel(K26, p, tool, ToolTemperatureLevels.FIRST_LEVEL).UTI;
+            Api.SetPortToolTempLevel(K26, p, tool, ToolTemperatureLevels.FIRST_LEVEL, T(station + 90));
+            Assert.Equal(station + 90, Api.GetPortToolTempLevel(K26, p, tool, ToolTemperatureLevels.FIRST_LEVEL).UTI);
+
+            Api.ResetPortToolSettings(K26, p, tool);
+            Assert.Equal(station, Api.GetPortToolTempLevel(K26, p, tool, ToolTemperatureLevels.FIRST_LEVEL).UTI);
+        }
+
         [Theory]
         [InlineData(K26)]
         [InlineData(K20)]

@@ -324,7 +324,6 @@ namespace LannoTia.Stations.Application.Stations
         {
             CheckPortRange(port, NumPorts);
             CheckToolSupported(tool);
-            CheckFeature(_stationData.Info.Features.TempLevelsWithStatus);
 
             CTemperature maxTemp = GetStationMaxTemp();
             CTemperature minTemp = GetStationMinTemp();
@@ -343,6 +342,26 @@ namespace LannoTia.Stations.Application.Stations
 
                 WaitQueryTransaction(SetTransaction());
             }
+        }
+
+        public override void ResetPortToolSettings(Port port, GenericStationTools tool)
+        {
+            // Only protocol 02 has the reset command; under protocol 01 it stays unsupported.
+            if (_commandProtocol != Protocol.Protocol_02)
+            {
+                base.ResetPortToolSettings(port, tool);
+                return;
+            }
+            CheckPortRange(port, NumPorts);
+            CheckToolSupported(tool);
+
+            _sendFrame_02.ResetPortTool(port, tool);
+            _sendFrame_02.ReadLevelsTemps(port, tool);
+            _sendFrame_02.ReadSleepDelay(port, tool);
+            _sendFrame_02.ReadSleepTemp(port, tool);
+            _sendFrame_02.ReadHiberDelay(port, tool);
+            _sendFrame_02.ReadAjustTemp(port, tool);
+            WaitQueryTransaction(SetTransaction());
         }
 
         public override ToolTemperatureLevels GetPortToolSelectedTempLevel(Port port, GenericStationTools tool)
