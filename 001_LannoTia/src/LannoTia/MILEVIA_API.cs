@@ -2378,11 +2378,12 @@ namespace LannoTia
 
         /// <summary>
         /// Called from the monitor, possibly on another thread, without the lock. Events for
-        /// stations the program does not hold are dropped here.
+        /// stations the program does not hold are dropped here, except the "disconnection" that
+        /// the program sends once it has removed the station.
         /// </summary>
         public virtual void OnNext(StationEvent stationEvent)
         {
-            if (_program.ContainsStation(stationEvent.StationId))
+            if (_program.ContainsStation(stationEvent.StationId) || stationEvent.Events.Exists(m => m.topic == "disconnection"))
             {
                 _stationEventObservable.Send(stationEvent);
             }

@@ -225,18 +225,19 @@ namespace LannoTia
             {
                 // We save this new message into this station event
                 StationEvent stationDisconnectionEvent = new StationEvent() { StationId = stationUUID };
-                // The event is queued before the station is removed and disposed, so it is sent
-                // even if disposing fails.
+                // The event is sent after the station leaves the repository, so the fume extractor
+                // auto start/stop counts it as gone, and before it is disposed, so it is sent even
+                // if disposing fails.
                 stationDisconnectionEvent.Events.Add(("disconnection", true));
-
-                // We add it to the message monitor, so that it is saved in the database and sent to the application if it's still connected
-                StationMessageMonitor.GetInstance().Send(stationDisconnectionEvent);
 
                 // We remove it from the repository and close its stream
                 Station station = _stations.Get(stationUUID);
                 // The station is removed before it is disposed. Any re-entry for the same UUID
                 // then finds it gone and returns at the Contains check.
                 _stations.Remove(stationUUID);
+
+                // We add it to the message monitor, so that it is saved in the database and sent to the application if it's still connected
+                StationMessageMonitor.GetInstance().Send(stationDisconnectionEvent);
                 station.Dispose();
             }
         }

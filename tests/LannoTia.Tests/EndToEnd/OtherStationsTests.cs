@@ -63,7 +63,7 @@ namespace LannoTia.Tests.EndToEnd
         }
 
         /// <summary>Polls until the condition holds (true) or the time is up (false).</summary>
-        private static bool Eventually(Func<bool> condition, int timeoutMs = 10000)
+        internal static bool Eventually(Func<bool> condition, int timeoutMs = 10000)
         {
             var clock = Stopwatch.StartNew();
             while (!condition())
@@ -372,6 +372,34 @@ namespace LannoTia.Tests.EndToEnd
                 _f.Sold.Control("stand on");
                 _f.Sold.Control("stand on 1");
             }
+        }
+    }
+
+    [Collection("Simulator")]
+    public class FumeExtractorAutoTests
+    {
+        private const string FE = "4A000000000000000000000000000021", SOLD = "4A000000000000000000000000000022";
+
+        [Fact]
+        public void TheExtractorStopsWhenItsLinkedSolderingStationIsDropped()
+        {
+            using var extractor = new SimulatedStation($"--type FE --uuid {FE}");
+            using var sold = new SimulatedStation($"--type SOLD --model DDE_CAP_3 --uuid {SOLD}");
+            using var session = new ApiSession();
+            var api = session.Api;
+            var p = Port.NUM_1;
+            session.WaitConnected(FE);
+            session.WaitConnected(SOLD);
+            Assert.True(OtherStationsTests.Eventually(() => api.GetPortToolID(SOLD, p) != GenericStationTools.NO_TOOL));
+            api.SetFEAutoWorkingConfiguration(null, new FEAutoWorkingConfiguration { FaeUUID = FE, FaePort = p, StationUUID = SOLD, StationPort = p });
+            sold.Control("stand off");
+            Assert.True(OtherStationsTests.Eventually(() => api.GetPortIntakeActivation(FE, p, ToolStatus_FE.WORK) == OnOff._ON));
+
+            sold.Control("mute");   // so that the search does not find it again
+            Assert.True(api.ResetStation(SOLD));
+
+            Assert.NotNull(session.Events.WaitFor("disconnection", 5000, SOLD));
+            Assert.True(OtherStationsTests.Eventually(() => api.GetPortIntakeActivation(FE, p, ToolStatus_FE.WORK) == OnOff._OFF));
         }
     }
 }

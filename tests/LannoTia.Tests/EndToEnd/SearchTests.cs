@@ -67,9 +67,6 @@ namespace LannoTia.Tests.EndToEnd
             var e = session.Events.WaitFor("disconnection", 20000);
             Assert.NotNull(e);
             Assert.Equal(SOLD, e.Value.e.StationId);
-            // The event goes out just before Program removes the station.
-            for (int i = 0; i < 50 && session.Api.StationExists(SOLD); i++)
-                System.Threading.Thread.Sleep(20);
             Assert.False(session.Api.StationExists(SOLD));
         }
 

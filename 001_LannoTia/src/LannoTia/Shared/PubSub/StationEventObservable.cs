@@ -25,8 +25,7 @@ namespace LannoTia.Shared.PubSub
 
         /// <summary>
         /// Delivers on the sender's thread, before Send returns: a sender may clear and reuse the
-        /// event afterwards, and Program sends "disconnection" just before it removes the station,
-        /// which MILEVIA_API must still hold when it filters the event.
+        /// event afterwards.
         /// </summary>
         public void Send(StationEvent value)
         {
