@@ -56,6 +56,17 @@ namespace LannoTia.Tests.EndToEnd
         }
 
         [Fact]
+        public void ABootModeSearchSendsANormalStationOutOfItsBootLoader()
+        {
+            using var sold = new SimulatedStation($"--type SOLD --model DDE_CAP_3 --uuid {SOLD} --verbose");
+            using var session = new ApiSession(SearchMode.USB, bootMode: true);
+
+            Assert.True(OtherStationsTests.Eventually(() => sold.Printed("rx 26"), 30000));
+            Assert.Null(session.Events.WaitFor("connection", 1000));
+            Assert.Empty(session.Api.GetStationList());
+        }
+
+        [Fact]
         public void AStationThatStopsAnsweringIsDropped()
         {
             using var sold = new SimulatedStation($"--type SOLD --model DDE_CAP_3 --uuid {SOLD}");

@@ -25,6 +25,7 @@ namespace LannoTia.Tests.EndToEnd
 
         private readonly Process _socat;
         private readonly Process _simulator;
+        private readonly List<string> _output = new List<string>();
         public string LibraryPort { get; }
 
         static SimulatedStation()
@@ -46,6 +47,7 @@ namespace LannoTia.Tests.EndToEnd
             for (int i = 0; i < 50 && !(File.Exists(LibraryPort) && File.Exists(simPort)); i++)
                 Thread.Sleep(100);
             _simulator = Start($"--serial {simPort} {arguments}");
+            _simulator.OutputDataReceived += (_, e) => { lock (_output) _output.Add(e.Data); };
             if (listed)
                 List();
         }
@@ -72,6 +74,12 @@ namespace LannoTia.Tests.EndToEnd
                 Listed.Add(LibraryPort);
                 Environment.SetEnvironmentVariable(PtyPortProvider.PtyPortProvider.VARIABLE, string.Join(":", Listed));
             }
+        }
+
+        /// <summary>Whether the simulator has printed a line holding <paramref name="text"/>.</summary>
+        public bool Printed(string text)
+        {
+            lock (_output) return _output.Exists(line => line != null && line.Contains(text));
         }
 
         /// <summary>A line of the simulator's control language (see the top of its Program.cs).</summary>

@@ -218,7 +218,7 @@ namespace LannoTia.Search.Infrastructure
                 StationModel = sStationModel,
                 SoftwareVersion = SoftwareVersion,
                 HardwareVersion = HardwareVersion,
-                BootMode = bootMode,
+                BootMode = bootMode || _searchBootMode,
             };
 
             // Ownership of the port passes to the subscriber; clearing the field keeps a later
