@@ -168,6 +168,7 @@ namespace SerialPortProviders
 
         public void DiscardInBuffer()
         {
+            _received.Clear();
             _port.DiscardInBuffer();
         }
 
@@ -179,8 +180,8 @@ namespace SerialPortProviders
         public void Open()
         {
             // SerialPort raises these events on a secondary thread, so subscribers must not touch
-            // UI or unsynchronized state directly. The event arguments are dropped before
-            // forwarding.
+            // UI or unsynchronized state directly. The event type is forwarded with each
+            // notification.
             _port.DataReceived += (sender, e) =>
             {
                 DataReceivedEvent?.Invoke(this, new LannoTia.IO.Ports.SerialDataReceivedEventArgs((LannoTia.IO.Ports.SerialData)(int)e.EventType));
@@ -213,12 +214,13 @@ namespace SerialPortProviders
         }
 
         /// <summary>
-        /// This decodes using Encoding, so a multi-byte character can take several bytes from the
+        /// A byte that ReadByte has already taken comes first, as one character. Otherwise this
+        /// decodes using Encoding, so a multi-byte character can take several bytes from the
         /// input buffer.
         /// </summary>
         public int ReadChar()
         {
-            return _port.ReadChar();
+            return _received.Count > 0 ? _received.Dequeue() : _port.ReadChar();
         }
 
         public void Write(byte[] buffer, int offset, int count)

@@ -7,6 +7,7 @@ using LannoTia.Search.Domain;
 using LannoTia.Stations.Domain.Events;
 using LannoTia.Stations.Domain.UpdateFirmware;
 using Xunit;
+using static LannoTia.Tests.Expect;
 
 namespace LannoTia.Tests.EndToEnd
 {
@@ -77,7 +78,7 @@ namespace LannoTia.Tests.EndToEnd
             using var session = new ApiSession();
             session.WaitConnected(uuid);
             // The file-based update is chosen once the secondary micro has answered 0x21.
-            Assert.True(WaitUntil(() => session.Api.GetStationFeatures(uuid).FirmwareUpdateWithFile, 10000));
+            Assert.True(Eventually(() => session.Api.GetStationFeatures(uuid).FirmwareUpdateWithFile, 10000));
 
             Update(session, uuid, "DDE_CAP26_7", Image(900));
 
@@ -151,7 +152,7 @@ namespace LannoTia.Tests.EndToEnd
             Assert.Equal(false, ended?.value);
             Assert.False(api.IsUpdating(uuid));
             Assert.NotNull(session.Events.WaitFor("disconnection", 5000, uuid));
-            Assert.True(WaitUntil(() => !api.StationExists(uuid), 2000));
+            Assert.True(Eventually(() => !api.StationExists(uuid), 2000));
 
             var sent = new List<int>();
             while (session.Events.WaitFor("update_in_progress_value", 0, uuid) is { } e)
@@ -193,21 +194,9 @@ namespace LannoTia.Tests.EndToEnd
         private static void AssertFoundAgainWithTheNewVersion(ApiSession session, string uuid)
         {
             session.WaitConnected(uuid);
-            Assert.True(WaitUntil(() => session.Api.GetStationSWversion(uuid) == NEW_SW, 5000),
+            Assert.True(Eventually(() => session.Api.GetStationSWversion(uuid) == NEW_SW, 5000),
                 $"software version {session.Api.GetStationSWversion(uuid)}");
             Assert.False(session.Api.IsUpdating(uuid));
-        }
-
-        private static bool WaitUntil(Func<bool> condition, int timeoutMs)
-        {
-            var until = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!condition())
-            {
-                if (DateTime.Now >= until)
-                    return false;
-                Thread.Sleep(50);
-            }
-            return true;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using LannoTia.Shared.App.Domain;
@@ -9,6 +8,7 @@ using LannoTia.Stations.Domain.TinDispenser;
 using Xunit;
 using static LannoTia.Stations.Domain.Ports.CStationTools;
 using static LannoTia.Stations.Domain.Peripherals.CPeripheralData;
+using static LannoTia.Tests.Expect;
 
 namespace LannoTia.Tests.EndToEnd
 {
@@ -61,20 +61,6 @@ namespace LannoTia.Tests.EndToEnd
             t.InCelsius(celsius);
             return t;
         }
-
-        /// <summary>Polls until the condition holds (true) or the time is up (false).</summary>
-        internal static bool Eventually(Func<bool> condition, int timeoutMs = 10000)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (clock.ElapsedMilliseconds > timeoutMs) return false;
-                Thread.Sleep(50);
-            }
-            return true;
-        }
-
-        private static void Refused(string message, Action call) => Assert.Equal(message, Assert.Throws<Exception>(call).Message);
 
         [Fact]
         public void HotAirSettingsAndLiveValues()
@@ -390,16 +376,16 @@ namespace LannoTia.Tests.EndToEnd
             var p = Port.NUM_1;
             session.WaitConnected(FE);
             session.WaitConnected(SOLD);
-            Assert.True(OtherStationsTests.Eventually(() => api.GetPortToolID(SOLD, p) != GenericStationTools.NO_TOOL));
+            Assert.True(Eventually(() => api.GetPortToolID(SOLD, p) != GenericStationTools.NO_TOOL));
             api.SetFEAutoWorkingConfiguration(null, new FEAutoWorkingConfiguration { FaeUUID = FE, FaePort = p, StationUUID = SOLD, StationPort = p });
             sold.Control("stand off");
-            Assert.True(OtherStationsTests.Eventually(() => api.GetPortIntakeActivation(FE, p, ToolStatus_FE.WORK) == OnOff._ON));
+            Assert.True(Eventually(() => api.GetPortIntakeActivation(FE, p, ToolStatus_FE.WORK) == OnOff._ON));
 
             sold.Control("mute");   // so that the search does not find it again
             Assert.True(api.ResetStation(SOLD));
 
             Assert.NotNull(session.Events.WaitFor("disconnection", 5000, SOLD));
-            Assert.True(OtherStationsTests.Eventually(() => api.GetPortIntakeActivation(FE, p, ToolStatus_FE.WORK) == OnOff._OFF));
+            Assert.True(Eventually(() => api.GetPortIntakeActivation(FE, p, ToolStatus_FE.WORK) == OnOff._OFF));
         }
     }
 }

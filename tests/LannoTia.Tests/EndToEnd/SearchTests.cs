@@ -2,6 +2,7 @@ using System;
 using LannoTia.Search.Domain;
 using LannoTia.Stations.Domain.Station;
 using Xunit;
+using static LannoTia.Tests.Expect;
 
 namespace LannoTia.Tests.EndToEnd
 {
@@ -61,7 +62,7 @@ namespace LannoTia.Tests.EndToEnd
             using var sold = new SimulatedStation($"--type SOLD --model DDE_CAP_3 --uuid {SOLD} --verbose");
             using var session = new ApiSession(SearchMode.USB, bootMode: true);
 
-            Assert.True(OtherStationsTests.Eventually(() => sold.Printed("rx 26"), 30000));
+            Assert.True(Eventually(() => sold.Printed("rx 26"), 30000));
             Assert.Null(session.Events.WaitFor("connection", 1000));
             Assert.Empty(session.Api.GetStationList());
         }

@@ -14,6 +14,7 @@ using LannoTia.Stations.Domain.Station;
 using Xunit;
 using static LannoTia.Stations.Domain.Ports.CStationTools;
 using static LannoTia.Stations.Domain.Ports.CountersData;
+using static LannoTia.Tests.Expect;
 
 namespace LannoTia.Tests.EndToEnd
 {
@@ -76,16 +77,6 @@ namespace LannoTia.Tests.EndToEnd
 
         public SolderingStationTests(SolderingStations stations) { _s = stations; }
 
-        private static void Until(Func<bool> condition, string what, int timeoutMs = WAIT)
-        {
-            var until = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < until, "timed out waiting for " + what);
-                Thread.Sleep(50);
-            }
-        }
-
         /// <summary>A caller's own subscription, for the events of one station.</summary>
         private (StationEvents events, IDisposable subscription) Watch(string uuid)
         {
@@ -108,8 +99,6 @@ namespace LannoTia.Tests.EndToEnd
 
         private readonly record struct StationEvent_(int Port, int Tool);
 
-        private static void Refused(string message, Action call) => Assert.Equal(message, Assert.ThrowsAny<Exception>(call).Message);
-
         private const string PORT_RANGE = "Port not int range", NOT_SUPPORTED = "Function not supported by this station model",
             TEMP_RANGE = "Temperature out of range", TOOL_NOT_SUPPORTED = "Tool not supported by this station model";
 
@@ -131,9 +120,9 @@ namespace LannoTia.Tests.EndToEnd
 
             Assert.Equal(GenericStationTools.T245, Api.GetPortToolID(u, Port.NUM_1));
             _s.Sim[u].Control("tool 1 1");
-            Until(() => Api.GetPortToolID(u, Port.NUM_2) == GenericStationTools.T210, "T210 on port 2");
+            Assert.True(Eventually(() => Api.GetPortToolID(u, Port.NUM_2) == GenericStationTools.T210), "timed out waiting for T210 on port 2");
             _s.Sim[u].Control("tool none 1");
-            Until(() => Api.GetPortToolID(u, Port.NUM_2) == GenericStationTools.NO_TOOL, "port 2 empty");
+            Assert.True(Eventually(() => Api.GetPortToolID(u, Port.NUM_2) == GenericStationTools.NO_TOOL), "timed out waiting for port 2 empty");
 
             Refused(PORT_RANGE, () => Api.GetPortToolID(u, Port.NUM_3));
         }
@@ -146,12 +135,12 @@ namespace LannoTia.Tests.EndToEnd
         {
             var sim = _s.Sim[u];
             Assert.Equal(StationError.NO_ERROR, Api.GetStationError(u));
-            Until(() => Api.GetStationTransformerTemp(u).UTI > 225, "transformer temperature");
+            Assert.True(Eventually(() => Api.GetStationTransformerTemp(u).UTI > 225), "timed out waiting for transformer temperature");
             if (u == P01)
                 Assert.Equal((1170, 1350), (Api.GetStationTransformerErrorTemp(u).UTI, Api.GetStationMOSerrorTemp(u).UTI));
-            Until(() => Api.GetPortActualTemp(u, Port.NUM_1).UTI > 900 && Api.GetPortActualPower(u, Port.NUM_1) > 0 && Api.GetPortMOStemp(u, Port.NUM_1).UTI > 225, "a hot tool on port 1");
-            Until(() => Api.GetPortActualTemp(u, Port.NUM_2).UTI == 225 && Api.GetPortActualPower(u, Port.NUM_2) == 0, "port 2 cold, without a tool");
-            Until(() => Api.GetPortStandStatus(u, Port.NUM_1) == OnOff._ON, "the tool in its stand");
+            Assert.True(Eventually(() => Api.GetPortActualTemp(u, Port.NUM_1).UTI > 900 && Api.GetPortActualPower(u, Port.NUM_1) > 0 && Api.GetPortMOStemp(u, Port.NUM_1).UTI > 225), "timed out waiting for a hot tool on port 1");
+            Assert.True(Eventually(() => Api.GetPortActualTemp(u, Port.NUM_2).UTI == 225 && Api.GetPortActualPower(u, Port.NUM_2) == 0), "timed out waiting for port 2 cold, without a tool");
+            Assert.True(Eventually(() => Api.GetPortStandStatus(u, Port.NUM_1) == OnOff._ON), "timed out waiting for the tool in its stand");
 
             var (events, subscription) = Watch(u);
             using (subscription)
@@ -375,7 +364,7 @@ namespace LannoTia.Tests.EndToEnd
         {
             const GenericStationTools tool = GenericStationTools.T245;
             var p = Port.NUM_1;
-            Until(() => Api.GetStationMaxTemp(P01).UTI > 0 && Api.GetPortToolFixTemp(P01, p, tool).UTI > 0, "limits and fixed temperature");
+            Assert.True(Eventually(() => Api.GetStationMaxTemp(P01).UTI > 0 && Api.GetPortToolFixTemp(P01, p, tool).UTI > 0), "timed out waiting for limits and fixed temperature");
             int before = Api.GetPortToolFixTemp(P01, p, tool).UTI;
             Api.SetPortToolFixTemp(P01, p, tool, T(3150));
             Assert.Equal(3150, Api.GetPortToolFixTemp(P01, p, tool).UTI);
@@ -411,13 +400,13 @@ namespace LannoTia.Tests.EndToEnd
             int reset = u == K20 ? 6 : 7;
             int[] Read(Port p, CounterTypes type) => getters.Select(g => g(u, p, type)).ToArray();
 
-            Until(() => Read(Port.NUM_1, CounterTypes.PARTIAL_COUNTER).Take(6).All(v => v > 0), "the partial counters");
+            Assert.True(Eventually(() => Read(Port.NUM_1, CounterTypes.PARTIAL_COUNTER).Take(6).All(v => v > 0)), "timed out waiting for the partial counters");
             int[] global = Read(Port.NUM_1, CounterTypes.GLOBAL_COUNTER), partial = Read(Port.NUM_1, CounterTypes.PARTIAL_COUNTER);
             Assert.All(global.Zip(partial), x => Assert.True(x.First >= x.Second * 9, $"global {x.First}, partial {x.Second}"));
             int[] otherPort = Read(Port.NUM_2, CounterTypes.PARTIAL_COUNTER);
 
             Api.ResetPortToolStationPartialCounters(u, Port.NUM_1);
-            Until(() => Read(Port.NUM_1, CounterTypes.PARTIAL_COUNTER).Take(reset).All(v => v == 0), "the partial counters to reset");
+            Assert.True(Eventually(() => Read(Port.NUM_1, CounterTypes.PARTIAL_COUNTER).Take(reset).All(v => v == 0)), "timed out waiting for the partial counters to reset");
             Assert.All(Read(Port.NUM_1, CounterTypes.GLOBAL_COUNTER).Zip(global), x => Assert.True(x.First >= x.Second));
             Assert.Equal(otherPort, Read(Port.NUM_2, CounterTypes.PARTIAL_COUNTER));
             Refused(PORT_RANGE, () => Api.ResetPortToolStationPartialCounters(u, Port.NUM_3));
@@ -431,7 +420,7 @@ namespace LannoTia.Tests.EndToEnd
         {
             uint queue = Api.StartContinuousMode(u, new CContinuousModeStatus { speed = CContinuousModeStatus.SpeedContinuousMode.T_50mS, port1 = true, port2 = true });
             Assert.NotEqual(CContinuousModeStatus.SpeedContinuousMode.OFF, Api.GetContinuousMode(u).speed);
-            Until(() => Api.GetContinuousModeDataCount(u, queue) >= 4, "four samples");
+            Assert.True(Eventually(() => Api.GetContinuousModeDataCount(u, queue) >= 4), "timed out waiting for four samples");
             var samples = Enumerable.Range(0, 4).Select(_ => Api.GetContinuousModeNextData(u, queue)).ToArray();
             Assert.All(samples.Zip(samples.Skip(1)), x => Assert.True(x.Second.sequence > x.First.sequence));
             var first = Assert.IsType<ContinuousModePortData_SOLD>(samples[0].data[0]);
@@ -443,7 +432,7 @@ namespace LannoTia.Tests.EndToEnd
                 _s.Sim[u].Control("reboot");
                 Thread.Sleep(1000);
                 int count = Api.GetContinuousModeDataCount(u, queue);
-                Until(() => Api.GetContinuousModeDataCount(u, queue) > count + 4, "the stream after a reboot");
+                Assert.True(Eventually(() => Api.GetContinuousModeDataCount(u, queue) > count + 4), "timed out waiting for the stream after a reboot");
             }
             Api.StopContinuousMode(u, queue);
             Refused("There is no queue of continuous mode", () => Api.GetContinuousModeDataCount(u, queue));
@@ -461,13 +450,13 @@ namespace LannoTia.Tests.EndToEnd
         {
             string u = K26;
             Api.SyncProfiles(u);
-            Until(() => Api.SyncFinishedProfiles(u), "the profiles");
+            Assert.True(Eventually(() => Api.SyncFinishedProfiles(u)), "timed out waiting for the profiles");
             Assert.Contains("SIM350.jpf", Api.GetProfileList(u).Select(p => p.Name));
 
             Assert.True(Api.SetProfile(u, Profile("LOW.jpf", 2700)));
             Assert.True(Api.SetProfile(u, Profile("HIGH.jpf", 3600)));
             Api.SyncProfiles(u);
-            Until(() => Api.SyncFinishedProfiles(u), "the profiles");
+            Assert.True(Eventually(() => Api.SyncFinishedProfiles(u)), "timed out waiting for the profiles");
             var list = Api.GetProfileList(u);
             Assert.Equal(Profile("HIGH.jpf", 3600).Data, list.Single(p => p.Name == "HIGH.jpf").Data);
             Assert.Contains("LOW.jpf", list.Select(p => p.Name));
@@ -479,7 +468,7 @@ namespace LannoTia.Tests.EndToEnd
             Api.SetSelectedProfile(u, Port.NUM_1, "SIM350.jpf");
             Api.DeleteProfile(u, "LOW.jpf");
             Api.SyncProfiles(u);
-            Until(() => Api.SyncFinishedProfiles(u), "the profiles");
+            Assert.True(Eventually(() => Api.SyncFinishedProfiles(u)), "timed out waiting for the profiles");
             Assert.DoesNotContain("LOW.jpf", Api.GetProfileList(u).Select(p => p.Name));
 
             Refused("Invalid format", () => Api.SetProfile(u, new CProfileData { Name = "BAD.jpf", Data = Encoding.ASCII.GetBytes("{}") }));
@@ -496,11 +485,11 @@ namespace LannoTia.Tests.EndToEnd
                 foreach (var (on, warning, error) in new[] { (OnOff._OFF, 70, 50), (OnOff._ON, 85, 65) })
                 {
                     Api.SetAssistantStatus(u, Port.NUM_1, on);
-                    Until(() => Api.GetAssistantStatus(u, Port.NUM_1) == on, "the assistant status");
+                    Assert.True(Eventually(() => Api.GetAssistantStatus(u, Port.NUM_1) == on), "timed out waiting for the assistant status");
                     Api.SetAssistantWarningThreshold(u, Port.NUM_1, warning);
-                    Until(() => Api.GetAssistantWarningThreshold(u, Port.NUM_1) == warning, "the warning threshold");
+                    Assert.True(Eventually(() => Api.GetAssistantWarningThreshold(u, Port.NUM_1) == warning), "timed out waiting for the warning threshold");
                     Api.SetAssistantErrorThreshold(u, Port.NUM_1, error);
-                    Until(() => Api.GetAssistantErrorThreshold(u, Port.NUM_1) == error, "the error threshold");
+                    Assert.True(Eventually(() => Api.GetAssistantErrorThreshold(u, Port.NUM_1) == error), "timed out waiting for the error threshold");
                     WaitValue(events, "assistant_error_threshold", error);
                 }
 
@@ -546,7 +535,7 @@ namespace LannoTia.Tests.EndToEnd
             }
             Refused(NOT_SUPPORTED, () => Api.SetRobotConfiguration(P01, new CRobotData()));
 
-            Until(() => Api.GetPeripheralList(K26).Count == 1 && Api.GetPeripheralList(K26)[0].Type == CPeripheralData.PeripheralType.PD, "the pedal");
+            Assert.True(Eventually(() => Api.GetPeripheralList(K26).Count == 1 && Api.GetPeripheralList(K26)[0].Type == CPeripheralData.PeripheralType.PD), "timed out waiting for the pedal");
             foreach (var (function, delay) in new[] { (CPeripheralData.PeripheralFunction.Extractor, (short)12), (CPeripheralData.PeripheralFunction.Sleep, (short)0) })
             {
                 var pedal = Api.GetPeripheralList(K26)[0];
@@ -568,14 +557,14 @@ namespace LannoTia.Tests.EndToEnd
         public void TransactionsAndDefaultParameters(string u)
         {
             uint first = Api.SetTransaction(u), second = Api.SetTransaction(u);
-            Until(() => Api.QueryTransaction(u, first) && Api.QueryTransaction(u, second), "both transactions");
+            Assert.True(Eventually(() => Api.QueryTransaction(u, first) && Api.QueryTransaction(u, second)), "timed out waiting for both transactions");
             Assert.False(Api.QueryTransaction(u, second + 1000));
 
             Api.SetStationName(u, "CHANGED");
             Api.SetStationMaxTemp(u, T(3600));
             Api.SetStationMaxPower(u, 100);
             Api.DefaultStationParameters(u);
-            Until(() => Api.GetStationName(u) == "SIM-SOLD" && Api.GetStationMaxTemp(u).UTI == 4050 && Api.GetStationMaxPower(u) == 150, "the default parameters");
+            Assert.True(Eventually(() => Api.GetStationName(u) == "SIM-SOLD" && Api.GetStationMaxTemp(u).UTI == 4050 && Api.GetStationMaxPower(u) == 150), "timed out waiting for the default parameters");
         }
     }
 
@@ -587,13 +576,6 @@ namespace LannoTia.Tests.EndToEnd
     public class SolderingStationEventTests
     {
         private const string U = "50D0000000000000000000000000E7E0";
-
-        private static void Until(Func<bool> condition)
-        {
-            var until = DateTime.Now.AddSeconds(8);
-            while (!condition() && DateTime.Now < until) Thread.Sleep(50);
-            Assert.True(condition());
-        }
 
         [Fact]
         public void StationEventsReachTheSubscriberUntilUnsubscribed()
@@ -631,14 +613,14 @@ namespace LannoTia.Tests.EndToEnd
             Assert.False(api.StationExists(U));
             session.WaitConnected(U, 30000);
             Assert.Equal(new[] { U }, api.GetStationList());
-            Until(() => api.GetPortSelectedTemp(U, Port.NUM_1).UTI == 2700);
+            Assert.True(Eventually(() => api.GetPortSelectedTemp(U, Port.NUM_1).UTI == 2700));
 
             // Unsubscribe ends the API's own subscription: the station still changes, no event comes.
             var last = new StationEvents(U);
             api.Subscribe(last);
             api.Unsubscribe();
             sim.Control("set 51 100E00");
-            Until(() => api.GetPortSelectedTemp(U, Port.NUM_1).UTI == 3600);
+            Assert.True(Eventually(() => api.GetPortSelectedTemp(U, Port.NUM_1).UTI == 3600));
             Assert.Null(last.WaitFor("selected_temp", 500));
         }
     }

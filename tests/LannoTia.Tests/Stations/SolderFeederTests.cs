@@ -18,6 +18,7 @@ using LannoTia.Stations.Domain.TinDispenser;
 using LannoTia.Stations.SoldStation.Constants;
 using LannoTia.Tests.Communication;
 using Xunit;
+using static LannoTia.Tests.Expect;
 
 namespace LannoTia.Tests.Stations
 {
@@ -51,13 +52,6 @@ namespace LannoTia.Tests.Stations
             Assert.NotNull(request);
             station.Reply(new StationFrame { Command = request.Command, FID = request.FID, Data = reply, IsResponse = true });
             return request;
-        }
-
-        private static void WaitUntil(Func<bool> condition)
-        {
-            var until = DateTime.Now.AddSeconds(3);
-            while (!condition() && DateTime.Now < until)
-                Thread.Sleep(10);
         }
 
         [Fact]
@@ -107,7 +101,7 @@ namespace LannoTia.Tests.Stations
             Assert.Equal(StationCommand.SF.ProgramList, request.Command);
             Assert.Equal(new byte[] { 3 }, request.Data);
             CProgramDispenserData program = _stationData.Settings.Programs[2];
-            WaitUntil(() => program.Name == "REFLOW");
+            Eventually(() => program.Name == "REFLOW", 3000);
             Assert.Equal("REFLOW", program.Name);
             Assert.Equal(OnOff._ON, program.Enabled);
             Assert.Equal(new ushort[] { 100, 50, 200, 60 }, new[] { program.Length_1, program.Speed_1, program.Length_2, program.Speed_2 });

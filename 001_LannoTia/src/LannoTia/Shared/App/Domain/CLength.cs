@@ -11,8 +11,6 @@ namespace LannoTia.Shared.App.Domain
             Inches = 1
         }
 
-        private const double MILLIMETERS_PER_INCH = 25.4;
-
         private double _millimeters;
 
         public void InMillimeters(double millimeters)
@@ -20,13 +18,6 @@ namespace LannoTia.Shared.App.Domain
             _millimeters = millimeters;
         }
 
-        public void InInches(double inches)
-        {
-            _millimeters = inches * MILLIMETERS_PER_INCH;
-        }
-
         public double ToMillimeters() => _millimeters;
-
-        public double ToInches() => _millimeters / MILLIMETERS_PER_INCH;
     }
 }

@@ -5,8 +5,6 @@ namespace LannoTia.Shared.App.Domain
     /// </summary>
     public class CSpeed
     {
-        private const double MILLIMETERS_PER_INCH = 25.4;
-
         private double _millimetersPerSecond;
 
         public void InMillimetersPerSecond(double millimetersPerSecond)
@@ -14,13 +12,6 @@ namespace LannoTia.Shared.App.Domain
             _millimetersPerSecond = millimetersPerSecond;
         }
 
-        public void InInchesPerSecond(double inchesPerSecond)
-        {
-            _millimetersPerSecond = inchesPerSecond * MILLIMETERS_PER_INCH;
-        }
-
         public double ToMillimetersPerSecond() => _millimetersPerSecond;
-
-        public double ToInchesPerSecond() => _millimetersPerSecond / MILLIMETERS_PER_INCH;
     }
 }

@@ -6,7 +6,7 @@ namespace LannoTia.Shared.App.Domain
     /// A temperature as the stations carry it: UTI is degrees Celsius times 9, so both Celsius
     /// (UTI / 9) and Fahrenheit (UTI / 5 + 32) are whole numbers at the usual steps. The defaults
     /// 4050 and 810 are 450 °C and 90 °C. Frames carry UTI as a 16-bit integer, so a value set in
-    /// another unit is rounded to the nearest UTI.
+    /// Celsius is rounded to the nearest UTI.
     /// </summary>
     public class CTemperature
     {
@@ -30,13 +30,6 @@ namespace LannoTia.Shared.App.Domain
             UTI = (int)Math.Round(celsius * 9, MidpointRounding.AwayFromZero);
         }
 
-        public void InFahrenheit(double fahrenheit)
-        {
-            UTI = (int)Math.Round((fahrenheit - 32) * 5, MidpointRounding.AwayFromZero);
-        }
-
         public double ToCelsius() => UTI / 9.0;
-
-        public double ToFahrenheit() => UTI / 5.0 + 32;
     }
 }

@@ -285,7 +285,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                     controlMode = valor.Trim();
                 }
                 // Only "C" in any letter case selects CONTROL. Every other value, including an
-                // empty string after trimming, falls back to HEATING.
+                // empty string after trimming, falls back to MONITOR.
                 ControlModeConnection control = controlMode.ToUpper() == "C" ? 
                                                 ControlModeConnection.CONTROL : ControlModeConnection.MONITOR;
                 var stationEvent = new StationEvent { StationId = _stationData.Info.UUID };

@@ -1327,7 +1327,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                     string controlMode = Encoding.UTF8.GetString(datos);
                     string strCont;
                     // Text after the first ':' is used if a colon is present, otherwise the whole
-                    // string. "C" in either case means CONTROL, and anything else means WRITE.
+                    // string. "C" in either case means CONTROL, and anything else means MONITOR.
                     if (controlMode.IndexOf(':') >= 0)
                     {
                         strCont = controlMode.Split(':')[1].Trim();

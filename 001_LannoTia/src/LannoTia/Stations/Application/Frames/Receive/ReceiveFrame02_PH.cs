@@ -1154,7 +1154,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                 }
 
                 // "C" in either case selects CONTROL. Any other text, including empty, gives
-                // NORMAL.
+                // MONITOR.
                 ControlModeConnection _ControlMode = sRemote.ToUpper() == "C" ? ControlModeConnection.CONTROL : ControlModeConnection.MONITOR;
                 StationEvent stationEvent = new StationEvent()
                 {

@@ -648,7 +648,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
 
                     // When a colon is present, the text after the first colon is used. Only "C",
                     // in either case, selects CONTROL; anything else, including an empty value,
-                    // selects ADVANCE.
+                    // selects MONITOR.
                     if (strControlMode.IndexOf(':') >= 0)
                     {
                         convertString = strControlMode.Split(':')[1].Trim();

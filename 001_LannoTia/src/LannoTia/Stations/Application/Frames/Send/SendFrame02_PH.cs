@@ -534,8 +534,8 @@ namespace LannoTia.Stations.Application.Frames.Send
 
     public void WritePlugTime (Port Port, CountersData.CounterTypes eType, int value, StationFrame.Priority priority = StationFrame.Priority.Hight)
     {
-      // Four little-endian bytes of the counter come first, then the port in byte 4. The TRIP type
-      // selects the trip command and every other type selects the global one.
+      // Four little-endian bytes of the counter come first, then the port in byte 4. The
+      // PARTIAL_COUNTER type selects the trip command and every other type selects the global one.
       var infoPort = new byte[5];
       System.Array.Copy (BitConverter.GetBytes (value), 0, infoPort, 0, 4);
       infoPort[4] = (byte)Port;
