@@ -22,7 +22,7 @@ namespace LannoTia.IO.Ports
 
         static IEnumerable<IPort> GetAllPorts()
         {
-            return providers.SelectMany(p => p.GetPorts());
+            return providers.SelectMany(p => p.GetPorts() ?? Enumerable.Empty<IPort>());
         }
 
         /// <summary>
