@@ -1187,7 +1187,7 @@ namespace LannoTia
             {
                 // The write is blocked unless the robot status is exactly OFF. Any other value,
                 // not just ON, makes this return without a change.
-                if ((GetStation(stationUUID).GetStationFeatures().Robot) &&
+                if ((GetStation(stationUUID)?.GetStationFeatures().Robot == true) &&
                     (GetStation(stationUUID)?.GetRobotStatus() != OnOff._OFF)) return;
 
                 Station station = GetStation(stationUUID);

@@ -63,7 +63,7 @@ namespace LannoTia
         /// Returns the station with the indicated UUID. Returns null if the station is not connected
         /// </summary>
         /// <param name="stationUUID">UUID de la estación que desea obtener</param>
-        public Station GetStation(string stationUUID) => _stations.Get(stationUUID);
+        public Station GetStation(string stationUUID) => _stations.Contains(stationUUID) ? _stations.Get(stationUUID) : null;
 
         /// <summary>
         /// Checks if the station with the UUID passed is connected to the computer

@@ -184,11 +184,11 @@ namespace LannoTia.Tests.EndToEnd
         }
 
         /// <summary>GetUpdaterPogress of a station that the end of its update has just removed
-        /// throws (MILEVIA_API looks the UUID up without a check); that sample is skipped.</summary>
+        /// throws (MILEVIA_API uses the station without a null check); that sample is skipped.</summary>
         private static int? Progress(MILEVIA_API api, string uuid)
         {
             try { return api.GetUpdaterPogress(uuid); }
-            catch (KeyNotFoundException) { return null; }
+            catch (NullReferenceException) { return null; }
         }
 
         private static void AssertFoundAgainWithTheNewVersion(ApiSession session, string uuid)

@@ -251,6 +251,8 @@ namespace LannoTia.Tests.EndToEnd
                     Assert.Equal(mode, Api.GetControlMode(u));
                     WaitValue(events, "control_mode", mode == ControlModeConnection.CONTROL);
                 }
+                // Like the other setters, a station the program does not hold is ignored.
+                Api.SetControlMode("NO-SUCH-STATION", ControlModeConnection.CONTROL);
                 foreach (OnOff on in new[] { OnOff._ON, OnOff._OFF })
                 {
                     Api.SetRemoteMode(u, on);
