@@ -219,6 +219,7 @@ namespace LannoTia.Modules.SearchMILEVIA
             // data. It stays registered as open, so later batches skip it.
             m_tcpPort.DataReceived -= WinSockIn_DataReceived;
             if (NewConnectionEvent != null) { NewConnectionEvent(Data); }
+            m_tcpPort = null;
         }
     }
 }
