@@ -165,11 +165,13 @@ namespace LannoTia.Modules.SearchMILEVIA {
                         case StatusConnect.WaitACKofHS:
 
                             // Reaching this case means the state was not moved on during the last
-                            // sleep period. The port is closed before any retry is chosen.
+                            // sleep period. The port is closed only when no retry follows.
                             m_StatusConnect = StatusConnect.StopSearch; // Finaliza el proceso
 
                             // Cerramos la conexión generada
-                            CloseConnection();
+                            if (m_PortSearch == "" || m_iReintentosSobrePuertoSolicitado >= MAX_REINTENTOS_SOBRE_PUERTO_SOLICITADO) {
+                                CloseConnection();
+                            }
                             // Si es conexión selectiva, reintentamos siempre que no supere el número máximo de reintentos
                             if (m_PortSearch != "") {
 
