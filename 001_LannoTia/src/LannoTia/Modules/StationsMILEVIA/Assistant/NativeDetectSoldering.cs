@@ -86,6 +86,11 @@ namespace LannoTia.Modules.StationsMILEVIA.Assistant
                 // The joint spans start to end in sample counts.
                 _solderingInfo.end = _processedElements;
             }
+            else if (Status == SolderingStatus.SOLDERING) //solder ongoing
+            {
+                _solderingInfo.power.Add(valuePower);
+                _solderingInfo.temperature.Add(valueTemp);
+            }
             return _processedElements;
         }
     }
