@@ -125,7 +125,7 @@ namespace LannoTia.Modules.StationsMILEVIA.Assistant
                             // Read before Add, so each change of state is found by comparing the
                             // status before and after the same sample.
                             bool wasSoldering = detectSoldering.Status == SolderingStatus.SOLDERING;
-                            bool wasCalibrating = detectSoldering.Status == SolderingStatus.CALIBRATING;
+                            bool wasCalibrating = detectSoldering.Status == SolderingStatus.CALIBRATING || detectSoldering.Status == SolderingStatus.TOOL_OUTSIDE_STAND;
                             
                             int analizedElements = detectSoldering.Add(element.power, element.temperature.UTI, isToolOutsideStand, element.soldering == OnOff.ON, element.calibrating == OnOff.ON);
                             
@@ -247,7 +247,7 @@ namespace LannoTia.Modules.StationsMILEVIA.Assistant
                                 if (reference != null)
                                 {
                                     var array = ParserReferenceSoldering.GetPower(reference.Data);
-                                    _solderingAnomalyDetection[i].SetReferenceSoldering(array);
+                                    _solderingAnomalyDetection[i]?.SetReferenceSoldering(array);
                                 }
                             }
                             return;
@@ -308,7 +308,7 @@ namespace LannoTia.Modules.StationsMILEVIA.Assistant
                                 if (reference != null)
                                 {
                                     var array = ParserReferenceSoldering.GetPower(reference.Data);
-                                    _solderingAnomalyDetection[port].SetReferenceSoldering(array);
+                                    _solderingAnomalyDetection[port]?.SetReferenceSoldering(array);
                                 }
                             }
                         }
