@@ -129,10 +129,10 @@ namespace LannoTia.Search.Infrastructure
                             }
                             break;
                         case StatusConnect.RetryHS:
-                            // RetryHS goes back to WaitNAKorHS without reopening the port, so the
-                            // next pass closes the connection again.
+                            // RetryHS goes back to Search, so the next pass reopens the port and
+                            // starts the handshake again.
                             _iReintentosSobrePuertoSolicitado++;
-                            _statusConnect = StatusConnect.WaitNAKorHS;
+                            _statusConnect = StatusConnect.Search;
                             break;
                         case StatusConnect.WaitACK:
                         case StatusConnect.WaitNum:
@@ -186,14 +186,15 @@ namespace LannoTia.Search.Infrastructure
 
         protected override void CloseConnection()
         {
-            _serialPort.DataReceived -= SerialPort_Int_DataReceived;
+            if (_serialPort != null)
+                _serialPort.DataReceived -= SerialPort_Int_DataReceived;
             string eliminarElemento = string.Empty;
             try
             {
                 // The name is read before disposing so the repository entry is removed even if
                 // Dispose throws.
                 eliminarElemento = _serialPort?.PortName ?? string.Empty;
-                _serialPort.Dispose();
+                _serialPort?.Dispose();
             }
             catch (Exception)
             {
