@@ -81,7 +81,7 @@ namespace LannoTia.Stations.Application.Communication
                     // Only the first seven characters are kept as the version text.
                     version = Encoding.ASCII.GetString(dataBytes).Left(7);
                     // verify byte header
-                    readok = Convert.ToChar(headByte) == header;
+                    readok = Convert.ToChar(headByte) == header && VerifyChk(dataNChk);
                     if (readok)
                     {
                         // send acknowledge
