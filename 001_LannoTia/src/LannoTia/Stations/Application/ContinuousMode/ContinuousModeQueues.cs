@@ -42,11 +42,10 @@ namespace LannoTia.Stations.Application.ContinuousMode
             queueID = newQueueID;
             _continuousModeStatus = continuousModeStatus;
             // Worked example: a requested period of 100 with a station period of 10 gives a window
-            // of 10 samples. A request faster than the station period gives 0 and no entry is ever
-            // queued, since the count never equals 0.
+            // of 10 samples. A request faster than the station period gets a window of 1 sample.
             Int32 reqspeed = SpeedFromEnum(continuousModeStatus.speed);
             Int32 cfgspeed = SpeedFromEnum(stationSpeed);
-            _captureWindow = reqspeed / cfgspeed;
+            _captureWindow = Math.Max(1, reqspeed / cfgspeed);
 
             // Must run after _continuousModeStatus is set, because subclasses size their buffers
             // from its port count.
