@@ -15,6 +15,7 @@ namespace StationSimulator
     internal sealed partial class Sim
     {
         private const int FILE_BLOCK = 128;
+        private const int FILE_ROOM = 0x100000;   // the largest file the station's storage takes
         private readonly Dictionary<string, byte[]> _files = new(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<int, string> _selected = new();
         private byte[] _readData;
@@ -48,7 +49,7 @@ namespace StationSimulator
                     Reply(f, W.Cat(W.I32(seq), all.Skip(seq * FILE_BLOCK).Take(FILE_BLOCK).ToArray()));
                     return true;
                 case 0x93:
-                    if (d.Length < 5) { Nack(f, 0x93); return true; }
+                    if (d.Length < 5 || BitConverter.ToInt32(d, d.Length - 4) > FILE_ROOM) { Nack(f, 0x93); return true; }
                     _writeName = Name(d.Take(d.Length - 4).ToArray());
                     _writeLength = BitConverter.ToInt32(d, d.Length - 4);
                     _writeBlocks.Clear();

@@ -455,6 +455,9 @@ namespace LannoTia.Tests.EndToEnd
             Assert.True(Eventually(() => Api.SyncFinishedProfiles(u)), "timed out waiting for the profiles");
             Assert.Contains("SIM350.jpf", Api.GetProfileList(u).Select(p => p.Name));
 
+            // A profile larger than the station's storage is refused, and the next one is still sent.
+            var large = new CProfileData { Name = "LARGE.jpf", Data = Encoding.ASCII.GetBytes("{\"_Type\":\"PROFILE_SOLD\",\"_\":{\"Points\":[" + string.Join(",", Enumerable.Repeat("{\"Temp\":2700,\"Time\":0}", 50000)) + "]}}") };
+            Assert.False(Api.SetProfile(u, large));
             Assert.True(Api.SetProfile(u, Profile("LOW.jpf", 2700)));
             Assert.True(Api.SetProfile(u, Profile("HIGH.jpf", 3600)));
             Api.SyncProfiles(u);

@@ -33,10 +33,11 @@ namespace LannoTia.Stations.Application.Files
         private int _sequenceProfileManaging;
 
         /// <summary>
-        /// Once set, this is never cleared again in the shown code. Every later WaitProcessFile
-        /// returns false on its first check.
+        /// Set by a rejected reply or by Dispose. It is cleared after each wait unless the sender
+        /// was disposed, in which case every later WaitProcessFile returns false on its first check.
         /// </summary>
         private bool _isStationError = false;
+        private bool _disposed = false;
 
         private byte[] _readData;
         private byte[] _writeData;
@@ -70,6 +71,7 @@ namespace LannoTia.Stations.Application.Files
         public void Dispose()
         {
             _stationFiles = Array.Empty<string>();
+            _disposed = true;
             _isStationError = true;
         }
 
@@ -296,6 +298,8 @@ namespace LannoTia.Stations.Application.Files
                 iRetries--;
                 Thread.Sleep(TIME_RETRY_CHECK_PROCESS_FILES);
             }
+            _syncFilesLocked = false;
+            if (!_disposed) _isStationError = false;
             return result;
         }
     }
