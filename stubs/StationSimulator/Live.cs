@@ -243,7 +243,7 @@ namespace StationSimulator
                     {
                         int p = P(d); PortSim ps = PortAt(p); var (s, m) = Future(p, ps);
                         byte bits = _changeBits; _changeBits = 0;
-                        return W.Cat(W.B(ps.Tool, 0), W.U16(T(p)), W.U16(T(p)), W.U16(Pw(p)), W.U16(Pw(p)), W.B(IronFlags01(ps), bits), W.U16(s), W.B(m));
+                        return W.Cat(W.B(ps.Tool, 0), W.U16(T(p)), W.U16(Pw(p)), W.U16((int)ps.Energy), W.B(0, 0), W.B(IronFlags01(ps), bits), W.U16(s), W.B(m));
                     };
                     _live[0x52] = d => W.Cat(W.U16(T(P(d))), W.U16(T(P(d))));
                     _live[0x53] = d => new byte[0];

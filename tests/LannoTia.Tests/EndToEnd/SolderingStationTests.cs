@@ -313,6 +313,9 @@ namespace LannoTia.Tests.EndToEnd
                 Assert.Equal((int)tool, WaitValue(events, "level_temp", 3420).Tool);
                 Api.SetPortToolSelectedTempLevelsEnabled(u, p, tool, OnOff._OFF);
                 Assert.Equal(OnOff._OFF, Api.GetPortToolSelectedTempLevelsEnabled(u, p, tool));
+                // Switching the first level off while levels are off leaves them off.
+                Api.SetPortToolTempLevelEnabled(u, p, tool, ToolTemperatureLevels.FIRST_LEVEL, OnOff._OFF);
+                Assert.Equal(OnOff._OFF, Api.GetPortToolSelectedTempLevelsEnabled(u, p, tool));
 
                 foreach (var (delay, on) in new[] { ((ToolTimeSleep)10, OnOff._OFF), ((ToolTimeSleep)5, OnOff._ON) })
                 {

@@ -124,9 +124,9 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         // integer. A non-numeric part leaves the previous value.
                         if(modelSplit.Length > 2 && int.TryParse(modelSplit[2], out int modelVersion))
                             _stationData.Info.ModelVersion = modelVersion;
-                        // Only the first seven characters of each version field are kept.
-                        _stationData.Info.Version_Software = strData[2].Trim().Substring(0, 7);
-                        _stationData.Info.Version_Hardware = strData[3].Trim().Substring(0, 7);
+                        // At most the first seven characters of each version field are kept.
+                        _stationData.Info.Version_Software = strData[2].Trim().Substring(0, Math.Min(7, strData[2].Trim().Length));
+                        _stationData.Info.Version_Hardware = strData[3].Trim().Substring(0, Math.Min(7, strData[3].Trim().Length));
                     }
                     return;
                 case 48:
@@ -154,7 +154,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         // The actual temperature is stored without notification. It changes
                         // constantly and is streamed separately.
                         _portData[port].ToolStatus.ActualTemp.UTI = BitConverter.ToUInt16(datos, 2);
-                        _portData[port].ToolStatus.Power_x_Mil = BitConverter.ToUInt16(datos, 6);
+                        _portData[port].ToolStatus.Power_x_Mil = BitConverter.ToUInt16(datos, 4);
 
                         // Byte 10 is a bit field: 0x01 sleep, 0x02 hibernation, 0x04 extractor,
                         // 0x08 desoldering. Each bit is shifted down to 0 or 1 before being cast
@@ -370,8 +370,9 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         // 0xF6 0xFF give -10.
                         CTemperature newTempOffsetValue = new CTemperature(BitConverter.ToInt16(datos, 0));
 
-                        // StationTool here is the settings index from GetPortAndTool, as written.
-                        StationEvent stationEvent = new StationEvent { StationId = _stationData.Info.UUID, StationPort = port, StationTool = tool };
+                        // The event names the tool type in the settings slot chosen by
+                        // GetPortAndTool.
+                        StationEvent stationEvent = new StationEvent { StationId = _stationData.Info.UUID, StationPort = port, StationTool = (byte)_portData[port].ToolSettings[tool].Tool };
                         stationEvent.Events.Add(new("thermocouple_offset", newTempOffsetValue.UTI));
                         SetValueFromStation.SetValueAndNotify(ref _portData[port].ToolSettings[tool].OffsetThermocouple, newTempOffsetValue, stationEvent);
                     }
@@ -1256,10 +1257,10 @@ namespace LannoTia.Stations.Application.Frames.Receive
             {
                 int idx = SearchToolArray(Tool);
                 bool levelOff = false;
-                // The level slot tested depends on the current selection. NO_LEVELS and
-                // SECOND_LEVEL/THIRD_LEVEL are mapped to slots 0, 1 and 2 as written. Any other
-                // selection leaves levelOff false, so the selection is kept.
-                if (_portData[(int)Port].ToolSettings[idx].Levels.LevelsTempSelect == ToolTemperatureLevels.NO_LEVELS) levelOff = _portData[(int)Port].ToolSettings[idx].Levels.LevelsTemp[0].UTI == 0xffff;
+                // The level slot tested depends on the current selection. FIRST_LEVEL,
+                // SECOND_LEVEL and THIRD_LEVEL are mapped to slots 0, 1 and 2. Any other
+                // selection, NO_LEVELS included, leaves levelOff false, so the selection is kept.
+                if (_portData[(int)Port].ToolSettings[idx].Levels.LevelsTempSelect == ToolTemperatureLevels.FIRST_LEVEL) levelOff = _portData[(int)Port].ToolSettings[idx].Levels.LevelsTemp[0].UTI == 0xffff;
                 else if (_portData[(int)Port].ToolSettings[idx].Levels.LevelsTempSelect == ToolTemperatureLevels.SECOND_LEVEL) levelOff = _portData[(int)Port].ToolSettings[idx].Levels.LevelsTemp[1].UTI == 0xffff;
                 else if (_portData[(int)Port].ToolSettings[idx].Levels.LevelsTempSelect == ToolTemperatureLevels.THIRD_LEVEL) levelOff = _portData[(int)Port].ToolSettings[idx].Levels.LevelsTemp[2].UTI == 0xffff;
 
