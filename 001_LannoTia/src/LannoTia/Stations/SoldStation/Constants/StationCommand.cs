@@ -50,7 +50,7 @@ namespace LannoTia.Stations.SoldStation.Constants
             public const byte SpeedPackageWrite = 0x33;             // write: u16 speed, 0.1 mm/s
             public const byte LengthPackage = 0x34;                 // [] -> u16 length, 0.1 mm
             public const byte LengthPackageWrite = 0x35;            // write: u16 length, 0.1 mm
-            public const byte FeedingStatus = 0x36;                 // [] -> [state, u16 mm or %, program, 0]
+            public const byte FeedingStatus = 0x36;                 // [] -> [state, u16 mm or %, program, step]
             public const byte MessageUnsolicitedDataReceived = 0x37; // unsolicited: [0, feeding (bit 0), 0]
             public const byte ProgramList = 0x38;                   // [n] -> [n, 8 ASCII name, L1 S1 L2 S2 L3 S3 u16]
             public const byte ProgramListWrite = 0x39;              // write: the same 21 bytes

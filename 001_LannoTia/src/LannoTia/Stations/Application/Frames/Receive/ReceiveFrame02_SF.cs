@@ -346,7 +346,7 @@ namespace LannoTia.Stations.Application.Frames.Receive
                 // Port and Feeding status (reduced frame)
                 case StationCommand.SF.FeedingStatus:
                     // Layout: byte 0 is the feeding state, bytes 1 and 2 are a UInt16 value, and
-                    // byte 3 is the program. Byte 4 is not read here.
+                    // byte 3 is the program. Byte 4 is the program step.
                     if (datos.Length != 5)
                     {
                         return;
@@ -381,9 +381,8 @@ namespace LannoTia.Stations.Application.Frames.Receive
                         _stationData.Settings.SelectedProgram = datos[3];
                     }
 
-                    // The program step is taken from byte 0, the same byte used for the feeding
-                    // state, and is set regardless of mode.
-                    _portData[port].ToolStatus.CurrentProgramStep = datos[0];
+                    // The program step is taken from byte 4 and is set regardless of mode.
+                    _portData[port].ToolStatus.CurrentProgramStep = datos[4];
 
                     // The feeding state is stored and notified in every dispenser mode, after the
                     // length or percent of the same reply, so a subscriber reads those current.
