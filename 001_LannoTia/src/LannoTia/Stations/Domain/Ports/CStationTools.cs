@@ -99,6 +99,14 @@ namespace LannoTia.Stations.Domain.Ports
                         {
                             Tool = GenericStationTools.T245;
                         }
+                        else if ((stationModel == "NA" || stationModel == "NAE") && Tool == GenericStationTools.NT105)
+                        {
+                            return (byte)Tools_NanoStation.NT105;
+                        }
+                        else if ((stationModel == "NA" || stationModel == "NAE") && Tool == GenericStationTools.NP105)
+                        {
+                            return (byte)Tools_NanoStation.NP105;
+                        }
                     }
 
                     return Convert.ToByte(Tool);
