@@ -47,8 +47,8 @@ namespace StationsMILEVIA
             _sendFrame.ReadDeviceUID();
             if (TrySetUUID())
             {
-                // When TrySetUUID fails, _updateData stays null; Dispose tolerates that, but
-                // SetDefaultStationParams would not.
+                // When TrySetUUID fails, _updateData stays null; Dispose and
+                // SetDefaultStationParams tolerate that.
                 _updateData = new UpdateData_CL(_station_Com, _sendFrame, _stationData, _portData);
                 _updateData.InitiallyDataEnqueued += CheckDataInitialized;
             }
@@ -129,7 +129,7 @@ namespace StationsMILEVIA
             // The reset request is queued before the station parameters are refreshed, so the
             // refresh reads the reset values.
             _sendFrame.ReadResetParam();
-            _updateData.UpdateStationParam();
+            _updateData?.UpdateStationParam();
             WaitQueryTransaction(SetTransaction());
         }
 
