@@ -50,8 +50,7 @@ namespace StationsMILEVIA
 
             // The UID is requested before TrySetUUID so the station's identity can be filled in.
             // UpdateData is created only when that succeeds, which leaves _updateData null
-            // otherwise. Dispose tolerates that, but SetDefaultStationParams does not check for
-            // it.
+            // otherwise. Dispose and SetDefaultStationParams tolerate that.
             _sendFrame.ReadDeviceUID();
             if (TrySetUUID())
             {
@@ -668,9 +667,9 @@ namespace StationsMILEVIA
         public override void SetDefaultStationParams()
         {
             // Only a read frame is sent here. The station parameters are then re-read through
-            // UpdateData before waiting.
+            // UpdateData, when it exists, before waiting.
             _sendFrame.ReadResetParam();
-            _updateData.UpdateStationParam();
+            _updateData?.UpdateStationParam();
 
             WaitQueryTransaction(SetTransaction());
         }
