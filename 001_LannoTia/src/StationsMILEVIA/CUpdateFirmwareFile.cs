@@ -181,7 +181,7 @@ namespace StationsMILEVIA
             // Before the first update m_numPacks is 0, so progress stays 0.
             if (m_numPacks != 0)
             {
-                nProgress = m_iNumPack * MAX_SIZE_FILE + m_filesManager.GetUpdaterPogress();
+                nProgress = (m_iNumPack - 1) * MAX_SIZE_FILE + m_filesManager.GetUpdaterPogress();
                 nProgress = (int)((nProgress / (double)m_dataLength) * 100);
             }
 
