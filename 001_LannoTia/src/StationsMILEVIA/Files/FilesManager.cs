@@ -27,14 +27,14 @@ namespace StationsMILEVIA.Files
         private const int TIME_RETRY_CHECK_PROCESS_FILES = 100;
 
         /// <summary>
-        /// Set by the public call and cleared only by the end reply or by the last file name. While
-        /// it is set, a new call returns false or an empty array at once.
+        /// Set by the public call and cleared by the end reply, by the last file name or by a failed
+        /// wait. While it is set, a new call returns false or an empty array at once.
         /// </summary>
         private bool m_syncFilesLocked;
         private int m_sequenceProfileManaging;
         /// <summary>
-        /// Set by a NACK or by Dispose. This class never clears it, so from then on every wait
-        /// returns false at once.
+        /// Set by a NACK or by Dispose. It is cleared when the wait it ends returns false, so the
+        /// next operation can start again.
         /// </summary>
         private bool _isStationError;
         private byte[] m_readData;
@@ -324,6 +324,11 @@ namespace StationsMILEVIA.Files
                 }
                 --iRetries;
                 Thread.Sleep(TIME_RETRY_CHECK_PROCESS_FILES);
+            }
+            if (!bCorrect)
+            {
+                m_syncFilesLocked = false;
+                _isStationError = false;
             }
             return bCorrect;
         }
