@@ -110,8 +110,8 @@ namespace StationsMILEVIA.Frames
                         }
                         // The software version keeps only the first seven characters of the
                         // trimmed third field, so "1234567890" is stored as "1234567".
-                        _stationData.Info.Version_Software = splitString[2].Trim().Substring(0, 7);
-                        _stationData.Info.Version_Hardware = splitString[3].Trim().Substring(0, 7);
+                        _stationData.Info.Version_Software = splitString[2].Trim().Substring(0, Math.Min(7, splitString[2].Trim().Length));
+                        _stationData.Info.Version_Hardware = splitString[3].Trim().Substring(0, Math.Min(7, splitString[3].Trim().Length));
                         break;
                     }
                 case 48:
@@ -126,10 +126,10 @@ namespace StationsMILEVIA.Frames
                         this.SetValueFromStation.SetValueAndNotify(ref this._portData[myport].ToolStatus.ConnectedTool, genericTool, $"station/{this._stationData.Info.UUID}/port/{myport}/status/connectedtool/{genericTool}");
                         CToolError.ToolError toolError = (CToolError.ToolError)((CToolError.ToolError)datos[1]);
                         this.SetValueFromStation.SetValueAndNotify(ref this._portData[myport].ToolStatus.ToolError, toolError, $"station/{this._stationData.Info.UUID}/port/{myport}/status/toolerror/{toolError}");
-                        // Actual temperature comes from bytes 2-3 and power from bytes 6-7. Bytes
-                        // 4-5 and 8-9 are not read here.
+                        // Actual temperature comes from bytes 2-3 and power from bytes 4-5. Bytes
+                        // 6-7 (energy) and 8-9 are not read here.
                         this._portData[myport].ToolStatus.ActualTemp.UTI = (int)BitConverter.ToUInt16(datos, 2);
-                        this._portData[myport].ToolStatus.Power_x_Mil = BitConverter.ToUInt16(datos, 6);
+                        this._portData[myport].ToolStatus.Power_x_Mil = BitConverter.ToUInt16(datos, 4);
                         // The flags in byte 10 are: bit 0 sleep, bit 1 hibernation, bit 2
                         // extractor, bit 3 desoldering.
                         General.OnOff extractor_OnOff = (General.OnOff)((byte)((datos[10] & 4) >> 2));
