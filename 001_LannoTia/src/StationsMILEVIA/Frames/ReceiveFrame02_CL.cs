@@ -234,10 +234,10 @@ namespace StationsMILEVIA.Frames
                         int contDetMin = BitConverter.ToInt32(datos, 0x08) / 60;
                         SetValueFromStation.SetValueAndNotify(ref _portData[numport].Counters.ContCleaningDetectionModeMinutes, contDetMin, string.Format("station/{0}/port/{1}/counters/cleaningdetectionmodeminutes/{2}",_stationData.Info.UUID,numport,contDetMin));
 
-                        int contWorkCycles = BitConverter.ToInt32(datos, 0x0c) / 60;
+                        int contWorkCycles = BitConverter.ToInt32(datos, 0x0c);
                         SetValueFromStation.SetValueAndNotify(ref _portData[numport].Counters.ContWorkCycles, contWorkCycles, string.Format("station/{0}/port/{1}/counters/workcycles/{2}",_stationData.Info.UUID,numport,contWorkCycles));
 
-                        int contDoorOpenCycles = BitConverter.ToInt32(datos, 0x10) / 60;
+                        int contDoorOpenCycles = BitConverter.ToInt32(datos, 0x10);
                         SetValueFromStation.SetValueAndNotify(ref _portData[numport].Counters.ContDoorOpenCycles, contDoorOpenCycles, string.Format("station/{0}/port/{1}/counters/dooropencycles/{2}",_stationData.Info.UUID,numport,contDoorOpenCycles));
                         break;
                     }
@@ -261,10 +261,10 @@ namespace StationsMILEVIA.Frames
                         int contDetMin = BitConverter.ToInt32(datos, 0x08) / 60;
                         SetValueFromStation.SetValueAndNotify(ref _portData[numport].PartialCounters.ContCleaningDetectionModeMinutes, contDetMin, string.Format("station/{0}/port/{1}/counterspartial/cleaningdetectionmodeminutes/{2}",_stationData.Info.UUID,numport,contDetMin));
 
-                        int contWorkCycles = BitConverter.ToInt32(datos, 0x0c) / 60;
+                        int contWorkCycles = BitConverter.ToInt32(datos, 0x0c);
                         SetValueFromStation.SetValueAndNotify(ref _portData[numport].PartialCounters.ContWorkCycles, contWorkCycles, string.Format("station/{0}/port/{1}/counterspartial/workcycles/{2}",_stationData.Info.UUID,numport,contWorkCycles));
 
-                        int contDoorOpenCycles = BitConverter.ToInt32(datos, 0x10) / 60;
+                        int contDoorOpenCycles = BitConverter.ToInt32(datos, 0x10);
                         SetValueFromStation.SetValueAndNotify(ref _portData[numport].PartialCounters.ContDoorOpenCycles, contDoorOpenCycles, string.Format("station/{0}/port/{1}/counterspartial/dooropencycles/{2}",_stationData.Info.UUID,numport,contDoorOpenCycles));
 
                         break;
