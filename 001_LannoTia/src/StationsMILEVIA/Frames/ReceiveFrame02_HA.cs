@@ -908,7 +908,7 @@ namespace StationsMILEVIA.Frames
                                     {
                                         ((ContinuousModePortData_HA)cmd.data[iPort]).status = ToolStatus_HA.TOOLSTATUS_TOOL_STAND1;
                                     }
-                                    else if ((datos[iByteInicioTrama] & 296) == 0x80)
+                                    else if ((datos[iByteInicioTrama] & 0x80) == 0x80)
                                     {
                                         ((ContinuousModePortData_HA)cmd.data[iPort]).status = ToolStatus_HA.TOOLSTATUS_OVERHEATING;
                                     }
