@@ -215,9 +215,9 @@ namespace StationsMILEVIA.Frames
                         _portData[p].ToolStatus.FeedingLength.InMillimeters(0);
                         _stationData.Settings.SelectedProgram = datos[3];
                     }
-                    // The current program step is taken from byte 0, the same byte as the feeding
-                    // state.
-                    _portData[p].ToolStatus.CurrentProgramStep = datos[0];
+                    // The current program step is taken from byte 4, the last byte of the
+                    // frame.
+                    _portData[p].ToolStatus.CurrentProgramStep = datos[4];
                     break;
                 case (byte)Command.CM_IN_ExtFeed:
                 case (byte)Command.CM_IN_homepos:
