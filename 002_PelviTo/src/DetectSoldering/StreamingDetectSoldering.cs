@@ -189,7 +189,8 @@ namespace PelviTo.DetectSoldering
                     // calibrated PowerStd of 10 skips 6.5 and picks 49.5. A PowerStd of 60 picks
                     // neither, so only slopePower is built.
                     case "zScorePower":
-                        var std = double.Parse((string)c["zScorePowerStd"]);
+                        var std = double.Parse(((string)c["zScorePowerStd"]).Replace(',', '.'),
+                            CultureInfo.InvariantCulture);
                         if (std <= _selectedAlgorithm.PowerStd)
                         {
                             // This continue moves on to the next configuration entry, not out of
@@ -206,7 +207,8 @@ namespace PelviTo.DetectSoldering
 
                         // On the first match this compares the entry with itself and changes
                         // nothing. It only matters for later matches.
-                        var stdCurrent = double.Parse((string)first[type]["zScorePowerStd"]);
+                        var stdCurrent = double.Parse(((string)first[type]["zScorePowerStd"]).Replace(',', '.'),
+                            CultureInfo.InvariantCulture);
                         if (std < stdCurrent)
                         {
                             // Lower std
@@ -219,7 +221,8 @@ namespace PelviTo.DetectSoldering
                     // Same rule as zScorePower, but checked against the calibrated temperature
                     // std. The default table has no zScoreTemp entries.
                     case "zScoreTemp":
-                        std = double.Parse((string)c["zScoreTempStd"]);
+                        std = double.Parse(((string)c["zScoreTempStd"]).Replace(',', '.'),
+                            CultureInfo.InvariantCulture);
                         if (std <= _selectedAlgorithm.TempStd)
                         {
                             continue;
@@ -229,14 +232,17 @@ namespace PelviTo.DetectSoldering
                         {
                             // First
                             first[type] = c;
-                            currentStd.Add(type, double.Parse((string)c["zScoreTempStd"]));
+                            currentStd.Add(type, double.Parse(((string)c["zScoreTempStd"]).Replace(',', '.'),
+                                CultureInfo.InvariantCulture));
                         }
 
-                        if (std < double.Parse((string)first[type]["zScoreTempStd"]))
+                        if (std < double.Parse(((string)first[type]["zScoreTempStd"]).Replace(',', '.'),
+                            CultureInfo.InvariantCulture))
                         {
                             // Lower std
                             first[type] = c;
-                            currentStd[type] = double.Parse((string)c["zScoreTempStd"]);
+                            currentStd[type] = double.Parse(((string)c["zScoreTempStd"]).Replace(',', '.'),
+                                CultureInfo.InvariantCulture);
                         }
 
                         break;
