@@ -8,7 +8,7 @@
 # LANNOTIA_SIM_PORTS=<path>), <name>.sim (the simulator's end), <name>.log (its output), <name>.ctl
 # (a FIFO on its stdin: echo "solder 3" > <name>.ctl). Example:
 #   export LANNOTIA_SIM_PORTS=$(stubs/run-sim.sh start sold --type SOLD --model DDE_CAP26_7)
-# Ethernet stations (--tcp) run inside a network namespace the caller makes (see PLAN.md).
+# Ethernet stations (--tcp) run inside a network namespace the caller makes (as examples/run.sh eth does).
 set -euo pipefail
 SIM_DIR=${SIM_DIR:-/tmp/lannotia-sim}
 here=$(cd "$(dirname "$0")" && pwd)
