@@ -88,27 +88,27 @@ namespace LannoTia.Stations.Application.Assistant
                                 // rest of this tick's batches.
                                 SolderingDetection solderingDetection = _detectSoldering[(int)data_SOLD.port];
 
-                                // Comparing the status before and after Add gives the transitions;
-                                // flag1 and flag3 track soldering.
-                                bool flag1 = solderingDetection.Status == SolderingStatus.Soldering;
-                                bool flag2 = solderingDetection.Status == SolderingStatus.Calibrating ||
-                                             solderingDetection.Status == SolderingStatus.Waiting;
+                                // Comparing the status before and after Add gives the transitions.
+                                // wasSoldering and isSoldering track soldering.
+                                bool wasSoldering = solderingDetection.Status == SolderingStatus.Soldering;
+                                bool wasCalibrating = solderingDetection.Status == SolderingStatus.Calibrating ||
+                                                      solderingDetection.Status == SolderingStatus.Waiting;
 
-                                int endSoldering = solderingDetection.Add(data_SOLD.power, data_SOLD.temperature.UTI,
-                                                    data_SOLD.soldering == Shared.App.Domain.OnOff._ON,
-                                                    data_SOLD.calibrating == Shared.App.Domain.OnOff._ON);
+                                int sampleCount = solderingDetection.Add(data_SOLD.power, data_SOLD.temperature.UTI,
+                                                   data_SOLD.soldering == Shared.App.Domain.OnOff._ON,
+                                                   data_SOLD.calibrating == Shared.App.Domain.OnOff._ON);
 
-                                bool flag3 = solderingDetection.Status == SolderingStatus.Soldering;
-                                bool flag4 = solderingDetection.Status == SolderingStatus.Calibrating ||
-                                             solderingDetection.Status == SolderingStatus.Waiting;
+                                bool isSoldering = solderingDetection.Status == SolderingStatus.Soldering;
+                                bool isCalibrating = solderingDetection.Status == SolderingStatus.Calibrating ||
+                                                     solderingDetection.Status == SolderingStatus.Waiting;
 
                                 // The sample count since soldering began. At the sample that
                                 // starts soldering this is always 5, because start is set to the
                                 // count minus NUM_SAMPLES_DETECTION_DELAY. Before any soldering,
                                 // start is -1, so after 12 samples this reads 13.
-                                int tempsOfSecond = endSoldering - solderingDetection.GetSolderingInfo().start;
+                                int tenthsOfSecondSoldering = sampleCount - solderingDetection.GetSolderingInfo().start;
 
-                                _continuousModeQueueList.SetSolderingAssistantData(flag3, flag4, tempsOfSecond, data_SOLD.port);
+                                _continuousModeQueueList.SetSolderingAssistantData(isSoldering, isCalibrating, tenthsOfSecondSoldering, data_SOLD.port);
 
 
                                 StationEvent stationEvent = new StationEvent
@@ -119,22 +119,22 @@ namespace LannoTia.Stations.Application.Assistant
 
                                 // Soldering just ended, so the station is asked for the result at
                                 // Realtime priority.
-                                if (flag1 == true && flag3 == false)
+                                if (wasSoldering == true && isSoldering == false)
                                 {
                                     _sendFrame.ReadSolderingResult(data_SOLD.port, StationFrame.Priority.Realtime);
                                 }
 
                                 // Raise event
-                                if (!flag1 & flag3)
+                                if (!wasSoldering & isSoldering)
                                 {
                                     stationEvent.Events.Add(new ValueTuple<string, object>("soldering", true));
-                                    stationEvent.Events.Add(new ValueTuple<string, object>("tenths_of_second_soldering", tempsOfSecond));
+                                    stationEvent.Events.Add(new ValueTuple<string, object>("tenths_of_second_soldering", tenthsOfSecondSoldering));
                                 }
-                                if (flag2 & !flag4)
+                                if (wasCalibrating & !isCalibrating)
                                 {
                                     stationEvent.Events.Add(new ValueTuple<string, object>("calibrating", false));
                                 }
-                                if (!flag2 & flag4)
+                                if (!wasCalibrating & isCalibrating)
                                 {
                                     stationEvent.Events.Add(new ValueTuple<string, object>("calibrating", true));
                                 }
