@@ -20,6 +20,8 @@ namespace LannoTia.Modules.CommunicationMILEVIA.Messages
         private List<StationMessage> m_Messages = new List<StationMessage>();
         private bool m_readySend = true;
         private Timer m_TimerConnectTimeOut;
+        // Add, Response and Dispose run on the caller's thread and the timeout on a pool thread.
+        private readonly object m_Lock = new object();
 
         internal delegate void SendMessageEventHandler(StationMessage message);
         internal event SendMessageEventHandler SendMessage;
@@ -34,11 +36,14 @@ namespace LannoTia.Modules.CommunicationMILEVIA.Messages
 
         public void Dispose()
         {
-            m_Messages.Clear();
-            m_Messages = null;
-            m_TimerConnectTimeOut.Change(Timeout.Infinite, Timeout.Infinite);
-            m_TimerConnectTimeOut.Dispose();
-            m_TimerConnectTimeOut = null;
+            lock (m_Lock)
+            {
+                m_Messages.Clear();
+                m_Messages = null;
+                m_TimerConnectTimeOut.Change(Timeout.Infinite, Timeout.Infinite);
+                m_TimerConnectTimeOut.Dispose();
+                m_TimerConnectTimeOut = null;
+            }
         }
 
         public int Count()
@@ -48,9 +53,12 @@ namespace LannoTia.Modules.CommunicationMILEVIA.Messages
 
         public void Add(StationMessage message)
         {
-            m_Messages.Add(message);
+            lock (m_Lock)
+            {
+                m_Messages.Add(message);
 
-            TryToSend();
+                TryToSend();
+            }
         }
 
         /// <summary>
@@ -62,20 +70,23 @@ namespace LannoTia.Modules.CommunicationMILEVIA.Messages
         {
             uint NumberMessage = 0;
             StationMessage message = null;
-            if (m_Messages.Count > 0 && m_Messages[0].Command == Command)
+            lock (m_Lock)
             {
-                message = m_Messages[0];
-                m_Messages.RemoveAt(0);
-            }
+                if (m_Messages.Count > 0 && m_Messages[0].Command == Command)
+                {
+                    message = m_Messages[0];
+                    m_Messages.RemoveAt(0);
+                }
 
-            if (message != null)
-            {
-                m_TimerConnectTimeOut.Change(Timeout.Infinite, Timeout.Infinite);
-                m_readySend = true;
-                NumberMessage = message.NumberMessage;
-            }
+                if (message != null)
+                {
+                    m_TimerConnectTimeOut.Change(Timeout.Infinite, Timeout.Infinite);
+                    m_readySend = true;
+                    NumberMessage = message.NumberMessage;
+                }
 
-            TryToSend();
+                TryToSend();
+            }
             return NumberMessage;
         }
 
@@ -130,35 +141,41 @@ namespace LannoTia.Modules.CommunicationMILEVIA.Messages
         /////////////
         private void Elapsed_ConnectTimeOut(object state)
         {
-            // The timer is periodic, so it is stopped first to keep it from firing again while
-            // this timeout is handled. It is restarted only if a resend follows.
-            m_TimerConnectTimeOut.Change(Timeout.Infinite, Timeout.Infinite);
-
-            if (m_Messages.Count > 0)
+            lock (m_Lock)
             {
-                StationMessage message = m_Messages[0];
-                // With 3 tries the sequence is: first send (2 left), resend (1), resend (0), then
-                // the next timeout drops the message.
-                if (message.TriesRemaining > 0)
+                // The timer is periodic, so it is stopped first to keep it from firing again while
+                // this timeout is handled. It is restarted only if a resend follows. After Dispose
+                // the timer and the list are null and there is nothing to handle.
+                m_TimerConnectTimeOut?.Change(Timeout.Infinite, Timeout.Infinite);
+
+                if (m_Messages?.Count > 0)
                 {
-                    message.TriesRemaining--;
-                    if (message.DelayedResponse)
+                    StationMessage message = m_Messages[0];
+                    // With 3 tries the sequence is: first send (2 left), resend (1), resend (0), then
+                    // the next timeout drops the message and the next one in the list goes out.
+                    if (message.TriesRemaining > 0)
                     {
-                        m_TimerConnectTimeOut.Change(TIME_TIMEOUT_MESSAGE_DELAYED_RESPONSE, TIME_TIMEOUT_MESSAGE_DELAYED_RESPONSE);
+                        message.TriesRemaining--;
+                        if (message.DelayedResponse)
+                        {
+                            m_TimerConnectTimeOut.Change(TIME_TIMEOUT_MESSAGE_DELAYED_RESPONSE, TIME_TIMEOUT_MESSAGE_DELAYED_RESPONSE);
+                        }
+                        else
+                        {
+                            m_TimerConnectTimeOut.Change(TIME_TIMEOUT_MESSAGE, TIME_TIMEOUT_MESSAGE);
+                        }
+                        SendMessage?.Invoke(message);
                     }
                     else
                     {
-                        m_TimerConnectTimeOut.Change(TIME_TIMEOUT_MESSAGE, TIME_TIMEOUT_MESSAGE);
+                        m_Messages.RemoveAt(0);
+                        m_readySend = true;
+                        TryToSend();
+
+                        System.Console.WriteLine("[QueueMessages] " + MethodBase.GetCurrentMethod().Name + ". Command: " + message.Command.ToString("X2") + "h");
+
+                        ConnectionTimeOut?.Invoke();
                     }
-                    SendMessage?.Invoke(message);
-                }
-                else
-                {
-                    m_Messages.RemoveAt(0);
-
-                    System.Console.WriteLine("[QueueMessages] " + MethodBase.GetCurrentMethod().Name + ". Command: " + message.Command.ToString("X2") + "h");
-
-                    ConnectionTimeOut?.Invoke();
                 }
             }
         }
