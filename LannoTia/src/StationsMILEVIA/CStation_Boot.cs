@@ -35,6 +35,7 @@ namespace StationsMILEVIA
         private readonly CUpdateFirmwareBoot m_uBoot = new CUpdateFirmwareBoot();
 
         protected bool m_ThreadMaintenanceConnectionAlive = true;
+        private readonly Task m_Maintenance;
 
         #region Constructor Polimorfismo UUID único.
         /// <summary>
@@ -54,7 +55,7 @@ namespace StationsMILEVIA
             m_info.UUID = newSerialPort.PortName + "_" + SoftwareVersion + "_" + HardwareVersion;
 
             // Llevamos a cabo el polling para saber cuándo el equipo sale del modo boot
-            Task.Run(() =>
+            m_Maintenance = Task.Run(() =>
             {
                 MaintenanceConnectionProcess();
             });
@@ -106,10 +107,11 @@ namespace StationsMILEVIA
 
         private void UpdateMicrosFirmwareProcess(string softwareVersion, byte[] firmware)
         {
-            // Status goes out before the update, and polling is stopped so version reads do not
-            // compete with the firmware transfer on the same port.
+            // Status goes out before the update, and polling is stopped, and its last read ended,
+            // so version reads do not compete with the firmware transfer on the same port.
             StationMessageMonitor.GetInstance().StationMessage($"station/{m_info.UUID}/status/updateinprogress/{EvsaTix.General.OnOff.ON}");
             m_ThreadMaintenanceConnectionAlive = false;
+            m_Maintenance.Wait();
 
             // Actualización del firmware.
             m_uBoot.UpdateFirmware(m_serialPort, softwareVersion, m_info.Version_Hardware, firmware);

@@ -114,6 +114,7 @@ namespace StationsMILEVIA
 			}
 			
 			MILEVIASerialPortHelper.Dispose(sp);
+			_isUpdating = false;
 
 			// Raised whether or not the boot link succeeded.
 			if(UpdateMicroFirmwareFinishedEvent != null)

@@ -72,15 +72,14 @@ namespace StationsMILEVIA
         /// </summary>
         public void UpdateFirmware(string swVersion, byte[] data)
         {
-            // Returns at once; IsUpdating becomes true only when the task starts running.
+            // Returns at once, IsUpdating already true.
+            IsUpdating = true;
             Task.Run(() => UpdateFirmwareProcess(swVersion, data));
         }
 
 
         private void UpdateFirmwareProcess(string swVersion, byte[] data)
         {
-            IsUpdating = true;
-
             bool bFilesSent = false;
             m_dataLength = data.Length;
 
