@@ -832,9 +832,9 @@ namespace StationsMILEVIA.Frames
 			Datos[1] = (byte)(robotData.DataBits + 48);
 			// Any parity other than the two named values falls through to the last branch.
 			if (robotData.Parity == CRobotData.RobotParity.Even)
-				Datos[2] = (byte)(79);
-			else if (robotData.Parity == CRobotData.RobotParity.Odd)
 				Datos[2] = (byte)(69);
+			else if (robotData.Parity == CRobotData.RobotParity.Odd)
+				Datos[2] = (byte)(79);
 			else
 				Datos[2] = (byte)(78);
 			Datos[3] = Convert.ToByte(robotData.StopBits);
