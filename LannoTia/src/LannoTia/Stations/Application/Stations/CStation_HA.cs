@@ -837,14 +837,15 @@ namespace LannoTia.Stations.Application.Stations
         public override GenericStationTools[] GetStationTools()
         {
             // Builds the tool list from port 0's settings, leaving out slots whose tool value is
-            // 0.
+            // 0. Each tool kept goes to the next free place, so the shrinking array holds them all.
             GenericStationTools[] _genericStationTools = null;
             _genericStationTools = new GenericStationTools[_portData[0].ToolSettings.Length];
+            int toolsCount = 0;
             for (int i = 0; i <= _portData[0].ToolSettings.Length - 1; i++)
             {
                 if ((byte)_portData[0].ToolSettings[i].Tool != 0)
                 {
-                    _genericStationTools[i] = _portData[0].ToolSettings[i].Tool;
+                    _genericStationTools[toolsCount++] = _portData[0].ToolSettings[i].Tool;
                 }
                 else
                 {

@@ -1178,15 +1178,14 @@ namespace LannoTia.Stations.Application.Stations
         #region StationCommandsSubstation_03
         public override GenericStationTools[] GetStationTools()
         {
-            // Tools are taken from port 0 only. Each NO_TOOL entry shrinks the array by one,
-            // but filled entries keep their original index. With four settings where index 1 is
-            // NO_TOOL, the result has length 3 and holds index 0, a default at index 1, and
-            // index 2; index 3 is dropped by the resize.
+            // Tools are taken from port 0 only. Each NO_TOOL entry shrinks the array by one, and
+            // each tool goes to the next free place, so the result holds the tools in order.
             GenericStationTools[] tools = new GenericStationTools[_portData[0].ToolSettings.Length];
+            int toolsCount = 0;
             for (int i = 0; i <= _portData[0].ToolSettings.Length - 1; i++)
             {
                 if (_portData[0].ToolSettings[i].Tool != GenericStationTools.NO_TOOL)
-                    tools[i] = _portData[0].ToolSettings[i].Tool;
+                    tools[toolsCount++] = _portData[0].ToolSettings[i].Tool;
                 else
                     Array.Resize(ref tools, tools.Length - 1);
             }
