@@ -86,6 +86,10 @@ namespace LannoTia.Tests.EndToEnd
             Assert.Equal(650, Api.GetPortToolFlowLevel(HA, p, GenericStationTools.JT, ToolTemperatureLevels.SECOND_LEVEL));
             Assert.Equal(C(320).UTI, Api.GetPortToolExternalTempLevel(HA, p, GenericStationTools.JT, ToolTemperatureLevels.THIRD_LEVEL).UTI);
             Assert.Equal(120, Api.GetPortToolTimeToStop(HA, p, GenericStationTools.JT));
+            // A disabled level's temperature, 65535, passes the range check.
+            Api.SetPortToolLevels_HA(HA, p, GenericStationTools.JT, OnOff._ON, ToolTemperatureLevels.FIRST_LEVEL, OnOff._ON, C(300), 600, C(150),
+                                     OnOff._ON, C(350), 650, C(200), OnOff._OFF, new CTemperature(65535), 700, C(320));
+            Assert.Equal(65535, Api.GetPortToolTempLevel(HA, p, GenericStationTools.JT, ToolTemperatureLevels.THIRD_LEVEL).UTI);
             var start = Api.GetPortToolStartMode(HA, p, GenericStationTools.JT);
             Assert.Equal((OnOff._OFF, PedalAction.PULSE), (start.ToolButton, start.Pedal));
 

@@ -316,6 +316,9 @@ namespace LannoTia.Tests.EndToEnd
                 // Switching the first level off while levels are off leaves them off.
                 Api.SetPortToolTempLevelEnabled(u, p, tool, ToolTemperatureLevels.FIRST_LEVEL, OnOff._OFF);
                 Assert.Equal(OnOff._OFF, Api.GetPortToolSelectedTempLevelsEnabled(u, p, tool));
+                // A disabled level's temperature, 65535, passes the range check.
+                Api.SetPortToolLevels_SOLD(u, p, tool, OnOff._ON, ToolTemperatureLevels.SECOND_LEVEL, OnOff._OFF, T(65535), OnOff._ON, T(2880), OnOff._ON, T(3420));
+                Assert.Equal((OnOff._ON, OnOff._OFF), (Api.GetPortToolSelectedTempLevelsEnabled(u, p, tool), Api.GetPortToolTempLevelEnabled(u, p, tool, ToolTemperatureLevels.FIRST_LEVEL)));
 
                 foreach (var (delay, on) in new[] { ((ToolTimeSleep)10, OnOff._OFF), ((ToolTimeSleep)5, OnOff._ON) })
                 {

@@ -456,14 +456,14 @@ namespace LannoTia.Stations.Application.Stations
             this.CheckPortRange(port, this.NumPorts);
             CheckToolSupported(tool);
             // Each of the three level temperatures must lie within the station min/max, except
-            // that 65535 is allowed below the minimum. Flow and external temperatures are passed
-            // on without checks here.
-            if (((Level1Temp.UTI > this.GetStationMaxTemp().UTI ||
-                 (Level1Temp.UTI < this.GetStationMinTemp().UTI && Level1Temp.UTI != 65535)) ||
-                 ((Level2Temp.UTI > this.GetStationMaxTemp().UTI ||
-                 (Level2Temp.UTI < this.GetStationMinTemp().UTI && Level2Temp.UTI != 65535)) ||
-                 (Level3Temp.UTI > this.GetStationMaxTemp().UTI ||
-                 Level3Temp.UTI < this.GetStationMinTemp().UTI && Level3Temp.UTI != 65535))))
+            // 65535, which is let through as in the other temperature setters. Flow and external
+            // temperatures are passed on without checks here.
+            if ((((Level1Temp.UTI > this.GetStationMaxTemp().UTI ||
+                 Level1Temp.UTI < this.GetStationMinTemp().UTI) && Level1Temp.UTI != 65535) ||
+                 (((Level2Temp.UTI > this.GetStationMaxTemp().UTI ||
+                 Level2Temp.UTI < this.GetStationMinTemp().UTI) && Level2Temp.UTI != 65535) ||
+                 ((Level3Temp.UTI > this.GetStationMaxTemp().UTI ||
+                 Level3Temp.UTI < this.GetStationMinTemp().UTI) && Level3Temp.UTI != 65535))))
             {
                 this.ThrowExceptionTemperatureRange();
             }

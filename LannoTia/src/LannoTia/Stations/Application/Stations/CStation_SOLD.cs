@@ -631,11 +631,11 @@ namespace LannoTia.Stations.Application.Stations
 
             CTemperature maxTemp = GetStationMaxTemp();
             CTemperature minTemp = GetStationMinTemp();
-            // Here 65535 is exempt only from the lower bound, so a level temperature above the
-            // maximum is still rejected.
-            if ((Level1Temp.UTI > maxTemp.UTI || (Level1Temp.UTI < minTemp.UTI && Level1Temp.UTI != 65535))
-                || (Level2Temp.UTI > maxTemp.UTI || (Level2Temp.UTI < minTemp.UTI && Level2Temp.UTI != 65535))
-                || (Level3Temp.UTI > maxTemp.UTI || (Level3Temp.UTI < minTemp.UTI && Level3Temp.UTI != 65535)))
+            // As in the other temperature setters, 65535 (a level's disabled value) passes the
+            // range check.
+            if (((Level1Temp.UTI > maxTemp.UTI || Level1Temp.UTI < minTemp.UTI) && Level1Temp.UTI != 65535)
+                || ((Level2Temp.UTI > maxTemp.UTI || Level2Temp.UTI < minTemp.UTI) && Level2Temp.UTI != 65535)
+                || ((Level3Temp.UTI > maxTemp.UTI || Level3Temp.UTI < minTemp.UTI) && Level3Temp.UTI != 65535))
                 ThrowExceptionTemperatureRange();
 
             if (_commandProtocol == Protocol.Protocol_01)
